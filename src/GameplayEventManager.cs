@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public enum GameplayEventId
+{
+    None = 0,
+    PlayerHurtByEnemy,
+    PlayerDeath,
+    EnemyDeath,
+    Count
+}
+
+public static class GameplayEventManager
+{
+    private static Dictionary<GameplayEventId, List<Action<object>>> s_eventMapping = new Dictionary<GameplayEventId, List<Action<object>>>();
+
+    public static void Register(GameplayEventId id, Action<object> callback)
+    {
+        List<Action<object>> callbacks;
+        if( (s_eventMapping.TryGetValue(id, out callbacks) == false) || (callbacks == null))
+        {
+            callbacks = new List<Action<object>>();
+            s_eventMapping.Add(id, callbacks);
+        }
+
+        if (callbacks.Contains(callback))
+        {
+            Debug.LogError("Callback already registered");
+            return;
+        }
+
+        callbacks.Add(callback);
+    }
+
+    public static void Unregister(GameplayEventId id, Action<object> callback)
+    {
+        List<Action<object>> callbacks;
+        if( (s_eventMapping.TryGetValue(id, out callbacks) == false) || (callbacks == null))
+        {
+            Debug.LogWarning("Callback was not registered");
+            return;
+        }
+
+        callbacks.Remove(callback);
+    }
+
+    public static void Dispatch(GameplayEventId id, object data = null)
+    {
+        if (id == GameplayEventId.None)
+        {
+            Debug.LogError("Tried to dispatch unassigned gameplay event id");
+            return;
+        }
+
+        List<Action<object>> callbacks;
+        if ((s_eventMapping.TryGetValue(id, out callbacks) == false) || (callbacks == null))
+        {
+            return;
+        }
+
+        // We do this so that new callbacks are notified next time this is dispatched
+        callbacks = new List<Action<object>>(callbacks);
+
+        for (int i = 0, iMax = callbacks.Count; i < iMax; ++i)
+        {
+            callbacks[i](data);
+        }
+    }
+}
