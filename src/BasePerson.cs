@@ -483,7 +483,7 @@ public class BasePerson : BaseGroundActor
         // dont wanna get 'interested' in snowmen that are tiny
         SnowMan snowMan = worldObj as SnowMan;
         if (snowMan != null &&
-            snowMan.m_currentGrowthState == SnowMan.GrowthState.Tiny)
+            snowMan.m_currentGrowthState == SnowMan.GrowthState.SnowMound)
         {
             return;
         }

@@ -157,7 +157,7 @@ public class House : ObjectBubbleSpawner, IPathable
 		if (m_key != null)
 		{
 			m_key.transform.position = m_keyHoldPos.position - m_keyHoldPos.forward * m_key.GetBounds().extents.magnitude;
-			Utils.Nudge(m_key.m_rigidbody, m_key.transform.position, -m_keyHoldPos.forward, 100f);
+			Utils.Nudge(m_key.m_rigidbody, m_key.transform.position, -m_keyHoldPos.forward, 100f, true);
 			m_key.LockHouse();
 		}
 	}

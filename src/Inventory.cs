@@ -272,7 +272,7 @@ public class Inventory : ObjectMenu
             }
             else
             {
-                entry.Pulse(m_entryChangeTweenTime, m_amountChangeEaseType, repeat: 1, delay: delay, onComplete: entry.UpdateAmountDisplay);
+                entry.Pulse(m_entryChangeTweenTime, m_amountChangeEaseType, numTimes: 1, delay: delay, onComplete: entry.UpdateAmountDisplay);
             }
         }
         else
@@ -304,7 +304,7 @@ public class Inventory : ObjectMenu
                 {
                     if (ShouldPulse(entry) && entry.m_amount > 0)
                     {
-                        entry.Pulse(0.5f, LeanTweenType.easeInOutSine, repeat: -1, delay: 0f, onComplete: null);
+                        entry.Pulse(0.5f, LeanTweenType.easeInOutSine, numTimes: -1, delay: 0f, onComplete: null);
                     }
                 });
             }

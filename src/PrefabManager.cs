@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Game;
+using static Game;
 
 /// <summary>
 /// This class reads in prefabs off a local resource path

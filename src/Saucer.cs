@@ -429,7 +429,7 @@ public class Saucer : BaseFloatingActor
             if (ufo != null)
             {
                 ufo.OnPlaced();
-                ufo.StartSaucerScenario(index: i,
+                ufo.StartSaucerScenario(scenarioId: i,
                                         saucer: this);
             }
         }

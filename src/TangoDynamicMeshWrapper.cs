@@ -16,4 +16,13 @@ public class TangoDynamicMeshWrapper : TangoDynamicMesh
             entry.Value.m_renderer.material.SetVector("_TargetingPosition", worldPos);
         }
     }
+
+    /// <summary>
+    /// Tells listeners that the number of mesh chunks changed
+    /// </summary>
+    public override void OnTango3DReconstructionGridIndicesDirty(List<Tango3DReconstruction.GridIndex> gridIndexList)
+    {
+        base.OnTango3DReconstructionGridIndicesDirty(gridIndexList);
+        GameplayEventManager.Dispatch(GameplayEventId.TangoDynamicMeshChunkCountChanged, this);
+    }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 using System;
 using System.Runtime.Serialization.Formatters.Binary;
 using Tango;
-using Game;
+using static Game;
 
 [System.Serializable]
 public class TangoWoorldSaveData

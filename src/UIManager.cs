@@ -94,7 +94,7 @@ public class UIManager : MonoBehaviour, ITangoLifecycle
 	/// Overlay that is responsible for loading a save game.
 	/// </summary>
 	[Tooltip("Overlay that is responsible for loading a save game")]
-	public LoadGameOverlay m_loadGameOverlay;
+	public AreaDescriptionLoadingOverlay m_loadGameOverlay;
 
 	/// <summary>
 	/// Overlay used to block player input.

@@ -164,6 +164,14 @@ public static class Utils
 	}
 
 	/// <summary>
+	/// Upright orientation facing the camera
+	/// </summary>
+	public static Quaternion GetOrientTowardCameraRotation()
+	{
+		return GetOrientTowardCameraRotation(Vector3.up);
+	}
+
+	/// <summary>
 	/// Calculates a quaternion that represents an orientation towards the given direction
 	/// but with respect to the given normal that represents an up vector from the perspective
 	/// of the calling game object. Otherwise, the game object will face straight in the given
