@@ -138,8 +138,10 @@ namespace UnityEngine
             return ScreenPointToRay(new Vector3(position.x * Screen.width, position.y * Screen.height, 0f));
         }
 
+#pragma warning disable CA2255 // a module initializer registers the engine-loop hooks (coordination rule)
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register()
+#pragma warning restore CA2255
         {
             EngineLoop.AddResetHook(ResetAll);
         }

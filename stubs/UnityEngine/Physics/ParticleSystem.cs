@@ -224,8 +224,10 @@ namespace UnityEngine
             public Vector3 max;
         }
 
+#pragma warning disable CA2255 // a module initializer registers the engine-loop hooks (coordination rule)
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register()
+#pragma warning restore CA2255
         {
             EngineLoop.AddUpdateHook(UpdateAll);
             EngineLoop.AddResetHook(ResetAll);

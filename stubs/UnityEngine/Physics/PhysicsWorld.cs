@@ -45,8 +45,10 @@ namespace UnityEngine
         // Colliders each body touched at the end of its last step (contacts that are already started).
         private static readonly Dictionary<Rigidbody, List<Collider>> s_contacts = new Dictionary<Rigidbody, List<Collider>>();
 
+#pragma warning disable CA2255 // a module initializer registers the engine-loop hooks (coordination rule)
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register()
+#pragma warning restore CA2255
         {
             EngineLoop.AddFixedStepHook(Step);
             EngineLoop.AddResetHook(Reset);
