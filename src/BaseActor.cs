@@ -213,7 +213,8 @@ public class BaseActor : BaseWorldObject
 
         Vector3 targetExtents = target.GetBounds().extents;
         Vector3 ownExtents = GetBounds().extents;
-        float radius = Mathf.Max(targetExtents.x, targetExtents.z) + Mathf.Max(ownExtents.x, ownExtents.z);
+        // objects without colliders give empty (negative) bounds: they count as points
+        float radius = Mathf.Max(0f, Mathf.Max(targetExtents.x, targetExtents.z)) + Mathf.Max(0f, Mathf.Max(ownExtents.x, ownExtents.z));
 
         CircleObject(target.transform, Mathf.Max(radius, m_minCirclingRadius));
         m_circlingTargetWorldObj = target;

@@ -5,7 +5,8 @@ using UnityEngine.UI;
 /// <summary>
 /// Full screen tint of shooter mode: fades or flickers the screen colour (an Image over the view).
 /// It also keeps the player's health: PlayerDamaged takes health and flashes the screen red, PlayerHealed gives it back,
-/// and at zero health it sends PlayerDeath and shows UIManager's shooter lose overlay.
+/// and at zero health it sends PlayerDeath and shows UIManager's shooter lose overlay. Entering the mech (PlayerMechStarted)
+/// starts the battle at full health.
 /// </summary>
 public class DamageTinter : MonoBehaviour
 {
@@ -39,12 +40,14 @@ public class DamageTinter : MonoBehaviour
 
         GameplayEventManager.Register(GameplayEventId.PlayerDamaged, OnPlayerDamaged);
         GameplayEventManager.Register(GameplayEventId.PlayerHealed, OnPlayerHealed);
+        GameplayEventManager.Register(GameplayEventId.PlayerMechStarted, OnPlayerMechStarted);
     }
 
     protected void OnDestroy()
     {
         GameplayEventManager.Unregister(GameplayEventId.PlayerDamaged, OnPlayerDamaged);
         GameplayEventManager.Unregister(GameplayEventId.PlayerHealed, OnPlayerHealed);
+        GameplayEventManager.Unregister(GameplayEventId.PlayerMechStarted, OnPlayerMechStarted);
     }
 
     /// <summary>
@@ -140,5 +143,13 @@ public class DamageTinter : MonoBehaviour
     {
         int amount = data is int ? (int)data : m_maxHealth;
         m_health = Mathf.Min(m_maxHealth, m_health + amount);
+    }
+
+    /// <summary>
+    /// A new battle starts at full health.
+    /// </summary>
+    protected void OnPlayerMechStarted(object data)
+    {
+        m_health = m_maxHealth;
     }
 }
