@@ -13,4 +13,13 @@ public class BridgeEnd : BaseWorldObject
     {
         m_parent = parent;
     }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (m_parent != null)
+        {
+            m_parent.BridgeEndDestroyed();
+        }
+    }
 }
