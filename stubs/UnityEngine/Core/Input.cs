@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Input, KeyCode, Touch and TouchPhase (Unity engine, not available here): the host sets the
 // pointer (mouse button 0) and keys between frames; button/key Down and Up hold for the one frame after the change.
-// No touches (not a mobile platform), no axes.
+// Off the editor (the phone) the pointer is also touch 0, as on the device (Began, Moved, Ended on the release frame).
+// No axes.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -54,10 +55,16 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { return s_mousePosition; } }
         public static bool anyKey { get { return s_pointerPressed || s_keys.Count > 0; } }
-        public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
+        public static int touchCount { get { return !Application.isEditor && (s_pointerPressed || s_pointerUpFrame == Time.frameCount) ? 1 : 0; } }
+        public static Touch[] touches { get { return touchCount > 0 ? new Touch[] { GetTouch(0) } : new Touch[0]; } }
 
-        public static Touch GetTouch(int index) { return default(Touch); }
+        public static Touch GetTouch(int index)
+        {
+            Touch touch = new Touch();
+            touch.position = s_mousePosition;
+            touch.phase = s_pointerDownFrame == Time.frameCount ? TouchPhase.Began : s_pointerUpFrame == Time.frameCount ? TouchPhase.Ended : TouchPhase.Moved;
+            return touch;
+        }
         public static float GetAxis(string axisName) { return 0f; }
         public static bool GetMouseButton(int button) { return button == 0 && s_pointerPressed; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_pointerDownFrame == Time.frameCount; }

@@ -1,0 +1,295 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The prefab templates and data assets of the game, built in code as the Unity project's prefab and asset files held
+/// them. Templates sit under an inactive holder (root active: no Awake, not found, clones come out active); the world
+/// ones carry a PrefabIdentifier (id from the name) and are registered under PrefabManager's resource path.
+/// </summary>
+public static class Prefabs
+{
+    public const string kResourcePath = "Prefabs";
+
+    public static Transform s_holder;
+
+    // World objects, scenario states, VFX
+    public static BasePerson s_person;
+    public static FirstHouse s_firstHouse;
+    public static ObjectBubble s_objectBubble;
+    public static DigPoint s_digPoint;
+    public static GameObject s_storyStartState;
+    public static GameObject s_spawnVFX;
+    public static GameObject s_tapVFX;
+    public static GameObject s_sparkles;
+    public static GameObject s_audioSource;
+
+    // UI templates
+    public static InventoryEntry s_inventoryEntry;
+    public static ObjectMenuEntry s_objectMenuEntry;
+    public static ContextMenuEntry s_contextMenuEntry;
+    public static DeleteContextMenuEntry s_deleteEntry;
+    public static SpinContextMenuEntry s_spinEntry;
+    public static GameSaveCard s_gameSaveCard;
+    public static CollectionEntry s_collectionEntry;
+
+    // Data assets
+    public static ObjectMenuData s_storyInventoryData;
+    public static ObjectMenuData s_allObjectsData;
+    public static ObjectBubbleSpawnOrderData[] s_spawnOrderDatas;
+    public static ObjectBubbleSpawnOrderData s_randomSpawnOrderData;
+
+    public static void Build()
+    {
+        EngineLoop.HostBatch(delegate
+        {
+            s_holder = new GameObject("Prefabs").transform;
+            s_holder.gameObject.SetActive(false);
+
+            s_spawnVFX = Vfx("SpawnVFX");
+            s_tapVFX = Vfx("TapVFX");
+            s_sparkles = Vfx("Sparkles", 0f);
+            s_audioSource = Make.New<AudioSource>("DefaultAudioSource", s_holder).gameObject;
+
+            s_person = BuildPerson();
+            s_firstHouse = BuildFirstHouse();
+            s_objectBubble = BuildObjectBubble();
+            s_digPoint = BuildDigPoint();
+
+            s_storyInventoryData = MenuData("StoryInventory", s_firstHouse.m_objectMenuEntryData);
+            s_allObjectsData = MenuData("AllObjects", s_firstHouse.m_objectMenuEntryData);
+            s_randomSpawnOrderData = SpawnOrder(ObjectBubbleSpawnOrderData.Category.Unassigned, s_firstHouse.m_objectMenuEntryData);
+            s_spawnOrderDatas = new ObjectBubbleSpawnOrderData[] { SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint) };
+
+            s_storyStartState = BuildStoryStates();
+            BuildUITemplates();
+        });
+    }
+
+    /// <summary>A registered template: the component on a root under the holder, with its PrefabIdentifier id.</summary>
+    static T World<T>(string name, bool menuEntry = true) where T : Component
+    {
+        T c = Make.New<T>(name, s_holder);
+        PrefabIdentifier id = menuEntry ? c.gameObject.AddComponent<ObjectMenuEntryData>() : c.gameObject.AddComponent<PrefabIdentifier>();
+        id.InitFromName();
+        ObjectMenuEntryData entry = id as ObjectMenuEntryData;
+        if (entry != null)
+        {
+            entry.m_displayName = name;
+        }
+        BaseWorldObject worldObject = c as BaseWorldObject;
+        if (worldObject != null)
+        {
+            worldObject.m_objectMenuEntryData = entry;
+        }
+        Resources.HostRegister(kResourcePath + "/" + name, c.gameObject);
+        return c;
+    }
+
+    static GameObject Vfx(string name, float duration = 1f)
+    {
+        ParticleSystem particles = Make.New<ParticleSystem>(name, s_holder);
+        if (duration > 0f)
+        {
+            ParticleSystem.MainModule main = particles.main;
+            main.duration = duration;
+            particles.gameObject.AddComponent<OneShotParticle>();
+        }
+        return particles.gameObject;
+    }
+
+    static BasePerson.PersonScenarioTextBubbleData Say(string text, float displayTime = 3f)
+    {
+        BasePerson.PersonScenarioTextBubbleData data = new BasePerson.PersonScenarioTextBubbleData();
+        data.m_frontTexture = Make.Texture(text);
+        data.m_localizationTerm = "";
+        data.m_displayTime = displayTime;
+        return data;
+    }
+
+    public static BasePerson.PersonScenarioTextBubbleData[] Dialog(params string[] lines)
+    {
+        BasePerson.PersonScenarioTextBubbleData[] set = new BasePerson.PersonScenarioTextBubbleData[lines.Length];
+        for (int i = 0; i < lines.Length; i++)
+        {
+            set[i] = Say(lines[i]);
+        }
+        return set;
+    }
+
+    public static BasePerson.PersonScenarioTextBubbleData Line(string text)
+    {
+        return Say(text);
+    }
+
+    /// <summary>A world-space text bubble; its default material is named after what its art shows.</summary>
+    static TextBubble Bubble(string name, Transform parent, Vector3 localPosition, string defaultText)
+    {
+        TextBubble bubble = Make.New<TextBubble>(name, parent, localPosition);
+        bubble.m_renderer = Make.Renderer(defaultText, bubble.transform);
+        bubble.gameObject.SetActive(false);
+        return bubble;
+    }
+
+    static BasePerson BuildPerson()
+    {
+        BasePerson person = World<BasePerson>("Person");
+        person.transform.localScale = Vector3.one * 0.1f;
+        person.gameObject.AddComponent<Animator>();
+        BoxCollider body = person.gameObject.AddComponent<BoxCollider>();
+        body.size = new Vector3(0.5f, 1f, 0.5f);
+        body.center = new Vector3(0f, 0.5f, 0f);
+        person.gameObject.AddComponent<Pinnable>();
+        person.m_textBubble = Bubble("PersonTextBubble", person.transform, new Vector3(0f, 2f, 0f), "...");
+        person.m_scanningGearAnimator = Make.New<Animator>("ScanningGear", person.transform);
+        person.m_fishingRodAnimator = Make.New<Animator>("FishingRod", person.transform);
+        person.m_poopSpawnPos = Make.New<Transform>("PoopSpawnPos", person.transform);
+        person.m_movementVFX = new ParticleSystem[0];
+        person.m_poopPrefabs = new GameObject[0];
+        person.m_textBubbleHiTexture = Make.Texture("Hi!");
+        person.m_textBubbleWhatIsThisTexture = Make.Texture("What is this?");
+        person.m_textBubbleRandomQuestions = new Texture[] { Make.Texture("What does it do?") };
+        person.m_randomQuestionsTranslationTerms = new string[] { "" };
+        person.m_engineTakeOffTextBubbleDatas = new BasePerson.PersonScenarioTextBubbleData[0];
+        person.m_engineCrashTextBubbleDatas = new BasePerson.PersonScenarioTextBubbleData[0];
+        person.m_finalSequenceCountDownTextBubbleDatas = new BasePerson.PersonScenarioTextBubbleData[0];
+        return person;
+    }
+
+    static FirstHouse BuildFirstHouse()
+    {
+        FirstHouse house = World<FirstHouse>("FirstHouse");
+        house.transform.localScale = Vector3.one * 0.2f;
+        house.gameObject.AddComponent<Animator>();
+        BoxCollider body = house.gameObject.AddComponent<BoxCollider>();
+        body.center = new Vector3(0f, 0.5f, 0f);
+        house.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material("FirstHouse");
+        house.gameObject.AddComponent<Pinnable>();
+        house.m_path = new Transform[]
+        {
+            Make.New<Transform>("PathDoor", house.transform, new Vector3(0f, 0f, 0.6f)),
+            Make.New<Transform>("PathInside", house.transform, new Vector3(0f, 0f, 0f)),
+        };
+        house.m_personJoint = Make.New<Transform>("PersonJoint", house.transform, new Vector3(0f, 0.2f, 0f));
+        house.m_leaveDest = Make.New<Transform>("LeaveDest", house.transform, new Vector3(0f, 0f, 2f));
+        house.m_objectSpawnPos = Make.New<Transform>("ObjectSpawnPos", house.transform, new Vector3(0f, 1.5f, 0f));
+        house.m_textBubble = Bubble("HouseTextBubble", house.transform, new Vector3(0f, 1.5f, 0f), "Come closer!");
+        house.m_initialOccupyingObjectPrefab = s_person.gameObject;
+        return house;
+    }
+
+    static ObjectBubble BuildObjectBubble()
+    {
+        ObjectBubble bubble = World<ObjectBubble>("ObjectBubble", false);
+        bubble.transform.localScale = Vector3.one * 0.15f;
+        bubble.gameObject.AddComponent<SphereCollider>();
+        bubble.m_spin = bubble.gameObject.AddComponent<Spin>();
+        bubble.m_textMesh = Make.New<Text>("ObjectBubbleText", bubble.transform);
+        return bubble;
+    }
+
+    static DigPoint BuildDigPoint()
+    {
+        DigPoint digPoint = World<DigPoint>("DigPoint");
+        digPoint.transform.localScale = Vector3.one * 0.2f;
+        BoxCollider body = digPoint.gameObject.AddComponent<BoxCollider>();
+        body.size = new Vector3(1f, 0.1f, 1f);
+        digPoint.m_category = ObjectBubbleSpawnOrderData.Category.DigPoint;
+        digPoint.m_objectSpawnPos = Make.New<Transform>("ObjectSpawnPos", digPoint.transform, new Vector3(0f, 1f, 0f));
+        digPoint.m_digVFXPrefab = Vfx("DigVFX");
+        digPoint.m_digFrames = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            digPoint.m_digFrames[i] = Make.Renderer("DigFrame" + i, digPoint.transform).gameObject;
+        }
+        return digPoint;
+    }
+
+    /// <summary>The story's first states: pulse the first house in the inventory, wait until it is placed, intro done.</summary>
+    static GameObject BuildStoryStates()
+    {
+        IntroCompleteState done = World<IntroCompleteState>("StoryIntroComplete", false);
+        WaitForWorldObjectInteractionState waitPlaced = World<WaitForWorldObjectInteractionState>("StoryWaitFirstHousePlaced", false);
+        waitPlaced.m_completionEventId = GameplayEventId.WorldObjectPlaced;
+        waitPlaced.m_targetObjectEntryData = s_firstHouse.m_objectMenuEntryData;
+        waitPlaced.m_onCompleteStatePrefab = done.gameObject;
+        PulseObjectMenuEntryState pulse = World<PulseObjectMenuEntryState>("StoryPulseFirstHouse", false);
+        pulse.m_objectMenuEntryDatas = new ObjectMenuEntryData[] { s_firstHouse.m_objectMenuEntryData };
+        pulse.m_onCompleteStatePrefab = waitPlaced.gameObject;
+        return pulse.gameObject;
+    }
+
+    static ObjectMenuData MenuData(string name, params ObjectMenuEntryData[] entries)
+    {
+        ObjectMenuData data = Make.Data<ObjectMenuData>(name);
+        data.m_entries = entries;
+        return data;
+    }
+
+    static ObjectBubbleSpawnOrderData SpawnOrder(ObjectBubbleSpawnOrderData.Category category, params ObjectMenuEntryData[] order)
+    {
+        ObjectBubbleSpawnOrderData data = Make.Data<ObjectBubbleSpawnOrderData>(category + "SpawnOrder");
+        data.m_category = category;
+        data.m_spawnOrder = order;
+        return data;
+    }
+
+    static void BuildUITemplates()
+    {
+        s_objectMenuEntry = Make.UI<ObjectMenuEntry>("ObjectMenuEntry", s_holder, 0f, 0f, 120f, 120f);
+        MenuEntryParts(s_objectMenuEntry);
+
+        s_inventoryEntry = Make.UI<InventoryEntry>("InventoryEntry", s_holder, 0f, 0f, 120f, 120f);
+        MenuEntryParts(s_inventoryEntry);
+        s_inventoryEntry.m_grabIcon = Make.Group("GrabIcon", s_inventoryEntry.transform, 40f, 40f, 30f, 30f);
+        s_inventoryEntry.m_amountContainer = Make.Group("Amount", s_inventoryEntry.transform, -40f, 40f, 30f, 30f);
+        s_inventoryEntry.m_amountLabel = Make.Label("AmountLabel", s_inventoryEntry.m_amountContainer.transform, 0f, 0f, "1");
+
+        s_contextMenuEntry = Make.Button<ContextMenuEntry>("ContextMenuEntry", s_holder, 0f, 0f);
+        s_contextMenuEntry.m_icon = Make.UI<RawImage>("Icon", s_contextMenuEntry.transform, 0f, 0f, 80f, 80f);
+        s_contextMenuEntry.m_icon.raycastTarget = false;
+        s_contextMenuEntry.m_label = Make.Label("Label", s_contextMenuEntry.transform, 0f, -50f, "");
+
+        s_collectionEntry = Make.UI<CollectionEntry>("CollectionEntry", s_holder, 0f, 0f, 120f, 120f);
+        s_collectionEntry.m_icon = Make.UI<Image>("Icon", s_collectionEntry.transform, 0f, 0f, 120f, 120f);
+        s_collectionEntry.m_label = Make.Label("Label", s_collectionEntry.transform, 0f, -50f, "");
+        s_collectionEntry.m_grabIcon = Make.Group("GrabIcon", s_collectionEntry.transform, 40f, 40f, 30f, 30f);
+
+        s_deleteEntry = ContextEntry<DeleteContextMenuEntry>("DeleteEntry", "Delete");
+        s_deleteEntry.m_data.m_action.AddListener(s_deleteEntry.DeleteTarget);
+        s_spinEntry = ContextEntry<SpinContextMenuEntry>("SpinEntry", "Spin");
+        s_spinEntry.m_data.m_action.AddListener(s_spinEntry.SpinTarget);
+
+        GameSaveCard card = Make.UI<GameSaveCard>("GameSaveCard", s_holder, 0f, 0f, 1200f, 160f);
+        card.m_background = card.gameObject.AddComponent<Image>();
+        card.m_background.raycastTarget = false;
+        card.m_thumbnail = Make.UI<RawImage>("Thumbnail", card.transform, -500f, 0f, 200f, 150f);
+        card.m_thumbnail.raycastTarget = false;
+        card.m_nameLabel = Make.Label("WorldName", card.transform, -200f, 40f, "");
+        card.m_playModeLabel = Make.Label("PlayMode", card.transform, -200f, 0f, "");
+        card.m_timeStampLabel = Make.Label("TimeStamp", card.transform, -200f, -40f, "");
+        Make.Button("LoadSaveButton", card.transform, 250f, 0f, "Load", card.OnLoadPressed);
+        Make.Button("DeleteSaveButton", card.transform, 500f, 0f, "Delete", card.OnDeletePressed);
+        card.m_deleteConfirmationPrompt = Make.Group("DeleteSavePrompt", card.transform, 0f, 0f, 1200f, 160f, false);
+        Make.Button("DeleteSaveYesButton", card.m_deleteConfirmationPrompt.transform, 250f, 0f, "Yes", card.Delete);
+        Make.Button("DeleteSaveNoButton", card.m_deleteConfirmationPrompt.transform, 500f, 0f, "No", card.HideComfirmationPrompt);
+        s_gameSaveCard = card;
+    }
+
+    static T ContextEntry<T>(string name, string label) where T : ContextMenuEntry
+    {
+        T entry = Make.Button<T>(name, s_holder, 0f, 0f);
+        entry.m_icon = Make.UI<RawImage>("Icon", entry.transform, 0f, 0f, 80f, 80f);
+        entry.m_icon.raycastTarget = false;
+        entry.m_label = Make.Label("Label", entry.transform, 0f, -50f, label);
+        entry.m_data = new ContextMenuEntryData();
+        entry.m_data.m_label = label;
+        entry.m_data.m_action = new UnityEngine.Events.UnityEvent();
+        return entry;
+    }
+
+    static void MenuEntryParts(ObjectMenuEntry entry)
+    {
+        entry.m_icon = Make.UI<Image>("Icon", entry.transform, 0f, 0f, 120f, 120f);
+        entry.m_label = Make.Label("Label", entry.transform, 0f, -50f, "");
+    }
+}
