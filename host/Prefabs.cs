@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -6,7 +7,7 @@ using UnityEngine.UI;
 /// them. Templates sit under an inactive holder (root active: no Awake, not found, clones come out active); the world
 /// ones carry a PrefabIdentifier (id from the name) and are registered under PrefabManager's resource path.
 /// </summary>
-public static class Prefabs
+public static partial class Prefabs
 {
     public const string kResourcePath = "Prefabs";
 
@@ -32,6 +33,9 @@ public static class Prefabs
     public static GameSaveCard s_gameSaveCard;
     public static CollectionEntry s_collectionEntry;
 
+    /// <summary>The menu entry of every registered world object, in the order built (the sandbox menu shows them all).</summary>
+    public static List<ObjectMenuEntryData> s_worldEntries = new List<ObjectMenuEntryData>();
+
     // Data assets
     public static ObjectMenuData s_storyInventoryData;
     public static ObjectMenuData s_allObjectsData;
@@ -55,8 +59,12 @@ public static class Prefabs
             s_objectBubble = BuildObjectBubble();
             s_digPoint = BuildDigPoint();
 
-            s_storyInventoryData = MenuData("StoryInventory", s_firstHouse.m_objectMenuEntryData);
-            s_allObjectsData = MenuData("AllObjects", s_firstHouse.m_objectMenuEntryData);
+            BuildObjectPrefabs();
+            BuildEnginePrefabs();
+            BuildShooterPrefabs();
+
+            s_storyInventoryData = MenuData("StoryInventory", s_worldEntries.ToArray());
+            s_allObjectsData = MenuData("AllObjects", s_worldEntries.ToArray());
             s_randomSpawnOrderData = SpawnOrder(ObjectBubbleSpawnOrderData.Category.Unassigned, s_firstHouse.m_objectMenuEntryData);
             s_spawnOrderDatas = new ObjectBubbleSpawnOrderData[] { SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint) };
 
@@ -64,6 +72,11 @@ public static class Prefabs
             BuildUITemplates();
         });
     }
+
+    // Each in its own file: the world objects and their scenarios, the rocket engines, shooter mode.
+    static partial void BuildObjectPrefabs();
+    static partial void BuildEnginePrefabs();
+    static partial void BuildShooterPrefabs();
 
     /// <summary>A registered template: the component on a root under the holder, with its PrefabIdentifier id.</summary>
     static T World<T>(string name, bool menuEntry = true) where T : Component
@@ -75,6 +88,7 @@ public static class Prefabs
         if (entry != null)
         {
             entry.m_displayName = name;
+            s_worldEntries.Add(entry);
         }
         BaseWorldObject worldObject = c as BaseWorldObject;
         if (worldObject != null)
@@ -190,6 +204,7 @@ public static class Prefabs
     static DigPoint BuildDigPoint()
     {
         DigPoint digPoint = World<DigPoint>("DigPoint");
+        s_worldEntries.Remove(digPoint.m_objectMenuEntryData);
         digPoint.transform.localScale = Vector3.one * 0.2f;
         BoxCollider body = digPoint.gameObject.AddComponent<BoxCollider>();
         body.size = new Vector3(1f, 0.1f, 1f);

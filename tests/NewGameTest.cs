@@ -34,7 +34,7 @@ public class NewGameTest : HostTest
         TargetingIndicator reticle = Game.Instance.PlayerInputManager.m_targetingIndicator;
         Assert.False(reticle.TargetingIndicatorIsFloating);
         Assert.InRange(reticle.transform.position.y, -0.05f, 0.05f);
-        Assert.Contains("inventory: FirstHouse x1", Run("screen"));
+        Assert.Contains("FirstHouse x1", Run("screen"));
     }
 
     [Fact]
