@@ -59,7 +59,12 @@ public static partial class Prefabs
             s_objectBubble = BuildObjectBubble();
             s_digPoint = BuildDigPoint();
 
-            BuildObjectPrefabs();
+            BuildBubblePrefabs();
+            BuildHandlingPrefabs();
+            BuildSaveLoadPrefabs();
+            BuildStoryPrefabs();
+            BuildObjectPrefabsA();
+            BuildObjectPrefabsB();
             BuildEnginePrefabs();
             BuildShooterPrefabs();
 
@@ -73,8 +78,14 @@ public static partial class Prefabs
         });
     }
 
-    // Each in its own file: the world objects and their scenarios, the rocket engines, shooter mode.
-    static partial void BuildObjectPrefabs();
+    // Each in its own file (Prefabs.<Topic>.cs): dig points and bubbles, objects to handle, save and load, the story,
+    // the world objects and their scenarios (two sets), the rocket engines, shooter mode.
+    static partial void BuildBubblePrefabs();
+    static partial void BuildHandlingPrefabs();
+    static partial void BuildSaveLoadPrefabs();
+    static partial void BuildStoryPrefabs();
+    static partial void BuildObjectPrefabsA();
+    static partial void BuildObjectPrefabsB();
     static partial void BuildEnginePrefabs();
     static partial void BuildShooterPrefabs();
 
