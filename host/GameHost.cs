@@ -295,6 +295,14 @@ public static class GameHost
                 return;
             }
         }
+        foreach (Dropdown dropdown in UnityEngine.Object.FindObjectsOfType<Dropdown>())
+        {
+            if (dropdown.name == name)
+            {
+                dropdown.value = Math.Max(0, dropdown.options.FindIndex(delegate (Dropdown.OptionData o) { return o.text == text; }));
+                return;
+            }
+        }
         shown.AppendLine("no input field named " + name);
     }
 

@@ -80,6 +80,7 @@ public static class MainUIScene
         hud.m_mainGameHUD = Make.Group("MainGameHUD", hud.transform);
         hud.m_shooterHUD = Make.Group("ShooterHUD", hud.transform, 0f, 0f, 0f, 0f, false);
         Transform main = hud.m_mainGameHUD.transform;
+        hud.m_mainGameHUD.AddComponent<UIOrientationSwapper>();
 
         // The object menu: the story inventory and the sandbox menu, with the two mode tabs.
         s_ui.m_objectMenuGroup = Make.UI<BaseUIOverlay>("ObjectMenuGroup", main, 0f, 0f, Screen.width, Screen.height);
@@ -145,6 +146,7 @@ public static class MainUIScene
         s_ui.m_menuButtonGroup = Make.Overlay<BaseUIOverlay>("MenuButtonGroup", s_canvas);
         s_ui.m_menuButtonGroup.m_showTransitionDirection = BaseUIOverlay.TransitionDirection.Top;
         s_ui.m_menuButtonGroup.m_hideTransitionDirection = BaseUIOverlay.TransitionDirection.Top;
+        s_ui.m_menuButtonGroup.gameObject.AddComponent<UIOrientationSwapper>();
         MenuButton menu = Make.Button<MenuButton>("MenuButton", s_ui.m_menuButtonGroup.transform, -860f, 440f);
         menu.m_onTapAction = new UnityEngine.Events.UnityEvent();
         menu.m_onTapAction.AddListener(s_ui.TogglePauseMenu);
@@ -180,6 +182,37 @@ public static class MainUIScene
         recorder.m_shareTip = Make.Group("ShareTip", r, 0f, -150f, 200f, 60f, false);
         recorder.m_closeTip = Make.Group("CloseTip", r, 0f, -150f, 200f, 60f, false);
         s_ui.m_gameplayRecorder = recorder;
+        UnityEventButton record = recorder.m_recordButton.gameObject.AddComponent<UnityEventButton>();
+        record.m_onTapAction = new UnityEngine.Events.UnityEvent();
+        record.m_onTapAction.AddListener(recorder.ToggleRecording);
+
+        BuildDebugTools(main);
+    }
+
+    /// <summary>The debug panel of the HUD: screenshot, mode and clearing tools, depth camera, spin forever, language and
+    /// mesh options, debug text, the selected actor.</summary>
+    static void BuildDebugTools(Transform main)
+    {
+        Transform d = Make.Group("DebugPanel", main, 0f, 0f, Screen.width, Screen.height).transform;
+        Make.Button<OnTapGameplayEvent>("ScreenshotCameraButton", d, 560f, 400f, "Photo").m_eventId = GameplayEventId.TakeScreenshot;
+        ScreenshotButton shot = Make.Button<ScreenshotButton>("ScreenshotButton", s_canvas, 0f, 0f, "Another photo");
+        shot.m_previewImage = Make.UI<RawImage>("ScreenshotPreview", shot.transform, 0f, 150f, 320f, 180f);
+        shot.m_debugText = Make.Label("ScreenshotPath", shot.transform, 0f, -60f, "");
+        ToggleSandBoxModeButton mode = Make.Button<ToggleSandBoxModeButton>("SandboxModeButton", d, 560f, 300f, "Sandbox mode");
+        mode.m_sandBoxStatusText = Make.Label("SandboxModeStatus", mode.transform, 0f, -35f, "");
+        Make.Button<RemoveAllObjectsButton>("RemoveAllObjectsButton", d, 560f, 200f, "Remove all");
+        Make.Button<ClearDynamicMeshButton>("ClearDynamicMeshButton", d, 560f, 100f, "Clear mesh");
+        ToggleDepthCameraButton depth = Make.Button<ToggleDepthCameraButton>("DepthCameraButton", d, 560f, 0f, "Depth camera");
+        depth.m_statusText = Make.Label("DepthCameraStatus", depth.transform, 0f, -35f, "");
+        Make.Button<SpinForeverButton>("SpinForeverButton", d, 560f, -100f, "Spin forever");
+        DebugLanguageOptions language = Make.UI<DebugLanguageOptions>("LanguageOptions", d, 300f, 400f, 240f, 90f);
+        language.m_dropdown = Make.UI<Dropdown>("LanguageDropdown", language.transform, 0f, 0f, 240f, 90f);
+        language.m_dropdown.onValueChanged.AddListener(language.OnValueChange);
+        DynamicMeshOptions mesh = Make.UI<DynamicMeshOptions>("MeshOptions", d, 300f, 300f, 240f, 90f);
+        mesh.m_materials = new Material[] { new Material("RoomScanMesh"), new Material("GameplayMesh") };
+        mesh.gameObject.AddComponent<Dropdown>().onValueChanged.AddListener(mesh.OnValueChanged);
+        Make.UI<DebugTextDisplay>("DebugTextDisplay", d, 0f, 300f, 600f, 60f).m_text = Make.Label("DebugText", d, 0f, 300f, "");
+        Make.UI<SelectedActor>("SelectedActorLabel", d, 0f, 400f, 400f, 90f).m_label = Make.Label("SelectedActorText", d, 0f, 400f, "");
     }
 
     static T Menu<T>(string name, Transform parent) where T : ObjectMenu

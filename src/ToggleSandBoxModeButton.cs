@@ -25,7 +25,7 @@ public class ToggleSandBoxModeButton : BaseButton
     {
         base.OnTap(inputPos);
 
-        if( Game.Instance.IsSandboxMode)
+        if( UIManager.Instance.m_sandboxUIEnabled)
         {
             GameplayEventManager.Dispatch(GameplayEventId.DisableSandboxMode, null);
         }
@@ -42,6 +42,6 @@ public class ToggleSandBoxModeButton : BaseButton
     /// </summary>
     public void UpdateStatusText()
     {
-        m_sandBoxStatusText.text = string.Format("Enabled: {0}", Game.Instance.IsSandboxMode);
+        m_sandBoxStatusText.text = string.Format("Enabled: {0}", UIManager.Instance.m_sandboxUIEnabled);
     }
 }

@@ -12,10 +12,14 @@ public abstract class HostTest : System.IDisposable
 
     protected void StartGame(bool editor = false)
     {
-        m_dataDir = Path.Combine(Path.GetTempPath(), "tw-test-" + System.Guid.NewGuid().ToString("N"));
         HostOptions options = new HostOptions();
-        options.DataDir = m_dataDir;
         options.Editor = editor;
+        StartGame(options);
+    }
+
+    protected void StartGame(HostOptions options)
+    {
+        m_dataDir = options.DataDir = m_dataDir ?? Path.Combine(Path.GetTempPath(), "tw-test-" + System.Guid.NewGuid().ToString("N"));
         m_startLog = GameHost.Start(options);
     }
 

@@ -1,0 +1,108 @@
+using System.IO;
+using I2.Loc;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Issue 18: sandbox, pause menu and quit, back button, screenshot, recording, orientation, debug tools.</summary>
+public class ToolsTest : HostTest
+{
+    void StartSandbox()
+    {
+        HostOptions options = new HostOptions();
+        options.AutoStart = 1;
+        StartGame(options);
+        Run("wait 1");
+    }
+
+    [Fact]
+    public void SandboxShowsEveryObjectAndTheToggleSwitchesTheUI()
+    {
+        StartSandbox();
+        Assert.True(Game.Instance.IsSandboxMode);
+        Assert.True(UIManager.Instance.m_sandboxObjectMenu.gameObject.activeInHierarchy);
+        string screen = Run("screen");
+        foreach (ObjectMenuEntryData entry in Prefabs.s_worldEntries)
+        {
+            Assert.Contains("ObjectMenuEntry(Clone) \"" + entry.m_displayName + "\"", screen);
+        }
+
+        Run("click SandboxModeButton", "wait 1");
+        Assert.False(UIManager.Instance.m_sandboxObjectMenu.gameObject.activeInHierarchy);
+        Assert.True(UIManager.Instance.m_inventory.gameObject.activeInHierarchy);
+        Assert.Equal("Enabled: False", Object.FindObjectOfType<ToggleSandBoxModeButton>().m_sandBoxStatusText.text);
+        Run("click SandboxModeButton", "wait 1");
+        Assert.True(UIManager.Instance.m_sandboxObjectMenu.gameObject.activeInHierarchy);
+        Assert.Equal("Enabled: True", Object.FindObjectOfType<ToggleSandBoxModeButton>().m_sandBoxStatusText.text);
+    }
+
+    [Fact]
+    public void QuitFromThePauseMenuAutosavesAndShowsTheTitle()
+    {
+        StartSandbox();
+        Run("click MenuButton", "wait 2");
+        Assert.True(UIManager.Instance.m_pauseMenuOverlay.IsShown);
+        Run("click PauseMenuQuitButton", "wait 1", "click PauseMenuQuitNoButton", "wait 1");
+        Assert.DoesNotContain("PauseMenuQuitYesButton", Run("screen"));
+        Run("click PauseMenuQuitButton", "wait 1", "click PauseMenuQuitYesButton", "wait 4");
+        Assert.False(Game.Instance.GameStarted);
+        Assert.IsType<BaseTitleOverlay>(UIManager.Instance.CurrentOverlay);
+        Assert.True(SaveLoadUtility.KeyExists(TangoWoorldSaveManager.kAutoSaveSandboxName));
+    }
+
+    [Fact]
+    public void TheBackButtonClosesAnOverlayOrOpensThePauseMenu()
+    {
+        StartSandbox();
+        Run("click MenuButton", "wait 2", "click CollectionButton", "wait 2");
+        Assert.True(UIManager.Instance.m_collectionOverlay.IsShown);
+        Assert.False(UIManager.Instance.CanOpenPauseMenu());
+        Run("back", "wait 2");
+        Assert.False(UIManager.Instance.m_collectionOverlay.IsShown);
+        Assert.False(UIManager.Instance.m_pauseMenuOverlay.IsShown);
+        Assert.True(UIManager.Instance.CanOpenPauseMenu());
+        Run("back", "wait 2");
+        Assert.True(UIManager.Instance.m_pauseMenuOverlay.IsShown);
+    }
+
+    [Fact]
+    public void TheCameraButtonWritesAScreenshot()
+    {
+        StartSandbox();
+        Run("click ScreenshotCameraButton", "wait 1");
+        Assert.Single(Directory.GetFiles(m_dataDir, "TangoWoorld-*.png"));
+        Assert.True(UIManager.Instance.m_hudGroup.IsShown);
+    }
+
+    [Fact]
+    public void RecordingIsNotOffered()
+    {
+        StartSandbox();
+        Assert.False(UIManager.Instance.m_gameplayRecorder.m_recordButton.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void RotatingThePhoneSwapsTheUIAndTheHands()
+    {
+        StartSandbox();
+        Run("rotate portrait", "wait 1");
+        Assert.False(UIManager.Instance.m_isLandscapeMode);
+        Assert.False(UIManager.Instance.m_cameraSpaceOrientationSwapper.m_magicHands[0].m_isLandscapeMode);
+        Assert.Contains("RightGrabButton \"Grab\" (640,1780)", Run("screen"));
+        Run("rotate landscape", "wait 1");
+        Assert.True(UIManager.Instance.m_isLandscapeMode);
+    }
+
+    [Fact]
+    public void DebugToolsChangeWhatTheyName()
+    {
+        StartSandbox();
+        Run("click DepthCameraButton", "wait 1");
+        Assert.Equal(Tango.TangoEnums.TangoDepthCameraRate.MINIMUM, TangoAccessor.Instance.m_depthCameraRate);
+        Run("wait 2");
+        Assert.True(TangoAccessor.Instance.TangoDynamicMesh.Meshes.Count > 0);
+        Run("click DepthCameraButton", "click ClearDynamicMeshButton", "wait 1");
+        Assert.Empty(TangoAccessor.Instance.TangoDynamicMesh.Meshes);
+        Run("type LanguageDropdown English");
+        Assert.Equal("English", LocalizationManager.CurrentLanguage);
+    }
+}
