@@ -76,6 +76,7 @@ public class SpinContextMenuEntry : ContextMenuEntry, IDraggable
     override public void OnHoldStart(Vector3 inputPos)
     {
         m_isBeingHeld = true;
+        m_rotationReleaseAudioHideTimer = 0f;
         base.OnHoldStart(inputPos);
 
         if (m_parent.Target == null)
