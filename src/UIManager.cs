@@ -1017,8 +1017,10 @@ public class UIManager : MonoBehaviour, ITangoLifecycle
 				if (actor != null && actor.IsBeingExternallyControlled) {
 					continue;
 				}
-				closestObj = obj;
-				break;
+				Vector3 camPos = Camera.main.transform.position;
+				if (closestObj == null || Vector3.Distance(obj.transform.position, camPos) < Vector3.Distance(closestObj.transform.position, camPos)) {
+					closestObj = obj;
+				}
 			}
 		}
 
