@@ -432,7 +432,8 @@ public static class GameHost
             {
                 holder += string.Format(CultureInfo.InvariantCulture, " scanning {0:0}%", person.m_scanningGearAnimator.GetFloat("ScanPercentage"));
             }
-            items.Add("#" + entry.Key + " " + obj.name + " " + V(obj.transform.position) + (obj.HasBeenPlaced ? " placed" : "") + holder);
+            items.Add("#" + entry.Key + " " + obj.name + " " + V(obj.transform.position) + (obj.HasBeenPlaced ? " placed" : "") + holder
+                + string.Format(CultureInfo.InvariantCulture, " size {0:0.00}", obj.transform.lossyScale.x) + (obj.GetComponent<Spin>() != null ? " spinning" : ""));
         }
         s.AppendLine("world objects: " + string.Join("; ", items));
         items.Clear();

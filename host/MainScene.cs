@@ -59,6 +59,8 @@ public static class MainScene
         game.m_randomizeObjectBubbleData = Prefabs.s_randomSpawnOrderData;
         game.m_defaultSparklesPrefab = Prefabs.s_sparkles;
         game.m_allObjectCollectionDatas = new ObjectMenuData[] { Prefabs.s_allObjectsData };
+        game.m_growAudioEventData = Prefabs.s_growAudio;
+        game.m_shrinkAudioEventData = Prefabs.s_shrinkAudio;
         game.m_defaultWorldBoundsTexture = Make.Texture("WorldBoundsDay");
         game.m_nightTimeWorldBoundsTexture = Make.Texture("WorldBoundsNight");
         game.m_roomScanTerrainTexture = new Material("RoomScanTerrain");

@@ -97,6 +97,7 @@ public static class MainUIScene
         ObjectMenu sandbox = Menu<ObjectMenu>("SandboxObjectMenu", menus);
         sandbox.m_datas = new ObjectMenuData[] { Prefabs.s_allObjectsData };
         sandbox.m_objectMenuEntryPrefab = Prefabs.s_objectMenuEntry.gameObject;
+        Make.Button<RemoveAllObjectsButton>("RemoveAllObjectsButton", sandbox.transform, 820f, 0f, "Clear");
         sandbox.gameObject.SetActive(false);
         s_ui.m_sandboxObjectMenu = sandbox;
         s_ui.m_explorationModeUIElements = new GameObject[] { inventory.gameObject };
@@ -114,8 +115,16 @@ public static class MainUIScene
         Make.Button<ThrowButton>("ThrowButton", main, 820f, 20f, "Throw").m_grabButton = s_ui.m_rightGrabButton;
         Make.Button<PinButton>("PinButton", main, 820f, 140f, "Pin").m_grabButton = s_ui.m_rightGrabButton;
         Make.Button<ObjectGrabDistanceButton>("GrabDistanceButton", main, -820f, 20f, "Distance").m_grabButton = s_ui.m_leftGrabButton;
+        ObjectGrabDistanceButton nearer = Make.Button<ObjectGrabDistanceButton>("GrabNearerButton", main, -570f, 20f, "Nearer");
+        nearer.m_grabButton = s_ui.m_leftGrabButton;
+        nearer.mMoveSpeed = -0.1f;
         Make.Button<DeleteButton>("DeleteButton", main, -820f, 140f, "Delete").m_deleteVFXPrefab = Prefabs.s_spawnVFX;
-        Make.UI<NoDisplay>("NoDisplay", main, 0f, 0f, 200f, 200f).m_image = Make.UI<RawImage>("NoDisplayImage", main, 0f, 0f, 200f, 200f);
+        Prefabs.SizeRay("GrowButton", main, 820f, 260f, "Grow", s_rightHand, 0.1f);
+        Prefabs.SizeRay("ShrinkButton", main, -820f, 260f, "Shrink", s_leftHand, -0.1f);
+        NoDisplay noDisplay = Make.UI<NoDisplay>("NoDisplay", main, 0f, 0f, 200f, 200f);
+        noDisplay.m_image = noDisplay.gameObject.AddComponent<RawImage>();
+        noDisplay.m_image.raycastTarget = false;
+        Make.Label("NoDisplayLabel", noDisplay.transform, 0f, 0f, "Can't place it here");
 
         // Shooter mode: the cannon (right hand) and the shield (left hand).
         Transform shooter = hud.m_shooterHUD.transform;
@@ -128,7 +137,7 @@ public static class MainUIScene
         ShieldButton shield = Make.Button<ShieldButton>("ShieldButton", shooter, -820f, -300f, "Shield");
         shield.m_magicHand = s_leftHand;
         shield.m_shieldModel = Make.Renderer("ShieldModel", s_leftHand.transform).gameObject;
-        shield.m_shieldCollider = Make.New<BoxCollider>("ShieldCollider", s_leftHand.transform).gameObject;
+        shield.m_shieldCollider = Make.New<BoxCollider>("ShieldCollider", s_leftHand.m_shooterEquipmentModel.transform).gameObject;
         s_leftHand.m_shooterEquipment = shield;
         Make.UI<HealthBar>("HealthBar", shooter, 0f, 480f, 600f, 40f).m_fill = Make.UI<Image>("HealthFill", shooter, 0f, 480f, 600f, 40f).transform;
 
@@ -195,7 +204,7 @@ public static class MainUIScene
         menu.m_entryContainer = menu.m_grid.transform;
         menu.m_magicHand = s_centerHand;
         menu.m_isCentered = true;
-        menu.m_tabs = new ScrollTab[0];
+        Prefabs.MenuTabs(menu);
         menu.m_questionSprite = new Sprite();
         return menu;
     }

@@ -105,6 +105,7 @@ public static partial class Prefabs
         if (worldObject != null)
         {
             worldObject.m_objectMenuEntryData = entry;
+            worldObject.m_contextMenuEntries = new ContextMenuEntryData[0];
         }
         Resources.HostRegister(kResourcePath + "/" + name, c.gameObject);
         return c;
@@ -315,7 +316,7 @@ public static partial class Prefabs
 
     static void MenuEntryParts(ObjectMenuEntry entry)
     {
-        entry.m_icon = Make.UI<Image>("Icon", entry.transform, 0f, 0f, 120f, 120f);
+        entry.m_icon = entry.gameObject.AddComponent<Image>();
         entry.m_label = Make.Label("Label", entry.transform, 0f, -50f, "");
     }
 }
