@@ -46,6 +46,7 @@ public static partial class Prefabs
     {
         EngineLoop.HostBatch(delegate
         {
+            s_worldEntries.Clear();
             s_holder = new GameObject("Prefabs").transform;
             s_holder.gameObject.SetActive(false);
 
