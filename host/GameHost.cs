@@ -240,7 +240,7 @@ public static class GameHost
         Transform found = null;
         foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
         {
-            if (go.name == name || go.name == name + "(Clone)")
+            if ((go.name == name || go.name == name + "(Clone)") && (go.transform is RectTransform || ScreenPoint(go.transform) != null))
             {
                 found = go.transform;
                 if (go.transform is RectTransform)
@@ -267,10 +267,16 @@ public static class GameHost
         {
             return found.position;
         }
+        return ScreenPoint(found);
+    }
+
+    /// <summary>Where a world object (its bounds' centre) shows on screen; null if it is not in view.</summary>
+    static Vector3? ScreenPoint(Transform found)
+    {
         BaseWorldObject worldObject = found.GetComponent<BaseWorldObject>();
         Vector3 point = worldObject != null ? worldObject.GetBounds().center : found.position;
         Vector3 screen = Camera.main.WorldToScreenPoint(point);
-        return screen.z > 0f ? screen : (Vector3?)null;
+        return screen.z > 0f && OnScreen(screen) ? screen : (Vector3?)null;
     }
 
     static void Click(string name, StringBuilder shown)
