@@ -68,10 +68,10 @@ public static partial class Prefabs
             BuildEnginePrefabs();
             BuildShooterPrefabs();
 
-            s_storyInventoryData = MenuData("StoryInventory", s_worldEntries.ToArray());
+            s_storyInventoryData = MenuData("StoryInventory", s_firstHouse.m_objectMenuEntryData);
             s_allObjectsData = MenuData("AllObjects", s_worldEntries.ToArray());
             s_randomSpawnOrderData = SpawnOrder(ObjectBubbleSpawnOrderData.Category.Unassigned, s_firstHouse.m_objectMenuEntryData);
-            s_spawnOrderDatas = new ObjectBubbleSpawnOrderData[] { SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint) };
+            s_spawnOrderDatas = new ObjectBubbleSpawnOrderData[] { SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint, s_sprout.m_objectMenuEntryData, s_sunflowerSprout.m_objectMenuEntryData) };
 
             s_storyStartState = BuildStoryStates();
             BuildUITemplates();
@@ -205,6 +205,7 @@ public static partial class Prefabs
     static ObjectBubble BuildObjectBubble()
     {
         ObjectBubble bubble = World<ObjectBubble>("ObjectBubble", false);
+        bubble.m_canBeManipulated = false;
         bubble.transform.localScale = Vector3.one * 0.15f;
         bubble.gameObject.AddComponent<SphereCollider>();
         bubble.m_spin = bubble.gameObject.AddComponent<Spin>();
@@ -216,6 +217,7 @@ public static partial class Prefabs
     {
         DigPoint digPoint = World<DigPoint>("DigPoint");
         s_worldEntries.Remove(digPoint.m_objectMenuEntryData);
+        digPoint.m_canBeManipulated = false;
         digPoint.transform.localScale = Vector3.one * 0.2f;
         BoxCollider body = digPoint.gameObject.AddComponent<BoxCollider>();
         body.size = new Vector3(1f, 0.1f, 1f);

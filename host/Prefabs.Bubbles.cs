@@ -1,0 +1,40 @@
+using UnityEngine;
+
+/// <summary>Dig points and object bubbles: the dig point's sounds, and the plain objects the first dig points give (the
+/// DigPoint spawn order; a growing sprout's own scenario is not rebuilt).</summary>
+public static partial class Prefabs
+{
+    public static BaseWorldObject s_sprout;
+    public static BaseWorldObject s_sunflowerSprout;
+
+    static partial void BuildBubblePrefabs()
+    {
+        s_digPoint.m_digAudioEventData = DigSound("Dig");
+        s_digPoint.m_digcompleteAudioEventData = DigSound("DigComplete");
+        s_sprout = DugObject("Sprout", 0.1f);
+        s_sunflowerSprout = DugObject("SunflowerSprout", 0.15f);
+    }
+
+    /// <summary>A plain placeable world object: a box with a blank renderer, pinnable, collected with a sound.</summary>
+    static BaseWorldObject DugObject(string name, float size)
+    {
+        BaseWorldObject obj = World<BaseWorldObject>(name);
+        obj.transform.localScale = Vector3.one * size;
+        obj.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+        obj.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(name);
+        obj.gameObject.AddComponent<Pinnable>();
+        obj.m_contextMenuEntries = new ContextMenuEntryData[0];
+        obj.m_objectMenuEntryData.m_collectionAudioEventData = DigSound("Collect" + name);
+        return obj;
+    }
+
+    /// <summary>A sound event with one blank clip of that name.</summary>
+    static AudioEventData DigSound(string name)
+    {
+        AudioEventData sound = Make.Data<AudioEventData>(name);
+        AudioEventData.AudioClipData clip = new AudioEventData.AudioClipData();
+        clip.m_audioClip = new AudioClip(name, 0.5f);
+        sound.m_clipDatas = new AudioEventData.AudioClipData[] { clip };
+        return sound;
+    }
+}
