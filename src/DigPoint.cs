@@ -45,6 +45,7 @@ public class DigPoint : ObjectBubbleSpawner
                 AudioManager.Instance.Play(m_digcompleteAudioEventData, gameObject);
             }
             SpawnRandomObjectBubble();
+            m_lifeTime = 0.0f;
         }
         else if (m_digAudioEventData != null)
         {
