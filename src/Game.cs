@@ -704,6 +704,7 @@ public class Game : MonoBehaviour
 
     private void UpdateDigPointSpawning()
     {
+        m_digPoints.RemoveAll(digPoint => digPoint == null);
         if (m_digPoints.Count >= m_maxDigPoints)
         {
             return;
