@@ -367,6 +367,7 @@ public class MagicHand : MonoBehaviour
     public void MoveObjectToHoldingPosition(System.Action onComplete = null, bool instant = false, float delay = 0)
     {
         m_isStowed = false;
+        ParentTargetToHand();
         StartPoseMotion(HandPose.Hold, true, instant, delay, null, onComplete);
     }
 
