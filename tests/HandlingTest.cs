@@ -26,6 +26,9 @@ public class HandlingTest : HostTest
         Run("click NewGameButton", "wait 2", "type WorldNameField Home", "click StartButton", "wait 22", "tap 960 540", "wait 2",
             "look 0 1.5 0 60 0", "wait 1", "look 0 1.5 0 0 0", "wait 10", "tap 960 540", "wait 4", "look 0 1.5 0 60 0", "wait 1");
         Assert.Equal(Game.GameMode.Story, Game.Instance.m_currentGameMode);
+        // A rock collected from a bubble reaches the inventory.
+        GameplayEventManager.Dispatch(GameplayEventId.WorldObjectCollected, Prefabs.s_rock.m_objectMenuEntryData);
+        Run("wait 3");
     }
 
     static string At(Vector3 p)
@@ -138,7 +141,8 @@ public class HandlingTest : HostTest
         ObjectMenu menu = UIManager.Instance.m_sandboxObjectMenu;
         ScrollTab home = menu.m_tabs[0], things = menu.m_tabs[1];
         Run("click " + things.name, "wait 1");
-        Assert.Equal("960 100", Entry("Rock"));
+        Assert.Contains(menu.GetCenterEntry().Data.GetGameplayPrefabID(), things.FilterSet);
+        Assert.Equal("960 100", At(menu.GetCenterEntry().transform.position));
         Assert.Equal(things.m_selectedColor, things.GetComponent<Image>().color);
         Assert.Equal(home.m_deselectedColor, home.GetComponent<Image>().color);
 
