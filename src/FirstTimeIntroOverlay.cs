@@ -309,6 +309,9 @@ public class FirstTimeIntroOverlay : SequenceOverlay
         // Clear world bounds visibility
         Game.Instance.WorldBoundsFadeToGameplayDistance();
 
+        // keep the scanned room so that this world's saves can localize against it
+        TangoWoorldSaveManager.Instance.SaveAreaDescription();
+
         // transition to game
         Game.Instance.StartGame(Game.GameMode.Story, true);
         
@@ -358,6 +361,12 @@ public class FirstTimeIntroOverlay : SequenceOverlay
 
         float hintTimer = 0.0f;
 
+        // a new scan: no direction seen yet (the flags stay set from an earlier intro of this session)
+        for (int i = 0; i < numDirs; ++i)
+        {
+            m_directionHintDatas[i].m_directionSeen = false;
+        }
+
         // Wait for the user to face everywhere the person requires
         while (seenHints < numDirs)
         {
@@ -403,6 +412,7 @@ public class FirstTimeIntroOverlay : SequenceOverlay
             if (seenHints >= m_directionHintDatas.Length-1 && unseenhintIsOptional)
             {
                 // only an optional direction remains. Proceed
+                UpdateScanPercentage(1.0f);
                 break;
             }
 

@@ -98,7 +98,7 @@ public class ObjectMenu : MonoBehaviour
     public virtual void Init(ObjectMenuData[] datas)
     {
         // add filler entries
-        for (int i = 0, max = m_numFiller * 2; i < max; i++)
+        for (int i = 0, max = m_entryEndFiller == null ? m_numFiller * 2 : 0; i < max; i++)
         {
             var go = new GameObject("Filler");
             var img = go.AddComponent<Image>();

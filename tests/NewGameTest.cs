@@ -12,6 +12,16 @@ public class NewGameTest : HostTest
         Assert.True(UIManager.Instance.CurrentOverlay.IsShown);
     }
 
+    /// <summary>The person talks, then waits for a tap; the player shows him the floor and a wall while the mesh grows.</summary>
+    string ScanTheRoom()
+    {
+        Run("wait 22", "tap 960 540", "wait 2", "look 0 1.5 0 60 0", "wait 1", "look 0 1.5 0 0 0", "wait 10");
+        Assert.True(TangoAccessor.Instance.TangoDynamicMesh.Meshes.Count >= 25);
+        string scanned = Run("screen");
+        Run("tap 960 540", "wait 4", "look 0 1.5 0 60 0", "frames 2");
+        return scanned;
+    }
+
     [Fact]
     public void ANewStoryGameStartsWithTheHud()
     {
@@ -21,10 +31,7 @@ public class NewGameTest : HostTest
         Assert.Equal("Home", TangoWoorldSaveManager.Instance.SaveData.m_worldName);
         Assert.Contains("CenterHand holds Person", Run("screen"));
 
-        // The person talks, then waits for a tap; the player shows him the floor and a wall while the mesh grows.
-        Run("wait 22", "tap 960 540", "wait 2", "look 0 1.5 0 60 0", "wait 1", "look 0 1.5 0 0 0", "wait 10");
-        Assert.True(TangoAccessor.Instance.TangoDynamicMesh.Meshes.Count >= 25);
-        Run("tap 960 540", "wait 4", "look 0 1.5 0 60 0", "frames 2");
+        Assert.Contains("scanning 100%", ScanTheRoom());
 
         Assert.True(Game.Instance.GameStarted);
         Assert.Equal(Game.GameMode.Story, Game.Instance.m_currentGameMode);
@@ -35,6 +42,26 @@ public class NewGameTest : HostTest
         Assert.False(reticle.TargetingIndicatorIsFloating);
         Assert.InRange(reticle.transform.position.y, -0.05f, 0.05f);
         Assert.Contains("FirstHouse x1", Run("screen"));
+
+        // The scanned room is kept as the world's area description, so that its saves can localize.
+        System.Threading.SpinWait.SpinUntil(() => !TangoWoorldSaveManager.Instance.IsSavingAreaDescription, 5000);
+        Tango.AreaDescription area = TangoWoorldSaveManager.Instance.AreaDescription;
+        Assert.Equal("Home", area.GetMetadata().m_name);
+    }
+
+    [Fact]
+    public void ASecondNewWorldOfTheSessionScansAgain()
+    {
+        ToNewWorldOverlay();
+        Run("type WorldNameField Home", "click StartButton", "wait 2");
+        ScanTheRoom();
+        Run("click MenuButton", "wait 2", "click PauseMenuQuitButton", "wait 1", "click PauseMenuQuitYesButton", "wait 5");
+        Run("click NewGameButton", "wait 2", "type WorldNameField Away", "click StartButton", "wait 2");
+
+        Assert.Contains("scanning 100%", ScanTheRoom());
+        Assert.True(Game.Instance.GameStarted);
+        // The inventory's blank fillers are made once, not again for each new game.
+        Assert.Equal(2 * UIManager.Instance.m_inventory.m_numFiller + 2, UIManager.Instance.m_inventory.m_scrollRect.content.childCount);
     }
 
     [Fact]
