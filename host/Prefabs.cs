@@ -44,6 +44,7 @@ public static partial class Prefabs
 
     public static void Build()
     {
+        s_worldEntries.Clear();
         EngineLoop.HostBatch(delegate
         {
             s_holder = new GameObject("Prefabs").transform;

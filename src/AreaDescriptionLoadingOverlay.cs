@@ -154,8 +154,16 @@ public class AreaDescriptionLoadingOverlay : SequenceOverlay, ISaveManagerUI
     {
         m_saveCards.Remove(card);
         
-        card.Save.DeleteAreaDescription();
-        SaveLoadUtility.DeleteSave(card.Save.m_worldName, string.Empty);
+        if (card.Save.m_isAutoSave)
+        {
+            // auto-saves keep their own key and share the area description of the world's named save
+            SaveLoadUtility.DeleteSave(card.Save.m_isSandboxMode ? TangoWoorldSaveManager.kAutoSaveSandboxName : TangoWoorldSaveManager.kAutoSaveName, string.Empty);
+        }
+        else
+        {
+            card.Save.DeleteAreaDescription();
+            SaveLoadUtility.DeleteSave(card.Save.m_worldName, string.Empty);
+        }
         Object.Destroy(card.gameObject);
         
         if (m_saveCards.Count <= 0)

@@ -18,6 +18,7 @@ public class AreaDetectOverlay : SequenceOverlay, ITangoPose
         // Startup tango service with requested UUID.
         TangoAccessor.Instance.TangoApplication.Register(this);
         AreaDescription areaDescription = AreaDescription.ForUUID(TangoWoorldSaveManager.Instance.SaveData.m_areaDescriptionUUID);
+        TangoWoorldSaveManager.Instance.SetAreaDescription(areaDescription);
 
         if (areaDescription != null)
         {

@@ -348,7 +348,7 @@ public class TangoWoorldSaveManager : MonoBehaviour
         BaseWorldObject.s_autoManageIds = false;
 
         Game.GameMode gameMode = Game.GameMode.Story;
-        if (Game.Instance.IsSandboxMode)
+        if (m_saveData.m_isSandboxMode)
         {
             //assume we've already completed the game? at least for loading for now
             gameMode = Game.GameMode.Sandbox;
@@ -420,6 +420,10 @@ public class TangoWoorldSaveManager : MonoBehaviour
             TangoWoorldSaveData.WorldObjectSaveData.RestorationData objectData = saveData.m_data[0];
 
             BaseWorldObject restoredObject = RestoreWorldObject(objectData, optEstimateObjectPositions);
+            if (restoredObject == null)
+            {
+                continue;
+            }
             worldBounds.Encapsulate(restoredObject.GetBounds());
 
             // See if we need to reparent it
@@ -570,6 +574,10 @@ public class TangoWoorldSaveManager : MonoBehaviour
         for (int i = 0, imax = m_unlockIds.Count; i < imax; ++i)
         {
             GameplayEventManager.Dispatch(m_unlockIds[i]);
+            if (!Game.Instance.m_unlockIds.Contains(m_unlockIds[i]))
+            {
+                Game.Instance.m_unlockIds.Add(m_unlockIds[i]);
+            }
         }
     }
 
