@@ -344,7 +344,7 @@ public class Inventory : ObjectMenu
         if (m_entries.Count > 1 && m_entryOrderMapping.TryGetValue(entry.Data.m_prefabId, out replacingEntryIndex))
         {
             // find the highest index that is sorted before the entry data's index
-            int highestReplacingEntryIndex = 0;
+            int highestReplacingEntryIndex = -1;
             for (int i = 0, iLen = m_entries.Count; i < iLen; ++i)
             {
                 ObjectMenuEntry currentEntry = m_entries[i];
@@ -365,7 +365,7 @@ public class Inventory : ObjectMenu
                 }
             }
 
-            if (highestReplacingEntryIndex == 0)
+            if (highestReplacingEntryIndex == -1)
             {
                 synchedEntryIndex = m_entryStartFiller.GetSiblingIndex() + 1;
             }

@@ -42,6 +42,10 @@ public class NewGameTest : HostTest
         Assert.False(reticle.TargetingIndicatorIsFloating);
         Assert.InRange(reticle.transform.position.y, -0.05f, 0.05f);
         Assert.Contains("FirstHouse x1", Run("screen"));
+        // The inventory keeps the menu's order: the person (first in it) before the first house.
+        System.Collections.Generic.Dictionary<int, InventoryEntry> entries = UIManager.Instance.m_inventory.InventoryEntries;
+        Assert.True(entries[Prefabs.s_person.m_objectMenuEntryData.m_prefabId].transform.GetSiblingIndex()
+            < entries[Prefabs.s_firstHouse.m_objectMenuEntryData.m_prefabId].transform.GetSiblingIndex());
 
         // The scanned room is kept as the world's area description, so that its saves can localize.
         System.Threading.SpinWait.SpinUntil(() => !TangoWoorldSaveManager.Instance.IsSavingAreaDescription, 5000);
@@ -97,6 +101,14 @@ public class NewGameTest : HostTest
         Assert.IsType<BaseTitleOverlay>(UIManager.Instance.CurrentOverlay);
         Assert.True(UIManager.Instance.CurrentOverlay.IsShown);
         Run("back");
+        Assert.True(Application.HostQuitRequested);
+    }
+
+    [Fact]
+    public void TheBackButtonOnTheIntroQuitsTheApp()
+    {
+        ToNewWorldOverlay();
+        Run("type WorldNameField Home", "click StartButton", "wait 2", "back");
         Assert.True(Application.HostQuitRequested);
     }
 }

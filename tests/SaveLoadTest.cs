@@ -213,6 +213,21 @@ public class SaveLoadTest : HostTest
     }
 
     [Fact]
+    public void TheBackButtonStepsBackFromLocalizingToTheTitle()
+    {
+        StartGame();
+        Save("Home", "Home", false);
+        Tango.TangoApplication.HostSetLocalizeDelay(30f);
+        Run("click LoadGameButton", "wait 2", "click LoadSaveButton", "wait 2");
+        Assert.IsType<AreaDetectOverlay>(UIManager.Instance.CurrentOverlay);
+        Run("back", "wait 2");
+        Assert.IsType<AreaDescriptionLoadingOverlay>(UIManager.Instance.CurrentOverlay);
+        Run("back", "wait 2");
+        Assert.IsType<BaseTitleOverlay>(UIManager.Instance.CurrentOverlay);
+        Assert.False(Game.Instance.GameStarted);
+    }
+
+    [Fact]
     public void AnObjectWhosePrefabIsGoneIsLeftOut()
     {
         StartGame();
