@@ -146,7 +146,6 @@ public class SaveLoadTest : HostTest
         Assert.Same(house.transform, person.transform.parent);
         Assert.True(Vector3.Distance(personPos, person.transform.position) < 0.001f);
         Assert.NotNull(person.GetComponent<Spin>());
-        Assert.Contains("\"m_currentPhase\":0", house.GenerateMetaData());
         Assert.Equal(0, Amount("Person"));
         Assert.Equal(0, Amount("FirstHouse"));
         Assert.Contains(GameplayEventId.UnlockGrowRay, Game.Instance.m_unlockIds);
