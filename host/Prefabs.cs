@@ -44,7 +44,6 @@ public static partial class Prefabs
 
     public static void Build()
     {
-        s_worldEntries.Clear();
         EngineLoop.HostBatch(delegate
         {
             s_worldEntries.Clear();
