@@ -42,7 +42,9 @@ public class NewGameTest : HostTest
         Assert.False(reticle.TargetingIndicatorIsFloating);
         Assert.InRange(reticle.transform.position.y, -0.05f, 0.05f);
         Assert.Contains("FirstHouse x1", Run("screen"));
-        // The inventory keeps the menu's order: the person (first in it) before the first house.
+        // The inventory keeps the menu's order: a collected person (first in it) goes before the first house.
+        GameplayEventManager.Dispatch(GameplayEventId.WorldObjectCollected, Prefabs.s_person.m_objectMenuEntryData);
+        Run("wait 3");
         System.Collections.Generic.Dictionary<int, InventoryEntry> entries = UIManager.Instance.m_inventory.InventoryEntries;
         Assert.True(entries[Prefabs.s_person.m_objectMenuEntryData.m_prefabId].transform.GetSiblingIndex()
             < entries[Prefabs.s_firstHouse.m_objectMenuEntryData.m_prefabId].transform.GetSiblingIndex());

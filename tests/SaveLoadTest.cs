@@ -21,6 +21,9 @@ public class SaveLoadTest : HostTest
         Run("click NewGameButton", "wait 2", "type WorldNameField " + name, "click StartButton", "wait 24", "tap 960 540", "wait 2",
             "look 0 1.5 0 60 0", "wait 1", "look 0 1.5 0 0 0", "wait 10", "tap 960 540", "wait 4", "look 0 1.5 0 60 0", "frames 2");
         Assert.True(Game.Instance.GameStarted);
+        // A person collected from a bubble reaches the inventory.
+        GameplayEventManager.Dispatch(GameplayEventId.WorldObjectCollected, Prefabs.s_person.m_objectMenuEntryData);
+        Run("wait 3");
     }
 
     void Tap(Transform t)
