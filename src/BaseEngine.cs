@@ -846,7 +846,9 @@ public class BaseEngine : BaseWorldObject {
         m_textBubble.SetTexture(m_helpTextBubbleTexture);
         m_textBubble.SetTranslation(m_helpTranslationTerm);
         m_textBubble.FollowTarget(transform, m_textBubbleOffset);
-        m_textBubble.Show(0, 0, 0, null, null, null);
+        if (m_bShowHelpTextBubble) {
+            m_textBubble.Show(0, 0, 0, null, null, null);
+        }
         m_shouldSpawnCrater = false;
     }
 }
