@@ -396,6 +396,13 @@ public static class GameHost
                 items.Add("\"" + text.text + "\"");
             }
         }
+        foreach (RawImage image in UnityEngine.Object.FindObjectsOfType<RawImage>())
+        {
+            if (image.texture != null && image.texture.name.Length > 0 && image.transform.localScale.x > 0f && OnScreen(image.transform.position))
+            {
+                items.Add("[" + image.texture.name + "]");
+            }
+        }
         s.AppendLine("texts: " + string.Join(", ", items));
 
         Camera cam = Camera.main;

@@ -35,6 +35,8 @@ public static partial class Prefabs
 
     /// <summary>The menu entry of every registered world object, in the order built (the sandbox menu shows them all).</summary>
     public static List<ObjectMenuEntryData> s_worldEntries = new List<ObjectMenuEntryData>();
+    /// <summary>The bubble spawn orders of the categories other than dig points, added by the topic builders.</summary>
+    public static List<ObjectBubbleSpawnOrderData> s_categorySpawnOrders = new List<ObjectBubbleSpawnOrderData>();
 
     // Data assets
     public static ObjectMenuData s_storyInventoryData;
@@ -48,6 +50,8 @@ public static partial class Prefabs
         {
             s_holder = new GameObject("Prefabs").transform;
             s_holder.gameObject.SetActive(false);
+            s_worldEntries.Clear();
+            s_categorySpawnOrders.Clear();
 
             s_spawnVFX = Vfx("SpawnVFX");
             s_tapVFX = Vfx("TapVFX");
@@ -71,7 +75,8 @@ public static partial class Prefabs
             s_storyInventoryData = MenuData("StoryInventory", s_worldEntries.ToArray());
             s_allObjectsData = MenuData("AllObjects", s_worldEntries.ToArray());
             s_randomSpawnOrderData = SpawnOrder(ObjectBubbleSpawnOrderData.Category.Unassigned, s_firstHouse.m_objectMenuEntryData);
-            s_spawnOrderDatas = new ObjectBubbleSpawnOrderData[] { SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint) };
+            s_categorySpawnOrders.Insert(0, SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint));
+            s_spawnOrderDatas = s_categorySpawnOrders.ToArray();
 
             s_storyStartState = BuildStoryStates();
             BuildUITemplates();
