@@ -73,6 +73,7 @@ public static class MainScene
         game.m_zPositiveWorldBounds = Bound("WorldBoundZ+", bounds, new Vector3(100f, 100f, 0.02f));
         game.m_zNegativeWorldBounds = Bound("WorldBoundZ-", bounds, new Vector3(100f, 100f, 0.02f));
 
+        game.m_finalHolePrefab = Prefabs.s_skyHole.gameObject;
         game.m_finalSequencePath = Make.New<PathContainer>("FinalSequencePath", null);
         for (int i = 0; i < 8; i++)
         {
