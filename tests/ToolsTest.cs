@@ -20,11 +20,7 @@ public class ToolsTest : HostTest
         StartSandbox();
         Assert.True(Game.Instance.IsSandboxMode);
         Assert.True(UIManager.Instance.m_sandboxObjectMenu.gameObject.activeInHierarchy);
-        string screen = Run("screen");
-        foreach (ObjectMenuEntryData entry in Prefabs.s_worldEntries)
-        {
-            Assert.Contains("ObjectMenuEntry(Clone) \"" + entry.m_displayName + "\"", screen);
-        }
+        Assert.Equal(Prefabs.s_worldEntries, UIManager.Instance.m_sandboxObjectMenu.Entries.ConvertAll(delegate (ObjectMenuEntry e) { return e.Data; }));
 
         Run("click SandboxModeButton", "wait 1");
         Assert.False(UIManager.Instance.m_sandboxObjectMenu.gameObject.activeInHierarchy);
