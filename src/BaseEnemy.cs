@@ -149,7 +149,7 @@ public class BaseEnemy : MonoBehaviour
         Vector3 position = m_actor.GetBounds().center;
         Vector3 camPos = Camera.main.transform.position;
 
-        Vector3 camToPos = transform.position - camPos;
+        Vector3 camToPos = position - camPos;
         float dist = camToPos.magnitude;
         camToPos.Normalize();
 
@@ -211,7 +211,7 @@ public class BaseEnemy : MonoBehaviour
         toPlayer -= m_projectilePos.position;
         toPlayer.Normalize();
 
-        Utils.FireProjectile(m_projectilePrefab, m_projectilePos.position, Utils.GetOrientTowardCameraRotation(toPlayer), toPlayer);
+        Utils.FireProjectile(m_projectilePrefab, m_projectilePos.position, Utils.GetOrientTowardCameraRotation(toPlayer), toPlayer, true);
 	}
 
     public virtual void RamPlayer()

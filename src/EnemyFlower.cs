@@ -63,12 +63,12 @@ public class EnemyFlower : BaseEnemy
             {
                 m_actor.Stop();
                 m_actor.m_rigidbody.isKinematic = true;
-                m_isHidden = false;
                 Wait(1.0f, BehaviorState.Show);
             }
             break;
             case BehaviorState.Show:
             {
+                m_isHidden = false;
                 m_particleEmission.enabled = false;
                 m_actor.m_animator.SetBool("Hidden", false);
                 Wait(2.0f, BehaviorState.Shoot);

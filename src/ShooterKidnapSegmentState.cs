@@ -24,7 +24,7 @@ public class ShooterKidnapSegmentState : BaseScenarioState
   public IEnumerator HandleSegment ()
   {
     // Spawn kidnapper
-    Vector3 spawnPos = Camera.main.transform.right + Vector3.up;
+    Vector3 spawnPos = Camera.main.transform.position + Camera.main.transform.right + Vector3.up;
     GameObject kidnapperObj = PrefabManager.Instance.SpawnPrefab(m_kidnapperPrefab, spawnPos, true);
 
     Kidnapper kidnapper = kidnapperObj.GetComponent<Kidnapper>();
