@@ -18,9 +18,13 @@ public class DamageTinter : MonoBehaviour
     public float m_damageFlashTime = 0.5f;
     [Tooltip("Health of the player when full")]
     public int m_maxHealth = 10;
+    [Tooltip("HUD bar that shows the player's health, optional")]
+    public HealthBar m_healthBar;
 
     protected int m_health;
     protected Coroutine m_flickerCoroutine;
+
+    public int Health { get { return m_health; } }
 
     protected void Awake()
     {
@@ -122,6 +126,7 @@ public class DamageTinter : MonoBehaviour
 
         int amount = data is int ? (int)data : 1;
         m_health = Mathf.Max(0, m_health - amount);
+        ShowHealth();
 
         DoFade(m_damageColor, Color.clear, m_damageFlashTime);
 
@@ -143,6 +148,7 @@ public class DamageTinter : MonoBehaviour
     {
         int amount = data is int ? (int)data : m_maxHealth;
         m_health = Mathf.Min(m_maxHealth, m_health + amount);
+        ShowHealth();
     }
 
     /// <summary>
@@ -151,5 +157,14 @@ public class DamageTinter : MonoBehaviour
     protected void OnPlayerMechStarted(object data)
     {
         m_health = m_maxHealth;
+        ShowHealth();
+    }
+
+    protected void ShowHealth()
+    {
+        if (m_healthBar != null)
+        {
+            m_healthBar.SetDesiredFillPercent((float)m_health / m_maxHealth);
+        }
     }
 }
