@@ -418,6 +418,12 @@ public static class GameHost
                 + ", reticle " + (!reticle.gameObject.activeInHierarchy ? "hidden" : V(reticle.transform.position) + (reticle.TargetingIndicatorIsFloating ? " floating" : " on surface"))
                 + ", world bounds " + (game.m_worldBoundsGroup.activeSelf ? "shown " + V(game.m_worldBounds.min) + "-" + V(game.m_worldBounds.max) : "hidden"));
         }
+        DamageTinter tinter = UnityEngine.Object.FindObjectOfType<DamageTinter>();
+        if (game != null && game.m_currentGameMode == Game.GameMode.Shooter && tinter != null)
+        {
+            BaseScenarioState state = game.ScenarioManager.ActiveScenarioState;
+            s.AppendLine("shooter: health " + tinter.Health + ", state " + (state != null ? state.name : "none"));
+        }
         items.Clear();
         foreach (KeyValuePair<int, BaseWorldObject> entry in BaseWorldObject.AllWorldObjects)
         {
@@ -455,7 +461,7 @@ public static class GameHost
         items.Clear();
         foreach (MagicHand hand in ui.m_cameraSpaceOrientationSwapper.m_magicHands)
         {
-            items.Add(hand.name + (hand.Target != null ? " holds " + hand.Target.name : " empty") + (hand.IsAnimating ? " (moving)" : ""));
+            items.Add(hand.name + (hand.Target != null ? " holds " + hand.Target.name : " empty") + (hand.ActiveEquipment != null ? " with " + hand.ActiveEquipment.name : "") + (hand.IsAnimating ? " (moving)" : ""));
         }
         s.AppendLine("hands: " + string.Join(", ", items));
         return s.ToString();

@@ -18,8 +18,14 @@ public static class MainScene
         cam.AddComponent<InEditorCameraPoseController>();
         cam.AddComponent<TangoARScreen>();
         cam.AddComponent<ARCameraPostProcess>();
+        BoxCollider player = Make.New<BoxCollider>("PlayerBody", cam.transform);
+        player.size = Vector3.one * 0.3f;
+        player.gameObject.tag = "Player";
+        player.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 
-        Make.New<TangoApplication>("Tango Manager", null);
+        // The shooter start scans the room from the first frame (the editor's Tango emulation): nothing on its path turns
+        // 3D reconstruction on, and the world bounds grow only where the player looks at scanned surfaces.
+        Make.New<TangoApplication>("Tango Manager", null).m_3DReconstructionEnabled = MainUIScene.s_startInShooterMode;
         Make.New<TangoDynamicMeshWrapper>("Tango Dynamic Mesh", null).gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material("Terrain");
         Make.New<TangoAccessor>("TangoAccessor", null);
 
@@ -33,6 +39,7 @@ public static class MainScene
 
         ScenarioManager scenario = Make.New<ScenarioManager>("ScenarioManager", null);
         scenario.m_initialStatePrefab = Prefabs.s_storyStartState;
+        scenario.m_initialShooterStatePrefab = Prefabs.s_shooterStartState;
 
         AudioManager audio = Make.New<AudioManager>("AudioManager", null);
         audio.m_defaultAudioSourcePrefab = Prefabs.s_audioSource;

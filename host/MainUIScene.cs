@@ -121,16 +121,25 @@ public static class MainUIScene
         Transform shooter = hud.m_shooterHUD.transform;
         ShooterButton cannon = Make.Button<ShooterButton>("CannonButton", shooter, 820f, -300f, "Fire");
         cannon.m_magicHand = s_rightHand;
-        cannon.m_projectileSpawnPos = s_rightHand.m_targetParentPos;
-        cannon.m_projectilPrefabs = new GameObject[0];
+        // The muzzle's up points at the line of sight 2 m ahead, where the shots cross the screen centre.
+        cannon.m_projectileSpawnPos = Make.New<Transform>("CannonMuzzle", s_rightHand.transform, new Vector3(0f, 0.05f, 0.1f));
+        cannon.m_projectileSpawnPos.localRotation = Quaternion.FromToRotation(Vector3.up, new Vector3(-0.15f, 0.05f, 1.6f));
+        cannon.m_projectilPrefabs = new GameObject[] { Prefabs.s_playerProjectile };
         cannon.m_laserAnimator = Make.New<Animator>("CannonLaser", s_rightHand.transform);
         s_rightHand.m_shooterEquipment = cannon;
         ShieldButton shield = Make.Button<ShieldButton>("ShieldButton", shooter, -820f, -300f, "Shield");
         shield.m_magicHand = s_leftHand;
+        // The shield grows from a speck at the hand to cover the view; its collider (on the hand's layer) grows with it.
         shield.m_shieldModel = Make.Renderer("ShieldModel", s_leftHand.transform).gameObject;
-        shield.m_shieldCollider = Make.New<BoxCollider>("ShieldCollider", s_leftHand.transform).gameObject;
+        shield.m_shieldModel.transform.localPosition = new Vector3(0f, 0f, 0.1f);
+        shield.m_shieldModel.transform.localScale = Vector3.one * 0.01f;
+        BoxCollider shieldCollider = Make.New<BoxCollider>("ShieldCollider", shield.m_shieldModel.transform, new Vector3(0.15f, 0.1f, 0f));
+        shieldCollider.size = new Vector3(0.6f, 0.6f, 0.02f);
+        shieldCollider.gameObject.layer = LayerMask.NameToLayer("MagicHand");
+        shield.m_shieldCollider = shieldCollider.gameObject;
         s_leftHand.m_shooterEquipment = shield;
         Make.UI<HealthBar>("HealthBar", shooter, 0f, 480f, 600f, 40f).m_fill = Make.UI<Image>("HealthFill", shooter, 0f, 480f, 600f, 40f).transform;
+        Make.Button("ShooterMenuButton", shooter, -860f, 440f, "Menu", s_ui.TogglePauseMenu);
 
         s_ui.m_contextMenuGroup = Make.Overlay<BaseUIOverlay>("ContextMenuGroup", s_canvas);
         ContextMenu context = Make.UI<ContextMenu>("ContextMenu", s_ui.m_contextMenuGroup.transform, 0f, 0f, 300f, 300f);
@@ -365,6 +374,7 @@ public static class MainUIScene
 
         DamageTinter tint = Make.UI<DamageTinter>("DamageTinter", s_canvas, 0f, 0f, Screen.width, Screen.height);
         tint.m_image = tint.gameObject.AddComponent<Image>();
+        tint.m_healthBar = s_ui.m_hudGroup.GetComponentInChildren<HealthBar>(true);
 
         BlackoutOverlay blackout = Make.Overlay<BlackoutOverlay>("BlackoutOverlay", s_canvas);
         blackout.m_showTransitionDirection = BaseUIOverlay.TransitionDirection.Center;
