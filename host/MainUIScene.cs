@@ -225,6 +225,7 @@ public static class MainUIScene
 
         BaseUIOverlay shooterTitle = Make.Overlay<BaseUIOverlay>("ShooterTitleOverlay", s_canvas);
         shooterTitle.m_usesBackground = true;
+        Make.Label("ShooterTitleLogo", shooterTitle.transform, 0f, 300f, "Tango Woorld");
         s_ui.m_shooterTitleOverlay = shooterTitle;
 
         // New world: name it (empty refused, existing name asks to overwrite), then the first-time intro.

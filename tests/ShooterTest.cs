@@ -289,7 +289,7 @@ public class ShooterTest : HostTest
         Assert.True(UIManager.Instance.m_shooterPauseMenuOverlay.IsShown);
         Run("click ShooterPauseMenuQuitButton", "click ShooterPauseMenuQuitYesButton", "wait 3");
         Assert.False(Game.Instance.GameStarted);
-        Assert.True(UIManager.Instance.m_shooterTitleOverlay.IsShown);
+        Assert.Contains("overlay: ShooterTitleOverlay (shown)", Run("screen"));
         Assert.Null(Object.FindObjectOfType<Kidnapper>());
     }
 
