@@ -115,7 +115,8 @@ public static class MainUIScene
         Make.Button<PinButton>("PinButton", main, 820f, 140f, "Pin").m_grabButton = s_ui.m_rightGrabButton;
         Make.Button<ObjectGrabDistanceButton>("GrabDistanceButton", main, -820f, 20f, "Distance").m_grabButton = s_ui.m_leftGrabButton;
         Make.Button<DeleteButton>("DeleteButton", main, -820f, 140f, "Delete").m_deleteVFXPrefab = Prefabs.s_spawnVFX;
-        Make.UI<NoDisplay>("NoDisplay", main, 0f, 0f, 200f, 200f).m_image = Make.UI<RawImage>("NoDisplayImage", main, 0f, 0f, 200f, 200f);
+        NoDisplay noDisplay = Make.UI<NoDisplay>("NoDisplay", main, 0f, 0f, 200f, 200f);
+        noDisplay.m_image = Make.UI<RawImage>("NoDisplayImage", noDisplay.transform, 0f, 0f, 200f, 200f);
 
         // Shooter mode: the cannon (right hand) and the shield (left hand).
         Transform shooter = hud.m_shooterHUD.transform;
@@ -129,6 +130,7 @@ public static class MainUIScene
         shield.m_magicHand = s_leftHand;
         shield.m_shieldModel = Make.Renderer("ShieldModel", s_leftHand.transform).gameObject;
         shield.m_shieldCollider = Make.New<BoxCollider>("ShieldCollider", s_leftHand.transform).gameObject;
+        shield.m_shieldCollider.GetComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.02f);
         s_leftHand.m_shooterEquipment = shield;
         Make.UI<HealthBar>("HealthBar", shooter, 0f, 480f, 600f, 40f).m_fill = Make.UI<Image>("HealthFill", shooter, 0f, 480f, 600f, 40f).transform;
 

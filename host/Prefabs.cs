@@ -41,6 +41,8 @@ public static partial class Prefabs
     public static ObjectMenuData s_allObjectsData;
     public static ObjectBubbleSpawnOrderData[] s_spawnOrderDatas;
     public static ObjectBubbleSpawnOrderData s_randomSpawnOrderData;
+    /// <summary>Object bubble spawn orders by category, added by the topic builders (dig points first).</summary>
+    static List<ObjectBubbleSpawnOrderData> s_spawnOrders;
 
     public static void Build()
     {
@@ -48,6 +50,7 @@ public static partial class Prefabs
         {
             s_holder = new GameObject("Prefabs").transform;
             s_holder.gameObject.SetActive(false);
+            s_spawnOrders = new List<ObjectBubbleSpawnOrderData> { SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint) };
 
             s_spawnVFX = Vfx("SpawnVFX");
             s_tapVFX = Vfx("TapVFX");
@@ -71,7 +74,7 @@ public static partial class Prefabs
             s_storyInventoryData = MenuData("StoryInventory", s_worldEntries.ToArray());
             s_allObjectsData = MenuData("AllObjects", s_worldEntries.ToArray());
             s_randomSpawnOrderData = SpawnOrder(ObjectBubbleSpawnOrderData.Category.Unassigned, s_firstHouse.m_objectMenuEntryData);
-            s_spawnOrderDatas = new ObjectBubbleSpawnOrderData[] { SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint) };
+            s_spawnOrderDatas = s_spawnOrders.ToArray();
 
             s_storyStartState = BuildStoryStates();
             BuildUITemplates();

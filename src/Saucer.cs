@@ -173,7 +173,7 @@ public class Saucer : BaseFloatingActor
                 if (m_ufoTextCycleTimer >= m_ufoTextCycleTime)
                 {
                     UFO ufo = m_ufos[m_ufoTextCycleIndex];
-                    ufo.m_textBubble.SetTranslation(m_ufoCycleLocalizationTerms[m_ufoTextCycleIndex]);
+                    ufo.m_textBubble.SetTranslation(m_ufoCycleLocalizationTerms[m_ufoTextCycleTextureIndex]);
                     ufo.m_textBubble.Show(m_ufoCycleTextTextures[m_ufoTextCycleTextureIndex],
                                           0.0f, // inDelay
                                           m_ufoTextCycleTime - ufo.m_textBubble.m_transitionTime); // visibleDuration
