@@ -341,6 +341,7 @@ public static class MainUIScene
         collection.m_grid = Make.UI<GridLayoutGroup>("CollectionGrid", collection.transform, 0f, 0f, 1600f, 900f);
         collection.m_grid.cellSize = new Vector2(140f, 140f);
         collection.m_grid.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+        collection.m_grid.constraintCount = 11;
         CollectionGroup group = Make.UI<CollectionGroup>("CollectionGroup", collection.transform, 0f, 0f, 0f, 0f);
         group.m_entryPrefab = Prefabs.s_collectionEntry.gameObject;
         group.m_content = collection.m_grid.transform;

@@ -47,6 +47,14 @@ public static partial class Prefabs
         return c;
     }
 
+    /// <summary>A world object that is part of another (its own id and taps), with no context-menu entries of its own.</summary>
+    static T Part<T>(string name, Transform parent, Vector3 localPosition) where T : BaseWorldObject
+    {
+        T part = Make.New<T>(name, parent, localPosition);
+        part.m_contextMenuEntries = new ContextMenuEntryData[0];
+        return part;
+    }
+
     static ContextMenuEntryData Entry(string label, UnityAction action, bool enabled = true)
     {
         ContextMenuEntryData data = new ContextMenuEntryData();
@@ -172,7 +180,7 @@ public static partial class Prefabs
         ufo.m_textBubble = Bubble("UFOTextBubble", ufo.transform, new Vector3(0f, 2.5f, 0f), "...");
         ufo.m_textBubble.m_subtitle = Make.New<Text>("UFOSubtitle", ufo.m_textBubble.transform);
         ufo.m_byeTextBubbleTexture = Make.Texture("Bye!");
-        UFOTop top = Make.New<UFOTop>("UFOTop", ufo.transform, new Vector3(0f, 0.35f, 0f));
+        UFOTop top = Part<UFOTop>("UFOTop", ufo.transform, new Vector3(0f, 0.35f, 0f));
         top.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.4f, 0.6f);
         top.gameObject.AddComponent<Animator>().HostAddTransition("Open", "UFO Opened State");
         top.m_nudgeable = top.gameObject.AddComponent<Nudgeable>();
@@ -207,8 +215,6 @@ public static partial class Prefabs
         saucer.m_tapTextBubbleTexture = Make.Texture("Tap me!");
         saucer.m_thankyouTextBubbleTexture = Make.Texture("Thank you!");
         saucer.m_byeTextBubbleTexture = Make.Texture("Bye!");
-        // its shadow stays on the ground under it
-        Make.Renderer("SaucerShadow", saucer.transform).gameObject.AddComponent<BoundsPositionUpdater>();
         return saucer;
     }
 
@@ -216,6 +222,7 @@ public static partial class Prefabs
     {
         BaseWorldObject flower = Placeable<BaseWorldObject>("Flower", 0.1f);
         flower.gameObject.AddComponent<Animator>();
+        flower.gameObject.AddComponent<BoundsPositionUpdater>();
         flower.gameObject.AddComponent<FlowerLookAtPlayer>().m_head = Make.New<Transform>("FlowerHead", flower.transform, new Vector3(0f, 1f, 0f));
         return flower;
     }
@@ -229,7 +236,7 @@ public static partial class Prefabs
         foot.size = new Vector3(0.3f, 0.5f, 0.3f);
         foot.center = new Vector3(0f, 0.25f, 0f);
         spring.gameObject.AddComponent<Pinnable>();
-        spring.m_attachedWorldObj = Make.New<BaseWorldObject>("FlowerSpringTop", spring.transform, new Vector3(0f, 1.5f, 0f));
+        spring.m_attachedWorldObj = Part<BaseWorldObject>("FlowerSpringTop", spring.transform, new Vector3(0f, 1.5f, 0f));
         spring.m_attachedWorldObj.gameObject.AddComponent<BoxCollider>();
         spring.m_objectPrefab = flower.gameObject;
     }
@@ -245,7 +252,7 @@ public static partial class Prefabs
 
     static BridgeEnd BridgeEnd(string name, Transform bridge, float x)
     {
-        BridgeEnd end = Make.New<BridgeEnd>(name, bridge, new Vector3(x, 0f, 0f));
+        BridgeEnd end = Part<BridgeEnd>(name, bridge, new Vector3(x, 0f, 0f));
         end.transform.localScale = Vector3.one * 0.08f;
         end.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
         end.gameObject.AddComponent<Pinnable>();
@@ -257,7 +264,7 @@ public static partial class Prefabs
         // The plank turns about the fulcrum on top of the base; a tap on it gives it a push.
         BaseWorldObject seesaw = Placeable<BaseWorldObject>("Seesaw", 0.2f);
         Transform fulcrum = Make.New<Transform>("SeesawFulcrum", seesaw.transform, new Vector3(0f, 1f, 0f));
-        SeesawPivot plank = Make.New<SeesawPivot>("SeesawPlank", fulcrum);
+        SeesawPivot plank = Part<SeesawPivot>("SeesawPlank", fulcrum, Vector3.zero);
         plank.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 0.2f, 1f);
         plank.gameObject.AddComponent<Rigidbody>().useGravity = false;
         plank.gameObject.AddComponent<Nudgeable>().m_unparentOnNudge = false;
@@ -297,7 +304,7 @@ public static partial class Prefabs
     {
         // Two cans on a string: the second comes along on the first; deleting either deletes both.
         BaseWorldObject can = Placeable<BaseWorldObject>("TinCanPhone", 0.08f);
-        BaseWorldObject other = Make.New<BaseWorldObject>("TinCanPartner", can.transform, new Vector3(2f, 0f, 0f));
+        BaseWorldObject other = Part<BaseWorldObject>("TinCanPartner", can.transform, new Vector3(2f, 0f, 0f));
         other.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
         other.gameObject.AddComponent<Pinnable>();
         can.gameObject.AddComponent<LinkedObject>().m_partner = other.gameObject;

@@ -50,6 +50,7 @@ public static partial class Prefabs
         {
             s_holder = new GameObject("Prefabs").transform;
             s_holder.gameObject.SetActive(false);
+            s_worldEntries.Clear();
             s_spawnOrders = new List<ObjectBubbleSpawnOrderData> { SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint) };
 
             s_spawnVFX = Vfx("SpawnVFX");
@@ -108,6 +109,7 @@ public static partial class Prefabs
         if (worldObject != null)
         {
             worldObject.m_objectMenuEntryData = entry;
+            worldObject.m_contextMenuEntries = new ContextMenuEntryData[0];
         }
         Resources.HostRegister(kResourcePath + "/" + name, c.gameObject);
         return c;

@@ -25,6 +25,7 @@ public class ObjectScenarioBTest : HostTest
     {
         string output = Run(commands);
         m_log += output;
+        System.Console.Write(output);
         return output;
     }
 
@@ -44,9 +45,17 @@ public class ObjectScenarioBTest : HostTest
         Play(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", screenPos.x, screenPos.y));
     }
 
-    static T Placed<T>() where T : BaseWorldObject
+    /// <summary>The component on a placed world object that has one.</summary>
+    static T Placed<T>() where T : Component
     {
-        return BaseWorldObject.FindWorldObjectsOfType<T>().Find(o => o.HasBeenPlaced);
+        foreach (BaseWorldObject worldObject in BaseWorldObject.AllWorldObjects.Values)
+        {
+            if (worldObject != null && worldObject.HasBeenPlaced && worldObject.GetComponent<T>() != null)
+            {
+                return worldObject.GetComponent<T>();
+            }
+        }
+        return null;
     }
 
     /// <summary>A new story game through the title, the room scan and the intro (as NewGameTest plays it).</summary>
@@ -138,5 +147,183 @@ public class ObjectScenarioBTest : HostTest
         Assert.Null(Placed<Saucer>());
         Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<UFO>());
         Assert.DoesNotContain("Error", m_log);
+    }
+
+    [Fact]
+    public void TheTopOfAUFOOpensOnTapIntoAnObjectBubble()
+    {
+        StartStory();
+        Collect(Prefabs.s_ufo);
+        Place("UFO", "0 1.5 0 50 0");
+        UFOTop top = Placed<UFO>().m_ufoTop;
+        Play("click UFOTop", "wait 1");
+        Assert.Equal(UFOTop.UFOTopState.Opened, top.m_currentState);
+        Play("click ObjectBubble(Clone)", "wait 3");
+        Assert.Equal(UFOTop.UFOTopState.CollectedClosed, top.m_currentState);
+        Assert.Contains("Saucer x2", Run("screen"));
+    }
+
+    [Fact]
+    public void TheFlowerSpringScattersItsFlowersAroundIt()
+    {
+        StartSandbox();
+        Place("FlowerSpring", "0 1.5 -1 60 0");
+        Play("wait 1");
+        Vector3 spring = Placed<ObjectSpawningSpringBase>().transform.position;
+        List<BaseWorldObject> flowers = BaseWorldObject.FindWorldObjectsOfType<BaseWorldObject>().FindAll(o => o.GetComponent<FlowerLookAtPlayer>() != null);
+        Assert.Equal(3, flowers.Count);
+        foreach (BaseWorldObject flower in flowers)
+        {
+            Assert.True(flower.HasBeenPlaced);
+            Assert.InRange(flower.transform.position.y, -0.01f, 0.01f);
+            Assert.InRange(Vector3.Distance(flower.transform.position, spring), 0.09f, 0.31f);
+        }
+    }
+
+    [Fact]
+    public void AFlowerTurnsItsHeadToThePlayer()
+    {
+        StartSandbox();
+        Place("Flower", "0 1.5 -1 60 0");
+        Animator flower = Placed<BaseWorldObject>().m_animator;
+        Play("look 1 1.2 -1 40 -45", "wait 3");
+        float fromRight = flower.GetFloat("Look X");
+        Play("look -1 1.2 -1 40 45", "wait 3");
+        Assert.True(fromRight * flower.GetFloat("Look X") < 0f);
+    }
+
+    [Fact]
+    public void DeletingAnEndOfTheBridgeRemovesTheWholeBridge()
+    {
+        StartSandbox();
+        Place("Bridge", "0 1.5 -1 60 0");
+        Bridge bridge = Placed<Bridge>();
+        LineRenderer line = bridge.GetComponent<LineRenderer>();
+        Assert.True(Vector3.Distance(bridge.m_start.transform.position, line.GetPosition(0)) < 0.001f);
+        Assert.True(Vector3.Distance(bridge.m_end.transform.position, line.GetPosition(bridge.m_numSegments - 1)) < 0.001f);
+        Play("click BridgeEndB", "click DeleteEntry", "wait 2");
+        Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<Bridge>());
+        Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<BridgeEnd>());
+        Assert.DoesNotContain("Error", m_log);
+    }
+
+    [Fact]
+    public void ATapOnTheSeesawTipsItAboutItsPivot()
+    {
+        StartSandbox();
+        Place("Seesaw", "0 1.5 -1 60 0");
+        SeesawPivot plank = BaseWorldObject.FindWorldObjectsOfType<SeesawPivot>()[0];
+        Tap(Camera.main.WorldToScreenPoint(plank.transform.TransformPoint(new Vector3(1.5f, 0f, 0f))));
+        Play("wait 0.5");
+        Vector3 angles = plank.transform.localEulerAngles;
+        Assert.NotEqual(0f, angles.z, 1);
+        Assert.Equal(0f, angles.x, 3);
+        Assert.Equal(0f, angles.y, 3);
+        Assert.Equal(Vector3.zero, plank.transform.localPosition);
+    }
+
+    [Fact]
+    public void AFaucetFloodsTheRoomAndTheRubberDuckFloats()
+    {
+        StartSandbox();
+        Place("RubberDuck", "0 1.5 -1 60 0");
+        Place("Faucet", "1 1.5 -1 60 0");
+        Play("wait 4");
+        WaterLevelManager water = WaterLevelManager.Instance;
+        Assert.True(water.m_water.activeSelf);
+        Assert.InRange(water.WaterLevel, 0.2f, 0.3f);
+        Assert.InRange(Placed<Buoyancy>().transform.position.y, 0.1f, water.WaterLevel + 0.05f);
+
+        Play("click Faucet(Clone)", "click DeleteEntry", "wait 1");
+        float level = water.WaterLevel;
+        Play("wait 2");
+        Assert.Equal(level, water.WaterLevel);
+    }
+
+    [Fact]
+    public void AWaterDropShrinksAwayAfterItsLifetime()
+    {
+        StartSandbox();
+        Place("WaterDrop", "0 1.5 -1 60 0");
+        WaterSphere drop = Placed<WaterSphere>();
+        Play("wait 2");
+        Assert.InRange(drop.transform.localScale.x, 0.01f, 0.035f);
+        Play("wait 3");
+        Assert.Null(Placed<WaterSphere>());
+    }
+
+    [Fact]
+    public void TheWindCarriesABalloonUp()
+    {
+        StartSandbox();
+        Place("Balloon", "0 1.5 -1 60 0");
+        Transform balloon = Placed<AffectedByWind>().transform;
+        // the wind rises and falls; within a turn of it the balloon is lifted off the floor
+        for (int i = 0; i < 20 && balloon.position.y < 0.2f; i++)
+        {
+            Play("wait 0.5");
+        }
+        Assert.True(balloon.position.y >= 0.2f);
+        Play("click Balloon(Clone)", "click DeleteEntry", "wait 2");
+        Assert.Null(Placed<AffectedByWind>());
+        Assert.DoesNotContain("Error", m_log);
+    }
+
+    [Fact]
+    public void TappingTheNightLampTurnsTheRoomToNight()
+    {
+        StartSandbox();
+        Place("NightLamp", "0 1.5 -1 60 0");
+        Play("click NightLamp(Clone)");
+        foreach (Renderer wall in Game.Instance.m_worldBoundsGroup.GetComponentsInChildren<Renderer>())
+        {
+            Assert.Equal("WorldBoundsNight", wall.material.mainTexture.name);
+        }
+    }
+
+    [Fact]
+    public void TheRubberDuckSqueaksWhenTapped()
+    {
+        StartSandbox();
+        Place("RubberDuck", "0 1.5 -1 60 0");
+        Play("click RubberDuck(Clone)");
+        Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.clip != null && a.clip.name == "Squeak" && a.isPlaying);
+    }
+
+    [Fact]
+    public void DeletingOneTinCanDeletesItsPartner()
+    {
+        StartSandbox();
+        Place("TinCanPhone", "0 1.5 -1 60 0");
+        Play("click TinCanPhone(Clone)", "click DeleteEntry", "wait 2");
+        Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<BaseWorldObject>().FindAll(o => o.GetComponent<LinkedObject>() != null));
+    }
+
+    [Fact]
+    public void AFlowerKeepsToTheScannedFloor()
+    {
+        StartSandbox();
+        TangoAccessor.Instance.SetDepthCameraRate(Tango.TangoEnums.TangoDepthCameraRate.MAXIMUM);
+        Play("look 0 1.5 0 60 0", "wait 1");
+        Place("Flower", "0 1.5 0 60 0");
+        Transform flower = Placed<FlowerLookAtPlayer>().transform;
+        flower.position += Vector3.down * 0.1f;
+        Play("frames 1");
+        Assert.Equal(0f, flower.position.y, 3);
+        flower.position += Vector3.up * 0.1f;
+        Play("frames 1");
+        Assert.Equal(0f, flower.position.y, 3);
+    }
+
+    [Fact]
+    public void InSandboxATapFlipsTheSaucerWithoutUFOs()
+    {
+        StartSandbox();
+        Place("Saucer", "0 1.5 -1 60 0");
+        Saucer saucer = Placed<Saucer>();
+        Play("click Saucer(Clone)", "wait 2");
+        Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<UFO>());
+        Assert.Equal(180f, saucer.m_model.localEulerAngles.z, 1);
+        Assert.InRange(saucer.transform.position.y, 0.4f, 0.6f);
     }
 }
