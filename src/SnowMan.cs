@@ -55,6 +55,13 @@ public class SnowMan : BaseGroundActor, IGameplayResourceReceiver
         m_snowGrowthData.Init(this);
     }
 
+    protected override void OnDestroy()
+    {
+        m_snowGrowthData.Shutdown();
+
+        base.OnDestroy();
+    }
+
     protected override void WanderAround()
     {
         if ((m_wanderTowardPerson) &&

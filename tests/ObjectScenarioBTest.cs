@@ -326,4 +326,19 @@ public class ObjectScenarioBTest : HostTest
         Assert.Equal(180f, saucer.m_model.localEulerAngles.z, 1);
         Assert.InRange(saucer.transform.position.y, 0.4f, 0.6f);
     }
+
+    [Fact]
+    public void ADeletedSnowMoundNoLongerDrawsTheSnow()
+    {
+        StartSandbox();
+        Place("SnowMan", "0 1.5 -1 60 0");
+        Play("click SnowMan(Clone)", "click DeleteEntry", "wait 2");
+        Place("Cloud", "1 1.2 -1 -60 0");
+        Place("Refrigerator", "1 1.2 -1 40 0");
+        Play("click Refrigerator(Clone)", "click Cold", "wait 5");
+        SnowMan man = Placed<SnowMan>();
+        System.Console.WriteLine("DBG " + m_log);
+        Assert.Equal(SnowMan.GrowthState.SnowMan, man.m_currentGrowthState);
+        Assert.DoesNotContain("Error", m_log);
+    }
 }
