@@ -25,7 +25,6 @@ public class ObjectScenarioBTest : HostTest
     {
         string output = Run(commands);
         m_log += output;
-        System.Console.Write(output);
         return output;
     }
 
@@ -74,20 +73,32 @@ public class ObjectScenarioBTest : HostTest
         Play("wait 2");
     }
 
+    /// <summary>How many of that object the story inventory holds.</summary>
+    static int Amount(string name)
+    {
+        foreach (InventoryEntry entry in UIManager.Instance.m_inventory.InventoryEntries.Values)
+        {
+            if (entry != null && entry.Data != null && entry.Data.m_displayName == name)
+            {
+                return entry.m_amount;
+            }
+        }
+        return 0;
+    }
+
     [Fact]
     public void ColdOnARainCloudMakesSnowThatGrowsASnowMan()
     {
         StartSandbox();
         bool onCeiling = false;
         GameplayEventManager.Register(GameplayEventId.CloudPlacedOnCeiling, delegate { onCeiling = true; });
-        Place("Cloud", "0 1.2 -1 -60 0");
+        Place("Cloud", "0 0.8 -1.5 -45 0");
         Place("Refrigerator", "0 1.2 -1 40 0");
         Cloud cloud = Placed<Cloud>();
         Assert.True(onCeiling);
         Assert.Equal(Cloud.CloudType.Rain, cloud.m_currentType);
 
-        System.Console.WriteLine(Play("click Refrigerator(Clone)", "screen"));
-        Play("click Cold", "wait 5");
+        Play("click Refrigerator(Clone)", "click Cold", "wait 5");
         Assert.Equal(Cloud.CloudType.Snow, cloud.m_currentType);
         SnowMan man = Placed<SnowMan>();
         Assert.NotNull(man);
@@ -97,6 +108,72 @@ public class ObjectScenarioBTest : HostTest
         Play("wait 4");
         Assert.Equal(BaseActor.MovementMode.Wander, man.CurrentMovementMode);
         Assert.NotEqual(at, man.transform.position);
+        string menu = Play("look 0 0.8 -1.5 -45 0", "click Cloud(Clone)", "screen");
+        Assert.Contains("\"Snow\"", menu);
+        Assert.DoesNotContain("\"Rain\"", menu);
+    }
+
+    [Fact]
+    public void OnlyTheFirstSnowMakesASnowMound()
+    {
+        StartSandbox();
+        bool onCeiling = false;
+        GameplayEventManager.Register(GameplayEventId.CloudPlacedOnCeiling, delegate { onCeiling = true; });
+        Place("SnowMan", "-1 1.5 -1 60 0");
+        Place("Cloud", "0 1.5 -1 60 0");
+        Place("Refrigerator", "1 1.5 -1 60 0");
+        Play("click Refrigerator(Clone)", "click Cold", "wait 5");
+        Assert.False(onCeiling);
+        Assert.Equal(Cloud.CloudType.Snow, Placed<Cloud>().m_currentType);
+        List<SnowMan> men = BaseWorldObject.FindWorldObjectsOfType<SnowMan>();
+        Assert.Single(men);
+        Assert.Equal(SnowMan.GrowthState.SnowMan, men[0].m_currentGrowthState);
+    }
+
+    [Fact]
+    public void ADeletedSnowMoundNoLongerDrawsTheSnow()
+    {
+        StartSandbox();
+        Place("SnowMan", "0 1.5 -1 60 0");
+        Play("click SnowMan(Clone)", "click DeleteEntry", "wait 2");
+        Place("Cloud", "1 1.2 -1 -60 0");
+        Place("Refrigerator", "1 1.2 -1 40 0");
+        Play("click Refrigerator(Clone)", "click Cold", "wait 5");
+        SnowMan man = Placed<SnowMan>();
+        Assert.Equal(SnowMan.GrowthState.SnowMan, man.m_currentGrowthState);
+        Assert.DoesNotContain("Error", m_log);
+    }
+
+    [Fact]
+    public void TheCloudsRainEntryTurnsTheRainOnAndOff()
+    {
+        StartSandbox();
+        Place("Cloud", "0 0.8 -1.5 -45 0");
+        ParticleSystem rain = Placed<Cloud>().m_cloudTypeDatas[0].m_resourceProducer.m_particleSystem;
+        string menu = Play("click Cloud(Clone)", "screen");
+        Assert.Contains("\"Rain\"", menu);
+        Assert.DoesNotContain("\"Snow\"", menu);
+        Play("click Rain", "wait 0.5");
+        Assert.True(rain.emission.enabled);
+        Assert.True(rain.particleCount > 0);
+        Play("click Cloud(Clone)", "click Rain", "wait 0.5");
+        Assert.False(rain.emission.enabled);
+    }
+
+    [Fact]
+    public void TheFridgeDoorIsOpenWhileItBlowsCold()
+    {
+        StartSandbox();
+        Place("Refrigerator", "0 1.5 -1 60 0");
+        Refrigerator fridge = Placed<Refrigerator>();
+        Play("click Refrigerator(Clone)", "click Cold", "wait 0.5");
+        Assert.True(fridge.m_animator.GetBool("Open"));
+        ParticleSystem cold = fridge.m_resourceProducer.m_particleSystem;
+        Assert.True(cold.particleCount > 0);
+        Assert.Equal(1f, Vector3.Dot(cold.transform.forward, fridge.transform.forward), 3);
+        Play("click Refrigerator(Clone)", "click Cold", "wait 0.2");
+        Assert.False(fridge.m_animator.GetBool("Open"));
+        Assert.False(cold.emission.enabled);
     }
 
     [Fact]
@@ -112,7 +189,43 @@ public class ObjectScenarioBTest : HostTest
         Assert.Equal(Mushroom.MushroomState.Grown, mushroom.m_currentState);
         Play("click Mushroom(Clone)", "wait 2");
         Assert.Equal(Mushroom.MushroomState.Opened, mushroom.m_currentState);
-        Assert.Contains("ObjectBubble", Run("screen"));
+        int fridges = Amount("Refrigerator");
+        Play("click ObjectBubble(Clone)", "wait 3");
+        Assert.Equal(fridges + 1, Amount("Refrigerator"));
+        Assert.Equal(Mushroom.MushroomState.Collected, mushroom.m_currentState);
+    }
+
+    [Fact]
+    public void AMushroomWithoutARainCloudAsksForOne()
+    {
+        StartSandbox();
+        Place("Mushroom", "0 1.5 -1 60 0");
+        ObjectMenuEntryData needed = null;
+        GameplayEventManager.Register(GameplayEventId.WorldObjectNeeded, delegate(object data) { needed = data as ObjectMenuEntryData; });
+        Play("click Mushroom(Clone)", "click Water", "wait 0.5");
+        Assert.Equal("Cloud", needed.m_displayName);
+        Assert.Contains("HintBubble \"Needs rain!\"", Run("screen"));
+        Assert.Equal(Mushroom.MushroomState.Bud, Placed<Mushroom>().m_currentState);
+    }
+
+    [Fact]
+    public void InSandboxAMushroomGrowsStraightToCollected()
+    {
+        StartSandbox();
+        Place("Cloud", "0 0.8 -1.5 -45 0");
+        Place("Mushroom", "0 1.5 -1 60 0");
+        Mushroom mushroom = Placed<Mushroom>();
+        Play("click Mushroom(Clone)", "click Water");
+        for (int i = 0; i < 60 && mushroom.m_growthData.m_requiredResourceAmount == 10; i++)
+        {
+            Play("frames 1");
+        }
+        Assert.Equal(Mushroom.MushroomState.Bud, mushroom.m_currentState);
+        Play("wait 2");
+        Assert.Equal(Mushroom.MushroomState.Collected, mushroom.m_currentState);
+        Assert.True(mushroom.m_objectMenuEntryData.m_useRefundData);
+        Play("click Mushroom(Clone)", "wait 1");
+        Assert.DoesNotContain("ObjectBubble", Run("screen"));
     }
 
     [Fact]
@@ -150,6 +263,18 @@ public class ObjectScenarioBTest : HostTest
     }
 
     [Fact]
+    public void InSandboxATapFlipsTheSaucerWithoutUFOs()
+    {
+        StartSandbox();
+        Place("Saucer", "0 1.5 -1 60 0");
+        Saucer saucer = Placed<Saucer>();
+        Play("click Saucer(Clone)", "wait 2");
+        Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<UFO>());
+        Assert.Equal(180f, saucer.m_model.localEulerAngles.z, 1);
+        Assert.InRange(saucer.transform.position.y, 0.4f, 0.6f);
+    }
+
+    [Fact]
     public void TheTopOfAUFOOpensOnTapIntoAnObjectBubble()
     {
         StartStory();
@@ -158,9 +283,10 @@ public class ObjectScenarioBTest : HostTest
         UFOTop top = Placed<UFO>().m_ufoTop;
         Play("click UFOTop", "wait 1");
         Assert.Equal(UFOTop.UFOTopState.Opened, top.m_currentState);
+        int saucers = Amount("Saucer");
         Play("click ObjectBubble(Clone)", "wait 3");
+        Assert.Equal(saucers + 1, Amount("Saucer"));
         Assert.Equal(UFOTop.UFOTopState.CollectedClosed, top.m_currentState);
-        Assert.Contains("Saucer x2", Run("screen"));
     }
 
     [Fact]
@@ -190,6 +316,22 @@ public class ObjectScenarioBTest : HostTest
         float fromRight = flower.GetFloat("Look X");
         Play("look -1 1.2 -1 40 45", "wait 3");
         Assert.True(fromRight * flower.GetFloat("Look X") < 0f);
+    }
+
+    [Fact]
+    public void AFlowerKeepsToTheScannedFloor()
+    {
+        StartSandbox();
+        TangoAccessor.Instance.SetDepthCameraRate(Tango.TangoEnums.TangoDepthCameraRate.MAXIMUM);
+        Play("look 0 1.5 0 60 0", "wait 1");
+        Place("Flower", "0 1.5 0 60 0");
+        Transform flower = Placed<FlowerLookAtPlayer>().transform;
+        flower.position += Vector3.down * 0.1f;
+        Play("frames 1");
+        Assert.Equal(0f, flower.position.y, 3);
+        flower.position += Vector3.up * 0.1f;
+        Play("frames 1");
+        Assert.Equal(0f, flower.position.y, 3);
     }
 
     [Fact]
@@ -241,6 +383,15 @@ public class ObjectScenarioBTest : HostTest
     }
 
     [Fact]
+    public void TheRubberDuckSqueaksWhenTapped()
+    {
+        StartSandbox();
+        Place("RubberDuck", "0 1.5 -1 60 0");
+        Play("click RubberDuck(Clone)");
+        Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.clip != null && a.clip.name == "Squeak" && a.isPlaying);
+    }
+
+    [Fact]
     public void AWaterDropShrinksAwayAfterItsLifetime()
     {
         StartSandbox();
@@ -282,63 +433,11 @@ public class ObjectScenarioBTest : HostTest
     }
 
     [Fact]
-    public void TheRubberDuckSqueaksWhenTapped()
-    {
-        StartSandbox();
-        Place("RubberDuck", "0 1.5 -1 60 0");
-        Play("click RubberDuck(Clone)");
-        Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.clip != null && a.clip.name == "Squeak" && a.isPlaying);
-    }
-
-    [Fact]
     public void DeletingOneTinCanDeletesItsPartner()
     {
         StartSandbox();
         Place("TinCanPhone", "0 1.5 -1 60 0");
         Play("click TinCanPhone(Clone)", "click DeleteEntry", "wait 2");
         Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<BaseWorldObject>().FindAll(o => o.GetComponent<LinkedObject>() != null));
-    }
-
-    [Fact]
-    public void AFlowerKeepsToTheScannedFloor()
-    {
-        StartSandbox();
-        TangoAccessor.Instance.SetDepthCameraRate(Tango.TangoEnums.TangoDepthCameraRate.MAXIMUM);
-        Play("look 0 1.5 0 60 0", "wait 1");
-        Place("Flower", "0 1.5 0 60 0");
-        Transform flower = Placed<FlowerLookAtPlayer>().transform;
-        flower.position += Vector3.down * 0.1f;
-        Play("frames 1");
-        Assert.Equal(0f, flower.position.y, 3);
-        flower.position += Vector3.up * 0.1f;
-        Play("frames 1");
-        Assert.Equal(0f, flower.position.y, 3);
-    }
-
-    [Fact]
-    public void InSandboxATapFlipsTheSaucerWithoutUFOs()
-    {
-        StartSandbox();
-        Place("Saucer", "0 1.5 -1 60 0");
-        Saucer saucer = Placed<Saucer>();
-        Play("click Saucer(Clone)", "wait 2");
-        Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<UFO>());
-        Assert.Equal(180f, saucer.m_model.localEulerAngles.z, 1);
-        Assert.InRange(saucer.transform.position.y, 0.4f, 0.6f);
-    }
-
-    [Fact]
-    public void ADeletedSnowMoundNoLongerDrawsTheSnow()
-    {
-        StartSandbox();
-        Place("SnowMan", "0 1.5 -1 60 0");
-        Play("click SnowMan(Clone)", "click DeleteEntry", "wait 2");
-        Place("Cloud", "1 1.2 -1 -60 0");
-        Place("Refrigerator", "1 1.2 -1 40 0");
-        Play("click Refrigerator(Clone)", "click Cold", "wait 5");
-        SnowMan man = Placed<SnowMan>();
-        System.Console.WriteLine("DBG " + m_log);
-        Assert.Equal(SnowMan.GrowthState.SnowMan, man.m_currentGrowthState);
-        Assert.DoesNotContain("Error", m_log);
     }
 }
