@@ -93,6 +93,8 @@ public static partial class Prefabs
         producer.m_particleSystem.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
         ParticleSystem.EmissionModule emission = producer.m_particleSystem.emission;
         emission.enabled = false;
+        ParticleSystem.CollisionModule collision = producer.m_particleSystem.collision;
+        collision.collidesWith = ~LayerMask.GetMask("Ignore Raycast");
         GameplayResourceParticle resource = producer.m_particleSystem.gameObject.AddComponent<GameplayResourceParticle>();
         resource.m_particleSystem = producer.m_particleSystem;
         resource.m_resourceType = type;
