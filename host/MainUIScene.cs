@@ -115,7 +115,7 @@ public static class MainUIScene
         Make.Button<PinButton>("PinButton", main, 820f, 140f, "Pin").m_grabButton = s_ui.m_rightGrabButton;
         Make.Button<ObjectGrabDistanceButton>("GrabDistanceButton", main, -820f, 20f, "Distance").m_grabButton = s_ui.m_leftGrabButton;
         Make.Button<DeleteButton>("DeleteButton", main, -820f, 140f, "Delete").m_deleteVFXPrefab = Prefabs.s_spawnVFX;
-        Make.UI<NoDisplay>("NoDisplay", main, 0f, 0f, 200f, 200f).m_image = Make.UI<RawImage>("NoDisplayImage", main, 0f, 0f, 200f, 200f);
+        Make.UI<RawImage>("NoDisplay", main, 0f, 0f, 200f, 200f).gameObject.AddComponent<NoDisplay>();
 
         // Shooter mode: the cannon (right hand) and the shield (left hand).
         Transform shooter = hud.m_shooterHUD.transform;
