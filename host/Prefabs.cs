@@ -46,6 +46,7 @@ public static partial class Prefabs
     {
         EngineLoop.HostBatch(delegate
         {
+            s_worldEntries.Clear();
             s_holder = new GameObject("Prefabs").transform;
             s_holder.gameObject.SetActive(false);
 
@@ -105,6 +106,7 @@ public static partial class Prefabs
         if (worldObject != null)
         {
             worldObject.m_objectMenuEntryData = entry;
+            worldObject.m_contextMenuEntries = new ContextMenuEntryData[0];
         }
         Resources.HostRegister(kResourcePath + "/" + name, c.gameObject);
         return c;
