@@ -10,28 +10,26 @@ using UnityEngine.Events;
 /// </summary>
 public static partial class Prefabs
 {
-    public static House s_house;
-    public static Key s_key;
+    /// <summary>The pyramid template, whose m_ufoPrefabs the UFO's builder may fill.</summary>
     public static Pyramid s_pyramid;
-    public static Cup s_cup;
-    public static Toilet s_toilet;
-    public static Poop s_poop;
-    public static Donut s_donut;
 
     static partial void BuildObjectPrefabsA()
     {
         ObjectMenuEntryData water = Producer("WateringCan", GameplayResourceType.Water);
         ObjectMenuEntryData sunlight = Producer("Sun", GameplayResourceType.Sunlight);
         ObjectMenuEntryData moonlight = Producer("Moon", GameplayResourceType.Moonlight);
-        s_house = BuildHouse();
-        s_key = Body(World<Key>("Key"), new Vector3(0.03f, 0.06f, 0.01f));
-        s_key.gameObject.AddComponent<Rigidbody>();
+        BuildHouse();
+        Body(World<Key>("Key"), new Vector3(0.03f, 0.06f, 0.01f)).gameObject.AddComponent<Rigidbody>();
         s_pyramid = BuildPyramid(water, sunlight, moonlight);
-        s_cup = BuildCup(water);
-        s_poop = Body(World<Poop>("Poop"), Vector3.one * 0.04f);
-        s_poop.gameObject.AddComponent<Rigidbody>();
-        s_poop.m_hoverDistance = 0.05f;
-        // The scenarios stop the person's body (m_rigidbody.velocity) when they let him go.
+        BuildCup(water);
+        Poop poop = Body(World<Poop>("Poop"), Vector3.one * 0.04f);
+        poop.gameObject.AddComponent<Rigidbody>();
+        poop.m_hoverDistance = 0.05f;
+        BuildToilet();
+        BuildDonut();
+
+        // The person's part in these scenarios: a body that they stop (m_rigidbody.velocity) when they let him go,
+        // and the seven poops (a toilet's worth) that he makes after a donut, from behind him.
         if (s_person.GetComponent<Rigidbody>() == null)
         {
             s_person.gameObject.AddComponent<Rigidbody>().isKinematic = true;
@@ -40,10 +38,8 @@ public static partial class Prefabs
         s_person.m_poopPrefabs = new GameObject[7];
         for (int i = 0; i < 7; i++)
         {
-            s_person.m_poopPrefabs[i] = s_poop.gameObject;
+            s_person.m_poopPrefabs[i] = poop.gameObject;
         }
-        s_toilet = BuildToilet();
-        s_donut = BuildDonut();
     }
 
     /// <summary>The world object's collider (a box standing on its pivot), renderer and placement.</summary>
@@ -97,7 +93,7 @@ public static partial class Prefabs
         return obj.m_objectMenuEntryData;
     }
 
-    static House BuildHouse()
+    static void BuildHouse()
     {
         House house = World<House>("House");
         house.transform.localScale = Vector3.one * 0.2f;
@@ -123,7 +119,6 @@ public static partial class Prefabs
         house.m_personHintTexture = Make.Texture("Need a person!");
         house.m_personHintObjectMenuEntryData = s_person.m_objectMenuEntryData;
         house.m_contextMenuEntries = new ContextMenuEntryData[] { Entry("Adventure", house.StartAdventure, false) };
-        return house;
     }
 
     static Pyramid BuildPyramid(ObjectMenuEntryData water, ObjectMenuEntryData sunlight, ObjectMenuEntryData moonlight)
@@ -161,7 +156,7 @@ public static partial class Prefabs
         return pyramid;
     }
 
-    static Cup BuildCup(ObjectMenuEntryData water)
+    static void BuildCup(ObjectMenuEntryData water)
     {
         Cup cup = Body(World<Cup>("Cup"), new Vector3(0.06f, 0.06f, 0.06f));
         cup.gameObject.AddComponent<Animator>();
@@ -176,11 +171,10 @@ public static partial class Prefabs
         cup.m_personHintTexture = Make.Texture("Need a person!");
         cup.m_personHintObjectMenuEntryData = s_person.m_objectMenuEntryData;
         cup.m_contextMenuEntries = new ContextMenuEntryData[] { Entry("Water", cup.ToggleWater), Entry("Fish", cup.StartFishing) };
-        return cup;
     }
 
     /// <summary>The flush animation lives on the toilet's model, whose event DestroyPoop its catcher passes on.</summary>
-    static Toilet BuildToilet()
+    static void BuildToilet()
     {
         Toilet toilet = Body(World<Toilet>("Toilet"), new Vector3(0.15f, 0.2f, 0.15f));
         Animator model = Make.New<Animator>("ToiletModel", toilet.transform);
@@ -194,10 +188,9 @@ public static partial class Prefabs
         toilet.m_objectSpawnPos = Make.New<Transform>("ToiletObjectSpawnPos", toilet.transform, new Vector3(0f, 0.35f, 0f));
         toilet.m_poopHintTexture = Make.Texture("Need more poop!");
         toilet.m_contextMenuEntries = new ContextMenuEntryData[] { Entry("Flush", toilet.DoFlush) };
-        return toilet;
     }
 
-    static Donut BuildDonut()
+    static void BuildDonut()
     {
         Donut donut = Body(World<Donut>("Donut"), new Vector3(0.1f, 0.03f, 0.1f));
         donut.m_model = Make.New<Transform>("DonutModel", donut.transform);
@@ -212,6 +205,5 @@ public static partial class Prefabs
         donut.m_personHintTexture = Make.Texture("Need a person!");
         donut.m_personHintObjectMenuEntryData = s_person.m_objectMenuEntryData;
         donut.m_contextMenuEntries = new ContextMenuEntryData[] { Entry("Eat", donut.Eat) };
-        return donut;
     }
 }

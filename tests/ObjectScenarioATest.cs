@@ -172,4 +172,227 @@ public class ObjectScenarioATest : HostTest
         Assert.Equal(BaseActor.MovementMode.PathCompleted, person.CurrentMovementMode);
         Assert.True(house.m_animator.GetBool("Wiggle"));
     }
+
+    // ---- Pyramid ----
+
+    /// <summary>The three producers around, the pyramid ahead, then its water, sunlight and moonlight entries.</summary>
+    Pyramid GrowPyramid()
+    {
+        Place<BaseWorldObject>("Sun", 75f, 90f);
+        Place<BaseWorldObject>("Moon", 75f, -90f);
+        Place<BaseWorldObject>("WateringCan", 75f, 180f);
+        Pyramid pyramid = Place<Pyramid>("Pyramid", 80f, 0f);
+        Pyramid.PyramidGrowthState stage = Pyramid.PyramidGrowthState.Sandbox;
+        foreach (string resource in new string[] { "Water", "Sunlight", "Moonlight" })
+        {
+            Use("Pyramid", resource, 3f);
+            Assert.Equal(++stage, pyramid.m_currentGrowthState);
+        }
+        return pyramid;
+    }
+
+    [Fact]
+    public void ThePyramidGrowsOnItsResourcesAndItsTreasureHuntEndsInABubble()
+    {
+        StartStory();
+        Pyramid pyramid = GrowPyramid();
+        Assert.Equal("Pyramid_Idle", pyramid.m_animator.HostStateName);
+        Assert.True(pyramid.m_contextMenuEntries[3].m_enabled);
+        Assert.True(pyramid.m_objectMenuEntryData.m_useRefundData);
+        pyramid.ModifySize(1f);
+        BasePerson person = Place<BasePerson>("Person", 75f, -135f);
+
+        Run(Look(70f, 0f));
+        Use("Pyramid", "Treasure", 6f);
+        Assert.True(person.m_animator.GetBool("Adventure"));
+        Assert.True(person.m_animator.GetBool("Mining"));
+        Assert.True(pyramid.m_animator.GetBool("Rummage"));
+        Run("wait 22");
+        Assert.False(person.IsBeingExternallyControlled);
+        ObjectBubble bubble = pyramid.m_objectSpawnPos.GetComponentInChildren<ObjectBubble>();
+        Assert.NotNull(bubble);
+        Assert.Equal(5f, pyramid.transform.lossyScale.x, 2);
+
+        Run("click ObjectBubble", "wait 3");
+        Assert.Equal(1f, pyramid.transform.lossyScale.x, 2);
+        Assert.True(pyramid.m_contextMenuEntries[3].m_enabled);
+    }
+
+    [Fact]
+    public void AResourceWithoutItsProducerShowsAHint()
+    {
+        StartSandbox();
+        Pyramid pyramid = Place<Pyramid>("Pyramid", 80f, 0f);
+        Use("Pyramid", "Water");
+        Assert.Equal("Need water!", Hint());
+        Assert.Equal(Pyramid.PyramidGrowthState.Sandbox, pyramid.m_currentGrowthState);
+        Assert.True(pyramid.m_contextMenuEntries[0].m_enabled);
+    }
+
+    [Fact]
+    public void TheTreasureHuntNeedsSizeFiveAndAFreePersonAndInSandboxJustShrinks()
+    {
+        StartSandbox();
+        Pyramid pyramid = GrowPyramid();
+        Use("Pyramid", "Treasure");
+        Assert.Equal("Make me bigger!", Hint());
+        pyramid.ModifySize(1f);
+        Run(Look(70f, 0f), "wait 3");
+        Use("Pyramid", "Treasure");
+        Assert.Equal("Need a person!", Hint());
+
+        BasePerson person = Place<BasePerson>("Person", 75f, -135f);
+        Aim(person);
+        Run("click RightGrabButton", "wait 1", Look(70f, 0f), "wait 3");
+        Assert.False(person.HasBeenPlaced);
+        Use("Pyramid", "Treasure");
+        Assert.Equal("Need a person!", Hint());
+        Assert.False(person.IsBeingExternallyControlled);
+
+        Run(Look(75f, -135f), "click RightGrabButton", "wait 1", Look(70f, 0f), "wait 3");
+        Use("Pyramid", "Treasure", 30f);
+        Assert.Equal(1f, pyramid.transform.lossyScale.x, 2);
+        Assert.Null(Object.FindObjectOfType<ObjectBubble>());
+        Assert.False(person.IsBeingExternallyControlled);
+    }
+
+    // ---- Cup ----
+
+    Cup FillCup()
+    {
+        Place<BaseWorldObject>("WateringCan", 75f, 90f);
+        Cup cup = Place<Cup>("Cup", 80f, 0f);
+        Assert.False(cup.m_contextMenuEntries[1].m_enabled);
+        Use("Cup", "Water", 3f);
+        Assert.Equal(Cup.CupState.Full, cup.m_currentState);
+        Assert.False(cup.m_contextMenuEntries[0].m_enabled);
+        Assert.True(cup.m_contextMenuEntries[1].m_enabled);
+        return cup;
+    }
+
+    [Fact]
+    public void TheCupFillsWithWaterAndAPersonFishesABubbleOutOfIt()
+    {
+        StartStory();
+        Cup cup = FillCup();
+        cup.ModifySize(1f);
+        BasePerson person = Place<BasePerson>("Person", 75f, -90f);
+        Run(Look(70f, 0f));
+        Use("Cup", "Fish", 3f);
+        Assert.Equal(cup.transform, person.transform.parent);
+        Assert.True(person.m_animator.GetBool("Fishing"));
+        Assert.True(cup.m_waterRippleVFX.activeSelf);
+
+        Run("wait 10");
+        Assert.False(person.IsBeingExternallyControlled);
+        Assert.NotNull(cup.m_objectSpawnPos.GetComponentInChildren<ObjectBubble>());
+        Assert.Equal(5f, cup.transform.lossyScale.x, 2);
+        Run("click ObjectBubble", "wait 3");
+        Assert.Equal(1f, cup.transform.lossyScale.x, 2);
+        Assert.True(cup.m_contextMenuEntries[1].m_enabled);
+    }
+
+    [Fact]
+    public void FishingNeedsSizeFiveAndAPerson()
+    {
+        StartSandbox();
+        Cup cup = FillCup();
+        Use("Cup", "Fish");
+        Assert.Equal("Make me bigger!", Hint());
+        cup.ModifySize(1f);
+        Run(Look(70f, 0f), "wait 3");
+        Use("Cup", "Fish");
+        Assert.Equal("Need a person!", Hint());
+        Assert.False(cup.m_metaData.m_isFishing);
+    }
+
+    // ---- Toilet and Poop ----
+
+    [Fact]
+    public void SevenPoopsAreFlushedOneByOneThenTheToiletGivesABubble()
+    {
+        StartStory();
+        Toilet toilet = Place<Toilet>("Toilet", 75f, 90f);
+        for (int i = 0; i < 7; i++)
+        {
+            Place<Poop>("Poop", 80f, -150f + 30f * i);
+        }
+        Assert.True(toilet.m_metaData.m_isDoingScenario);
+        Assert.False(toilet.m_contextMenuEntries[0].m_enabled);
+        Poop[] poops = Object.FindObjectsOfType<Poop>();
+        Assert.Equal(7, poops.Length);
+
+        Run("wait 6");
+        Poop[] flushed = System.Array.FindAll(poops, p => !p.gameObject.activeSelf);
+        Assert.InRange(flushed.Length, 1, 6);
+        Assert.Equal(toilet.m_poopAnchor, flushed[0].transform.parent);
+        Run("wait 20");
+        Assert.DoesNotContain(poops, p => p.gameObject.activeSelf);
+        Assert.True(toilet.m_animator.GetBool("Open"));
+        Assert.NotNull(toilet.m_objectSpawnPos.GetComponentInChildren<ObjectBubble>());
+
+        Run("click ObjectBubble", "wait 4");
+        Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<Poop>());
+        Assert.False(toilet.m_metaData.m_isDoingScenario);
+        Assert.True(toilet.m_contextMenuEntries[0].m_enabled);
+    }
+
+    [Fact]
+    public void InStoryTheFlushAsksForSevenPoops()
+    {
+        StartStory();
+        Place<Toilet>("Toilet", 75f, 90f);
+        Place<Poop>("Poop", 80f, 0f);
+        Run(Look(75f, 90f));
+        Use("Toilet", "Flush");
+        Assert.Equal("Need more poop!", Hint());
+        Run("wait 5");
+        Assert.True(Object.FindObjectOfType<Poop>().gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void InSandboxTheFlushTakesAnyPoops()
+    {
+        StartSandbox();
+        Toilet toilet = Place<Toilet>("Toilet", 75f, 90f);
+        Place<Poop>("Poop", 80f, 0f);
+        Place<Poop>("Poop", 80f, -30f);
+        Run(Look(75f, 90f));
+        Use("Toilet", "Flush", 15f);
+        Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<Poop>());
+        Assert.False(toilet.m_metaData.m_isDoingScenario);
+    }
+
+    // ---- Donut ----
+
+    [Fact]
+    public void APersonEatsTheDonutGrowsFatAndPoops()
+    {
+        StartSandbox();
+        BasePerson person = Place<BasePerson>("Person", 75f, -90f);
+        Donut donut = Place<Donut>("Donut", 80f, 0f);
+        Use("Donut", "Eat", 2f);
+        Assert.Equal(donut.m_pinnedObjectAttachPos, person.transform.parent);
+        Assert.True(person.IsBeingExternallyControlled);
+        Run("wait 4");
+        Assert.True(person.m_animator.GetBool("Fat"));
+        Assert.True(person.m_animator.GetFloat("Fatness") >= 1f);
+
+        Run("wait 12");
+        Assert.True(donut == null);
+        Assert.Null(person.transform.parent);
+        int poops = BaseWorldObject.FindWorldObjectsOfType<Poop>().Count;
+        Assert.InRange(poops, 1, 6);
+        Assert.Equal(7f - poops, person.m_animator.GetFloat("Fatness"));
+    }
+
+    [Fact]
+    public void WithoutAPersonTheDonutShowsAHint()
+    {
+        StartSandbox();
+        Donut donut = Place<Donut>("Donut", 80f, 0f);
+        Use("Donut", "Eat");
+        Assert.Equal("Need a person!", Hint());
+        Assert.False(donut.m_metaData.m_isEating);
+    }
 }
