@@ -55,16 +55,6 @@ public static partial class Prefabs
         return part;
     }
 
-    static ContextMenuEntryData Entry(string label, UnityAction action, bool enabled = true)
-    {
-        ContextMenuEntryData data = new ContextMenuEntryData();
-        data.m_label = label;
-        data.m_action = new UnityEvent();
-        data.m_action.AddListener(action);
-        data.m_enabled = enabled;
-        return data;
-    }
-
     static GameplayResourceGrowthData Need(GameplayResourceType type, int amount, params ObjectMenuEntryData[] hints)
     {
         GameplayResourceGrowthData need = new GameplayResourceGrowthData();
