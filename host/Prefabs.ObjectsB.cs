@@ -21,6 +21,7 @@ public static partial class Prefabs
         s_mushroom = BuildMushroom();
         s_ufo = BuildUFO();
         s_saucer = BuildSaucer(s_ufo);
+        s_pyramid.m_ufoPrefabs = new GameObject[] { s_ufo.gameObject, s_ufo.gameObject, s_ufo.gameObject };
         BuildFlowerSpring(BuildFlower());
         BuildBridge();
         BuildSeesaw();

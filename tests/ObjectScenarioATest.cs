@@ -197,6 +197,15 @@ public class ObjectScenarioATest : HostTest
         StartStory();
         Pyramid pyramid = GrowPyramid();
         Assert.Equal("Pyramid_Idle", pyramid.m_animator.HostStateName);
+        // Full growth summons the UFOs at night and the pyramid floats until a UFO's bubble is collected.
+        UFO[] ufos = Object.FindObjectsOfType<UFO>();
+        Assert.Equal(3, ufos.Length);
+        Assert.True(pyramid.m_animator.GetBool("Float"));
+        ufos[0].m_ufoTop.OnTap(Vector3.zero);
+        Run("wait 3");
+        Object.FindObjectOfType<ObjectBubble>().OnTap(Vector3.zero);
+        Run("wait 12");
+        Assert.False(pyramid.m_animator.GetBool("Float"));
         Assert.True(pyramid.m_contextMenuEntries[3].m_enabled);
         Assert.True(pyramid.m_objectMenuEntryData.m_useRefundData);
         pyramid.ModifySize(1f);
