@@ -76,7 +76,7 @@ public static partial class Prefabs
             s_storyInventoryData = MenuData("StoryInventory", s_firstHouse.m_objectMenuEntryData);
             s_allObjectsData = MenuData("AllObjects", s_worldEntries.ToArray());
             s_randomSpawnOrderData = SpawnOrder(ObjectBubbleSpawnOrderData.Category.Unassigned, s_firstHouse.m_objectMenuEntryData);
-            s_categorySpawnOrders.Insert(0, SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint, s_sprout.m_objectMenuEntryData, s_sunflowerSprout.m_objectMenuEntryData));
+            s_categorySpawnOrders.Insert(0, SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint, s_sprout.m_objectMenuEntryData, s_sunflowerSprout.m_objectMenuEntryData, s_engines[0].m_objectMenuEntryData));
             s_spawnOrderDatas = s_categorySpawnOrders.ToArray();
 
             s_storyStartState = BuildStoryStates();

@@ -120,16 +120,18 @@ public class BubbleTest : HostTest
         Assert.True(first != null);
         DigPoint[] fresh = DigPoints().Where(digPoint => digPoint.GetComponentInChildren<ObjectBubble>() == null).ToArray();
         ObjectBubble second = Dig(fresh[0]);
-        ObjectBubble third = Dig(fresh[1]);
+        ObjectBubble engine = Dig(fresh[1]);
+        ObjectBubble third = Dig(fresh[2]);
 
         Assert.Equal(Prefabs.s_sprout.m_objectMenuEntryData, first.m_entryData);
         Assert.Equal(Prefabs.s_sunflowerSprout.m_objectMenuEntryData, second.m_entryData);
+        Assert.Equal(Prefabs.s_engines[0].m_objectMenuEntryData, engine.m_entryData);
         Assert.Equal(Prefabs.s_firstHouse.m_objectMenuEntryData, third.m_entryData);
         Assert.True(Game.Instance.ObjectBubbleCategoryFullySpawned(ObjectBubbleSpawnOrderData.Category.DigPoint));
         TapOn(first);
         TapOn(third);
         Run("wait 6");
-        Assert.Equal(new[] { TrackerState.Collected, TrackerState.Spawned }, DigPointTracker().States);
+        Assert.Equal(new[] { TrackerState.Collected, TrackerState.Spawned, TrackerState.Spawned }, DigPointTracker().States);
         Assert.Contains("FirstHouse x1", Run("screen"));
     }
 
