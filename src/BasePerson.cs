@@ -809,6 +809,7 @@ public class BasePerson : BaseGroundActor
         m_lastPickupTarget = target;
 
         m_originalPickupPosition = target.transform.position;
+        m_originalPickupRotation = target.transform.rotation;
 
         Vector3 middlePos = Vector3.Lerp(m_originalPickupPosition, m_pinnedObjectAttachPos.position, 0.5f) + (transform.up * GetBounds().extents.magnitude);
 
