@@ -12,6 +12,13 @@ public class GameplayEventOverlay : TimedOverlay
         base.Show(optInstant, optDelay);
     }
 
+    public override void Hide(bool optInstant = false)
+    {
+        GameplayEventManager.Unregister(m_eventId, OnWorldObjectInteraction);
+
+        base.Hide(optInstant);
+    }
+
     public void OnWorldObjectInteraction(object data)
     {
         TransitionToNextOverlay();
