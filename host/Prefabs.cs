@@ -46,6 +46,7 @@ public static partial class Prefabs
     {
         EngineLoop.HostBatch(delegate
         {
+            s_worldEntries.Clear();
             s_holder = new GameObject("Prefabs").transform;
             s_holder.gameObject.SetActive(false);
 
@@ -105,6 +106,7 @@ public static partial class Prefabs
         if (worldObject != null)
         {
             worldObject.m_objectMenuEntryData = entry;
+            worldObject.m_contextMenuEntries = new ContextMenuEntryData[0];
         }
         Resources.HostRegister(kResourcePath + "/" + name, c.gameObject);
         return c;
@@ -159,6 +161,7 @@ public static partial class Prefabs
     {
         BasePerson person = World<BasePerson>("Person");
         person.transform.localScale = Vector3.one * 0.1f;
+        person.m_moveSpeed = 1f;
         person.gameObject.AddComponent<Animator>();
         BoxCollider body = person.gameObject.AddComponent<BoxCollider>();
         body.size = new Vector3(0.5f, 1f, 0.5f);
@@ -168,6 +171,7 @@ public static partial class Prefabs
         person.m_scanningGearAnimator = Make.New<Animator>("ScanningGear", person.transform);
         person.m_fishingRodAnimator = Make.New<Animator>("FishingRod", person.transform);
         person.m_poopSpawnPos = Make.New<Transform>("PoopSpawnPos", person.transform);
+        person.m_pinnedObjectAttachPos = Make.New<Transform>("Head", person.transform, new Vector3(0f, 1.2f, 0f));
         person.m_movementVFX = new ParticleSystem[0];
         person.m_poopPrefabs = new GameObject[0];
         person.m_textBubbleHiTexture = Make.Texture("Hi!");
@@ -228,20 +232,6 @@ public static partial class Prefabs
             digPoint.m_digFrames[i] = Make.Renderer("DigFrame" + i, digPoint.transform).gameObject;
         }
         return digPoint;
-    }
-
-    /// <summary>The story's first states: pulse the first house in the inventory, wait until it is placed, intro done.</summary>
-    static GameObject BuildStoryStates()
-    {
-        IntroCompleteState done = World<IntroCompleteState>("StoryIntroComplete", false);
-        WaitForWorldObjectInteractionState waitPlaced = World<WaitForWorldObjectInteractionState>("StoryWaitFirstHousePlaced", false);
-        waitPlaced.m_completionEventId = GameplayEventId.WorldObjectPlaced;
-        waitPlaced.m_targetObjectEntryData = s_firstHouse.m_objectMenuEntryData;
-        waitPlaced.m_onCompleteStatePrefab = done.gameObject;
-        PulseObjectMenuEntryState pulse = World<PulseObjectMenuEntryState>("StoryPulseFirstHouse", false);
-        pulse.m_objectMenuEntryDatas = new ObjectMenuEntryData[] { s_firstHouse.m_objectMenuEntryData };
-        pulse.m_onCompleteStatePrefab = waitPlaced.gameObject;
-        return pulse.gameObject;
     }
 
     static ObjectMenuData MenuData(string name, params ObjectMenuEntryData[] entries)
