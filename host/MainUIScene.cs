@@ -115,7 +115,11 @@ public static class MainUIScene
         Make.Button<PinButton>("PinButton", main, 820f, 140f, "Pin").m_grabButton = s_ui.m_rightGrabButton;
         Make.Button<ObjectGrabDistanceButton>("GrabDistanceButton", main, -820f, 20f, "Distance").m_grabButton = s_ui.m_leftGrabButton;
         Make.Button<DeleteButton>("DeleteButton", main, -820f, 140f, "Delete").m_deleteVFXPrefab = Prefabs.s_spawnVFX;
-        Make.UI<NoDisplay>("NoDisplay", main, 0f, 0f, 200f, 200f).m_image = Make.UI<RawImage>("NoDisplayImage", main, 0f, 0f, 200f, 200f);
+        NoDisplay noDisplay = Make.UI<NoDisplay>("NoDisplay", main, 0f, 0f, 200f, 200f);
+        noDisplay.m_image = Make.UI<RawImage>("NoDisplayImage", noDisplay.transform, 0f, 0f, 200f, 200f);
+        Text selectedActor = Make.Label("SelectedActorLabel", main, -560f, 440f, "");
+        selectedActor.raycastTarget = true;
+        selectedActor.gameObject.AddComponent<SelectedActor>();
 
         // Shooter mode: the cannon (right hand) and the shield (left hand).
         Transform shooter = hud.m_shooterHUD.transform;
@@ -304,6 +308,7 @@ public static class MainUIScene
         if (withSaveLoad)
         {
             Make.Button("CollectionButton", p, 0f, 180f, "Collection", s_ui.ToggleCollectionOverlay);
+            Make.Button("HelpButton", p, 0f, -180f, "How to play", delegate { s_helpOverlay.ShowSelf(); });
             Make.Button<SaveButton>("SaveButton", p, 0f, 60f, "Save").m_saveScreenOverlay = s_saveScreen;
             Make.Button<LoadButton>("LoadButton", p, 0f, -60f, "Load");
         }
@@ -316,9 +321,16 @@ public static class MainUIScene
     }
 
     static SaveScreenOverlay s_saveScreen;
+    static GameplayEventOverlay s_helpOverlay;
 
     static void BuildPauseMenus()
     {
+        // "How to play": a hint that goes once the player places something, or after its display time.
+        s_helpOverlay = Make.Overlay<GameplayEventOverlay>("HelpOverlay", s_canvas);
+        s_helpOverlay.m_shouldHideHUD = false;
+        s_helpOverlay.m_eventId = GameplayEventId.WorldObjectPlaced;
+        s_helpOverlay.m_displayTime = 10f;
+        Make.Label("HelpText", s_helpOverlay.transform, 0f, 200f, "Drag things from your inventory into your room!");
         s_saveScreen = Make.Overlay<SaveScreenOverlay>("SaveScreenOverlay", s_canvas);
         s_saveScreen.m_inputField = Make.Button<InputField>("SaveNameField", s_saveScreen.transform, 0f, 100f);
         s_saveScreen.m_invalidNameLabel = Make.Label("SaveNameInvalidLabel", s_saveScreen.transform, 0f, 30f, "Please enter a valid name").gameObject;
