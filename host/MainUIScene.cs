@@ -356,6 +356,7 @@ public static class MainUIScene
         if (withSaveLoad)
         {
             Make.Button("CollectionButton", p, 0f, 180f, "Collection", s_ui.ToggleCollectionOverlay);
+            Make.Button("HelpButton", p, 0f, -180f, "How to play", delegate { s_helpOverlay.ShowSelf(); });
             Make.Button<SaveButton>("SaveButton", p, 0f, 60f, "Save").m_saveScreenOverlay = s_saveScreen;
             Make.Button<LoadButton>("LoadButton", p, 0f, -60f, "Load");
         }
@@ -368,9 +369,16 @@ public static class MainUIScene
     }
 
     static SaveScreenOverlay s_saveScreen;
+    static GameplayEventOverlay s_helpOverlay;
 
     static void BuildPauseMenus()
     {
+        // "How to play": a hint that goes once the player places something, or after its display time.
+        s_helpOverlay = Make.Overlay<GameplayEventOverlay>("HelpOverlay", s_canvas);
+        s_helpOverlay.m_shouldHideHUD = false;
+        s_helpOverlay.m_eventId = GameplayEventId.WorldObjectPlaced;
+        s_helpOverlay.m_displayTime = 10f;
+        Make.Label("HelpText", s_helpOverlay.transform, 0f, 200f, "Drag things from your inventory into your room!");
         s_saveScreen = Make.Overlay<SaveScreenOverlay>("SaveScreenOverlay", s_canvas);
         s_saveScreen.m_inputField = Make.Button<InputField>("SaveNameField", s_saveScreen.transform, 0f, 100f);
         s_saveScreen.m_invalidNameLabel = Make.Label("SaveNameInvalidLabel", s_saveScreen.transform, 0f, 30f, "Please enter a valid name").gameObject;
