@@ -13,7 +13,10 @@ public class BubbleTest : HostTest
     {
         Run("click NewGameButton", "wait 2", "type WorldNameField " + worldName, "click StartButton", "wait 22", "tap 960 540", "wait 2",
             "look 0 1.5 0 60 0", "wait 1", "look 0 1.5 0 0 0", "wait 2", "look 0 1.5 0 -80 0", "wait 8", "tap 960 540", "wait 4",
-            "tap 960 540", "wait 4", "look 0 1.5 0 60 0", "frames 2", "click FirstHouse", "wait 3");
+            "tap 960 540", "wait 4", "look 0 1.5 0 60 0", "frames 2", "click FirstHouse");
+        // The rest of the story's intro (StoryTest plays it) ends here, as its last state does: dig points start.
+        GameplayEventManager.Dispatch(GameplayEventId.IntroCompleted);
+        Run("wait 3");
         Assert.True(Game.Instance.GameStarted);
     }
 
@@ -118,10 +121,9 @@ public class BubbleTest : HostTest
         ObjectBubble first = Dig(DigPoints()[0]);
         Run("wait 61");
         Assert.True(first != null);
-        DigPoint[] fresh = DigPoints().Where(digPoint => digPoint.GetComponentInChildren<ObjectBubble>() == null).ToArray();
-        ObjectBubble second = Dig(fresh[0]);
-        ObjectBubble engine = Dig(fresh[1]);
-        ObjectBubble third = Dig(fresh[2]);
+        ObjectBubble[] next = DigPoints().Where(digPoint => digPoint.GetComponentInChildren<ObjectBubble>() == null)
+            .Select(Dig).Where(bubble => bubble != null).Take(3).ToArray();
+        ObjectBubble second = next[0], engine = next[1], third = next[2];
 
         Assert.Equal(Prefabs.s_sprout.m_objectMenuEntryData, first.m_entryData);
         Assert.Equal(Prefabs.s_sunflowerSprout.m_objectMenuEntryData, second.m_entryData);

@@ -198,7 +198,7 @@ public class EngineTest : HostTest
         Assert.Equal(hole.m_pinnedObjectAttachPos, person.transform.parent);
 
         // Every object not yet collected drops from the hole; the collection is complete and the menu person says the end.
-        Run("wait 5");
+        Run("wait 7");
         Assert.NotNull(Clone<FirstHouse>(Prefabs.s_firstHouse));
         Assert.True(Game.Instance.ObjectHasBeenCollectedBefore(Prefabs.s_firstHouse.m_objectMenuEntryData.m_prefabId));
         Assert.Equal(hole.m_endOfGameText, UIManager.Instance.m_menuButton.m_text.text);

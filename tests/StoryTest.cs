@@ -29,6 +29,10 @@ public class StoryTest : HostTest
         StartGame();
         Run("click NewGameButton", "wait 2", "type WorldNameField Home", "click StartButton", "wait 22", "tap 960 540", "wait 2",
             "look 0 1.5 0 60 0", "wait 1", "look 0 1.5 0 0 0", "wait 10", "tap 960 540", "wait 4", "look 0 1.5 0 60 0", "frames 2");
+        // A person and a pebble collected from bubbles reach the inventory.
+        GameplayEventManager.Dispatch(GameplayEventId.WorldObjectCollected, Prefabs.s_person.m_objectMenuEntryData);
+        GameplayEventManager.Dispatch(GameplayEventId.WorldObjectCollected, Prefabs.s_pebble.m_objectMenuEntryData);
+        Run("wait 3");
     }
 
     void PlaceFirstHouse()
