@@ -95,6 +95,16 @@ public static class Make
         return data;
     }
 
+    /// <summary>A sound event with one blank clip of that name.</summary>
+    public static AudioEventData Sound(string name)
+    {
+        AudioEventData sound = Data<AudioEventData>(name);
+        AudioEventData.AudioClipData clip = new AudioEventData.AudioClipData();
+        clip.m_audioClip = new AudioClip(name, 0.5f);
+        sound.m_clipDatas = new AudioEventData.AudioClipData[] { clip };
+        return sound;
+    }
+
     public static Texture2D Texture(string name)
     {
         Texture2D texture = new Texture2D(1, 1);

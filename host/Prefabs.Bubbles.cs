@@ -9,8 +9,8 @@ public static partial class Prefabs
 
     static partial void BuildBubblePrefabs()
     {
-        s_digPoint.m_digAudioEventData = DigSound("Dig");
-        s_digPoint.m_digcompleteAudioEventData = DigSound("DigComplete");
+        s_digPoint.m_digAudioEventData = Make.Sound("Dig");
+        s_digPoint.m_digcompleteAudioEventData = Make.Sound("DigComplete");
         s_sprout = DugObject("Sprout", 0.1f);
         s_sunflowerSprout = DugObject("SunflowerSprout", 0.15f);
     }
@@ -24,17 +24,7 @@ public static partial class Prefabs
         obj.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(name);
         obj.gameObject.AddComponent<Pinnable>();
         obj.m_contextMenuEntries = new ContextMenuEntryData[0];
-        obj.m_objectMenuEntryData.m_collectionAudioEventData = DigSound("Collect" + name);
+        obj.m_objectMenuEntryData.m_collectionAudioEventData = Make.Sound("Collect" + name);
         return obj;
-    }
-
-    /// <summary>A sound event with one blank clip of that name.</summary>
-    static AudioEventData DigSound(string name)
-    {
-        AudioEventData sound = Make.Data<AudioEventData>(name);
-        AudioEventData.AudioClipData clip = new AudioEventData.AudioClipData();
-        clip.m_audioClip = new AudioClip(name, 0.5f);
-        sound.m_clipDatas = new AudioEventData.AudioClipData[] { clip };
-        return sound;
     }
 }

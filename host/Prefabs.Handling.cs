@@ -35,17 +35,8 @@ public static partial class Prefabs
 
         s_sizeSuccessVFX = Vfx("SizeSuccessVFX");
         s_sizeFailVFX = Vfx("SizeFailVFX");
-        s_growAudio = AudioEvent("Grow");
-        s_shrinkAudio = AudioEvent("Shrink");
-    }
-
-    static AudioEventData AudioEvent(string name)
-    {
-        AudioEventData data = Make.Data<AudioEventData>(name);
-        AudioEventData.AudioClipData clip = new AudioEventData.AudioClipData();
-        clip.m_audioClip = new AudioClip(name, 0.5f);
-        data.m_clipDatas = new AudioEventData.AudioClipData[] { clip };
-        return data;
+        s_growAudio = Make.Sound("Grow");
+        s_shrinkAudio = Make.Sound("Shrink");
     }
 
     /// <summary>A grow or shrink ray: the HUD button firing the ray gun of a hand. The laser sits on the gun (shown only

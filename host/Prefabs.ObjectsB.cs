@@ -65,15 +65,6 @@ public static partial class Prefabs
         return need;
     }
 
-    static AudioEventData Sound(string name)
-    {
-        AudioEventData sound = Make.Data<AudioEventData>(name);
-        AudioEventData.AudioClipData clip = new AudioEventData.AudioClipData();
-        clip.m_audioClip = new AudioClip(name, 0.5f);
-        sound.m_clipDatas = new AudioEventData.AudioClipData[] { clip };
-        return sound;
-    }
-
     /// <summary>A particle producer: its pivot aims, the particle system under it emits along the pivot's up.</summary>
     static ParticleResourceProducer Producer(string name, Transform parent, Vector3 localPosition, GameplayResourceType type)
     {
@@ -274,11 +265,11 @@ public static partial class Prefabs
         drop.gameObject.AddComponent<SphereCollider>();
         drop.gameObject.AddComponent<Pinnable>().m_isPurePhysicsObject = true;
         drop.gameObject.AddComponent<Rigidbody>();
-        drop.m_bounceAudioEvent = Sound("Plop");
+        drop.m_bounceAudioEvent = Make.Sound("Plop");
 
         BaseWorldObject duck = Placeable<BaseWorldObject>("RubberDuck", 0.08f, true);
         duck.gameObject.AddComponent<Buoyancy>();
-        duck.gameObject.AddComponent<OnTapAudio>().m_audioEventData = Sound("Squeak");
+        duck.gameObject.AddComponent<OnTapAudio>().m_audioEventData = Make.Sound("Squeak");
     }
 
     static void BuildBalloon()
