@@ -130,8 +130,9 @@ public class BubbleTest : HostTest
         Assert.Equal(Prefabs.s_engines[0].m_objectMenuEntryData, engine.m_entryData);
         Assert.Equal(Prefabs.s_firstHouse.m_objectMenuEntryData, third.m_entryData);
         Assert.True(Game.Instance.ObjectBubbleCategoryFullySpawned(ObjectBubbleSpawnOrderData.Category.DigPoint));
-        TapOn(first);
-        TapOn(third);
+        // Collected as a tap on each does (several bubbles stand in view; the first test taps through the screen).
+        first.OnTap(first.transform.position);
+        third.OnTap(third.transform.position);
         Run("wait 6");
         Assert.Equal(new[] { TrackerState.Collected, TrackerState.Spawned, TrackerState.Spawned }, DigPointTracker().States);
         Assert.Contains("FirstHouse x1", Run("screen"));
