@@ -126,6 +126,8 @@ public class SaveLoadTest : HostTest
         float water = WaterLevelManager.Instance.WaterLevel - WaterLevelManager.Instance.WaterBottom;
         Vector3 housePos = house.transform.position, personPos = person.transform.position;
         Quaternion houseRot = house.transform.rotation;
+        int checkPoint = Game.Instance.ScenarioManager.CheckPointScenarioPrefabId;
+        Assert.NotEqual(0, checkPoint);
 
         Run("click MenuButton", "wait 2", "click SaveButton", "wait 2", "click SaveConfirmButton", "wait 2");
         Assert.True(SaveLoadUtility.KeyExists("Home"));
@@ -142,6 +144,7 @@ public class SaveLoadTest : HostTest
 
         Assert.True(Game.Instance.GameStarted);
         Assert.Equal(Game.GameMode.Story, Game.Instance.m_currentGameMode);
+        Assert.Equal(checkPoint, Game.Instance.ScenarioManager.CheckPointScenarioPrefabId);
         house = Find<FirstHouse>();
         person = Find<BasePerson>();
         Assert.True(Vector3.Distance(housePos, house.transform.position) < 0.001f);
