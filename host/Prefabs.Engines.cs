@@ -78,6 +78,7 @@ public static partial class Prefabs
         crater.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 0.1f, 1f);
         crater.m_category = category;
         crater.m_lifeTime = 0f;
+        crater.m_canBeManipulated = false;
         crater.m_objectSpawnPos = Make.New<Transform>("ObjectSpawnPos", crater.transform, new Vector3(0f, 1f, 0f));
         crater.m_digVFXPrefab = s_tapVFX;
         crater.m_digFrames = new GameObject[3];

@@ -272,6 +272,19 @@ public class HandlingTest : HostTest
     }
 
     [Fact]
+    public void ABodyPressedDownOntoTheFloorStaysOnIt()
+    {
+        StartSandbox();
+        Run("look 0 1.5 -0.4 80 0", "wait 1", "tap " + Entry("Rock"), "wait 1", "click RightGrabButton", "wait 1", "look 0 1.5 -0.4 10 0", "wait 1", "click ThrowButton", "wait 3");
+        BaseWorldObject rock = Obj("Rock");
+        Assert.False(rock.m_rigidbody.isKinematic);
+        Vector3 p = rock.transform.position;
+        // The player's body comes down on the rock from above: the shortest way out of it is down, through the thin floor.
+        Run(string.Format(CultureInfo.InvariantCulture, "look {0} {1} {2} 80 0", p.x, p.y + 0.18f, p.z), "wait 1");
+        Assert.InRange(rock.GetBounds().min.y, -0.01f, 0.01f);
+    }
+
+    [Fact]
     public void TheDistanceButtonsMoveTheHeldObjectAwayAndBack()
     {
         StartSandbox();

@@ -1,7 +1,8 @@
 // Stand-in for the physics simulation inside the Unity engine (PhysX; not available here): the fixed-step hook that moves
 // every active non-kinematic Rigidbody and sends OnCollisionEnter. Plain box physics:
 // - velocity += gravity (if useGravity) + queued forces, times drag; frozen position axes keep their velocity at 0;
-// - the body's box (the union of its own non-trigger colliders) first leaves any static collider it overlaps (shortest way),
+// - the body's box (the union of its own non-trigger colliders) first leaves any static collider it overlaps (shortest way,
+//   but never through a face it rested on at the start of the step: a body on the floor is pushed along it or up),
 //   then moves axis by axis (y, x, z), each move cut at the first static collider face on its way: the body stays on
 //   that face and the velocity component into it becomes 0 (with a plain ground friction on floors);
 //   static = no Rigidbody or a kinematic one; colliders of the body's own hierarchy (own and children) and ignored pairs
@@ -179,7 +180,21 @@ namespace UnityEngine
                     bmax = Vector3.Max(bmax, own[i].max);
                 }
 
-                // Leave static colliders that the box overlaps (after a rotation, a spawn, a teleport), the shortest way.
+                // The faces of static colliders that the box rests on at the start of the step: never pushed through them.
+                bool[] rests = new bool[6]; // axis * 2 + 0: on a face below it along the axis, + 1: on a face above
+                for (int i = 0; i < others.Count; i++)
+                {
+                    Box o = others[i];
+                    for (int a = 0; a < 3 && o.isStatic; a++)
+                    {
+                        if (!OverlapsOtherAxes(bmin, bmax, o.min, o.max, a)) continue;
+                        if (System.Math.Abs(bmin[a] - o.max[a]) <= kContactSkin) rests[a * 2] = true;
+                        if (System.Math.Abs(bmax[a] - o.min[a]) <= kContactSkin) rests[a * 2 + 1] = true;
+                    }
+                }
+
+                // Leave static colliders that the box overlaps (after a rotation, a spawn, a teleport), the shortest way
+                // that does not go into a face it rests on.
                 for (int i = 0; i < others.Count; i++)
                 {
                     Box o = others[i];
@@ -190,9 +205,10 @@ namespace UnityEngine
                     {
                         float up = o.max[a] - bmin[a];
                         float down = -(bmax[a] - o.min[a]);
-                        if (up < System.Math.Abs(bestPush)) { bestPush = up; bestAxis = a; }
-                        if (-down < System.Math.Abs(bestPush)) { bestPush = down; bestAxis = a; }
+                        if (!rests[a * 2 + 1] && up < System.Math.Abs(bestPush)) { bestPush = up; bestAxis = a; }
+                        if (!rests[a * 2] && -down < System.Math.Abs(bestPush)) { bestPush = down; bestAxis = a; }
                     }
+                    if (float.IsInfinity(bestPush)) continue;
                     Vector3 push = new Vector3(0f, 0f, 0f);
                     push[bestAxis] = bestPush;
                     bmin += push;
