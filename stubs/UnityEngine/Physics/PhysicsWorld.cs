@@ -6,7 +6,7 @@
 //   then moves axis by axis (y, x, z), each move cut at the first static collider face on its way: the body stays on
 //   that face and the velocity component into it becomes 0 (with a plain ground friction on floors);
 //   static = no Rigidbody or a kinematic one; colliders of the body's own hierarchy (own and children) and ignored pairs
-//   are skipped; other non-kinematic bodies do not stop it but do touch it;
+//   are skipped; other non-kinematic bodies do not stop it but do touch it; non-kinematic bodies below it keep their world pose;
 // - a contact starts when the body's box comes within kContactSkin of another collider; each start sends
 //   OnCollisionEnter(Collision) once to both sides (after the step, so handlers may destroy or move things).
 // Triggers take no part (no script has OnTriggerEnter).
@@ -289,9 +289,19 @@ namespace UnityEngine
                 w *= System.Math.Max(0f, 1f - kGroundAngularDamping * dt);
             }
 
+            // Non-kinematic bodies below this one move by their own physics, not with it: they keep their world pose.
+            List<Rigidbody> inner = new List<Rigidbody>(body.GetComponentsInChildren<Rigidbody>());
+            inner.RemoveAll(b => b == body || b.isKinematic);
+            Vector3[] innerPositions = inner.ConvertAll(b => b.transform.position).ToArray();
+            Quaternion[] innerRotations = inner.ConvertAll(b => b.transform.rotation).ToArray();
             if (total.x != 0f || total.y != 0f || total.z != 0f) bodyTransform.position = bodyTransform.position + total;
             float angle = w.magnitude * dt;
             if (angle > 0f) bodyTransform.rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, w / w.magnitude) * bodyTransform.rotation;
+            for (int i = 0; i < inner.Count; i++)
+            {
+                inner[i].transform.position = innerPositions[i];
+                inner[i].transform.rotation = innerRotations[i];
+            }
             body.velocity = v;
             body.angularVelocity = w;
 
