@@ -101,6 +101,7 @@ namespace UnityEngine
             Screen.ResetState();
             Application.ResetState();
             PlayerPrefs.ResetState();
+            Random.InitState(0);
             foreach (Action hook in s_resetHooks.ToArray()) hook();
         }
 
