@@ -192,7 +192,8 @@ public static class MainUIScene
         }
         recorder.m_readyToRecordSprite = recorder.m_pausedSprite = new Sprite();
         recorder.m_countDownSprites = recorder.m_recordingSprites = recorder.m_appendingSprites = new Sprite[] { new Sprite() };
-        recorder.m_countDownAudioEvents = new AudioEventData[0];
+        recorder.m_countDownAudioEvents = new AudioEventData[] { Make.Sound("RecordCountDown") };
+        recorder.m_recordStartAudioEvent = Make.Sound("RecordStart");
         recorder.m_recordTip = Make.Group("RecordTip", r, 0f, -150f, 200f, 60f, false);
         recorder.m_everyplayTip = Make.Group("EveryplayTip", r, 0f, -150f, 200f, 60f, false);
         recorder.m_resumeTip = Make.Group("ResumeTip", r, 0f, -150f, 200f, 60f, false);
