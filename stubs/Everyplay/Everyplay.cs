@@ -1,7 +1,7 @@
 // Stand-in for Everyplay (Everyplay gameplay-recording SDK, a discontinued service, not available here): the members
 // src/GameplayRecorder.cs calls. It cannot record: IsSupported, IsRecordingSupported, IsReadyForRecording, IsRecording,
-// IsPaused and FaceCamIsRecordingPermissionGranted answer false; every action does nothing, and the stand-in raises none
-// of the events (no callback claims a recording that did not happen).
+// IsPaused and FaceCamIsRecordingPermissionGranted answer false; every other action does nothing and raises no event (no
+// callback claims a recording that did not happen). Show has no screen to show: it reports at once that its screen closed.
 using UnityEngine;
 
 public class Everyplay : MonoBehaviour
@@ -44,7 +44,13 @@ public class Everyplay : MonoBehaviour
 
     public static void PlayLastRecording() { }
 
-    public static void Show() { }
+    public static void Show()
+    {
+        if (WasClosed != null)
+        {
+            WasClosed();
+        }
+    }
 
     public static void ShowSharingModal() { }
 
