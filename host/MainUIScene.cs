@@ -214,7 +214,7 @@ public static class MainUIScene
     {
         Transform d = Make.Group("DebugPanel", main, 0f, 0f, Screen.width, Screen.height).transform;
         Make.Button<OnTapGameplayEvent>("ScreenshotCameraButton", d, 560f, 400f, "Photo").m_eventId = GameplayEventId.TakeScreenshot;
-        ScreenshotButton shot = Make.Button<ScreenshotButton>("ScreenshotButton", s_canvas, 0f, 0f, "Another photo");
+        ScreenshotButton shot = Make.Button<ScreenshotButton>("ScreenshotButton", s_canvas, 200f, -200f, "Another photo");
         shot.m_previewImage = Make.UI<RawImage>("ScreenshotPreview", shot.transform, 0f, 150f, 320f, 180f);
         shot.m_debugText = Make.Label("ScreenshotPath", shot.transform, 0f, -60f, "");
         ToggleSandBoxModeButton mode = Make.Button<ToggleSandBoxModeButton>("SandboxModeButton", d, 560f, 300f, "Sandbox mode");
