@@ -392,9 +392,9 @@ public static class MainUIScene
     static void BuildOtherOverlays()
     {
         // Awake (it gathers its groups) before it is first shown, as UIManager.UpdateAllObjectMenuEntries needs: in the
-        // scene it is active, parked above the screen.
+        // scene it is active, parked above the screen (in portrait too, where the screen is taller).
         CollectionOverlay collection = Make.Overlay<CollectionOverlay>("CollectionOverlay", s_canvas);
-        collection.transform.localPosition = new Vector3(0f, Screen.height, 0f);
+        collection.transform.localPosition = new Vector3(0f, Screen.height * 2f, 0f);
         collection.gameObject.SetActive(true);
         collection.m_usesBackground = true;
         collection.m_grid = Make.UI<GridLayoutGroup>("CollectionGrid", collection.transform, 0f, 0f, 1600f, 900f);
