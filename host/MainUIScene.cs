@@ -98,7 +98,7 @@ public static class MainUIScene
         ObjectMenu sandbox = Menu<ObjectMenu>("SandboxObjectMenu", menus);
         sandbox.m_datas = new ObjectMenuData[] { Prefabs.s_allObjectsData };
         sandbox.m_objectMenuEntryPrefab = Prefabs.s_objectMenuEntry.gameObject;
-        Make.Button<RemoveAllObjectsButton>("RemoveAllObjectsButton", sandbox.transform, 820f, 0f, "Clear");
+        Make.Button<RemoveAllObjectsButton>("RemoveAllObjectsButton", sandbox.transform, 690f, 220f, "Clear");
         sandbox.gameObject.SetActive(false);
         s_ui.m_sandboxObjectMenu = sandbox;
         s_ui.m_explorationModeUIElements = new GameObject[] { inventory.gameObject };
