@@ -158,7 +158,7 @@ public static class MainUIScene
         context.m_ringDisplay2 = Make.UI<Image>("Ring2", context.transform, 0f, 0f, 300f, 300f);
         context.m_ringDisplay.raycastTarget = context.m_ringDisplay2.raycastTarget = false;
         context.m_inventory = inventory;
-        context.m_defaultMenuEntries = new GameObject[] { Prefabs.s_deleteEntry.gameObject, Prefabs.s_spinEntry.gameObject };
+        context.m_defaultMenuEntries = new GameObject[] { Prefabs.s_spinEntry.gameObject, Prefabs.s_deleteEntry.gameObject };
         s_ui.m_contextMenu = context;
 
         s_ui.m_menuButtonGroup = Make.Overlay<BaseUIOverlay>("MenuButtonGroup", s_canvas);
