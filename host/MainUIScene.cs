@@ -231,7 +231,7 @@ public static class MainUIScene
         mesh.m_materials = new Material[] { new Material("RoomScanMesh"), new Material("GameplayMesh") };
         mesh.gameObject.AddComponent<Dropdown>().onValueChanged.AddListener(mesh.OnValueChanged);
         Make.UI<DebugTextDisplay>("DebugTextDisplay", d, 0f, 300f, 600f, 60f).m_text = Make.Label("DebugText", d, 0f, 300f, "");
-        Make.UI<SelectedActor>("SelectedActorLabel", d, 0f, 400f, 400f, 90f).m_label = Make.Label("SelectedActorText", d, 0f, 400f, "");
+        Make.UI<Text>("SelectedActorLabel", d, 0f, 400f, 400f, 90f).gameObject.AddComponent<SelectedActor>();
     }
 
     static T Menu<T>(string name, Transform parent) where T : ObjectMenu
