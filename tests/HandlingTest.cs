@@ -366,7 +366,10 @@ public class HandlingTest : HostTest
         Run("tap " + Entry("Rock"), "wait 1", "click Rock(Clone)", "wait 1");
         BaseWorldObject rock = Obj("Rock");
         Quaternion start = rock.transform.rotation;
-        Run("press " + Spot("SpinEntry(Clone)"), "wait 0.3", "move 700 300", "wait 0.3", "release");
+        // Spin is laid out at the top of the ring, where its hold measures from: touching it turns nothing yet.
+        Run("press " + Spot("SpinEntry(Clone)"), "wait 0.3");
+        Assert.InRange(Quaternion.Angle(start, rock.transform.rotation), 0f, 1f);
+        Run("move 700 300", "wait 0.3", "release");
         Assert.InRange(Quaternion.Angle(start, rock.transform.rotation), 30f, 180f);
 
         // A second turn before the ring hides: it hides m_rotationReleaseAutoHideTime (2 s) after the second release.
@@ -434,6 +437,9 @@ public class HandlingTest : HostTest
         Run("click DeleteButton");
         Assert.True(Shown("SpawnVFX(Clone)"));
         Assert.Null(Obj("Rock"));
+        Assert.NotNull(Obj("FirstHouse"));
+        // The menu's "Clear" covers none of its entries.
+        Run("tap " + Entry("WateringCan"), "wait 1");
         Assert.NotNull(Obj("FirstHouse"));
 
         Run("click RemoveAllObjectsButton", "wait 1");

@@ -67,6 +67,8 @@ public class ToolsTest : HostTest
         Run("click ScreenshotCameraButton", "wait 1");
         Assert.Single(Directory.GetFiles(m_dataDir, "TangoWoorld-*.png"));
         Assert.True(UIManager.Instance.m_hudGroup.IsShown);
+        // The "Another photo" button stays shown, away from the centre where the player taps the world.
+        Assert.DoesNotContain("screen shot taken", Run("wait 1", "tap 960 540", "wait 1"));
     }
 
     [Fact]
@@ -77,13 +79,46 @@ public class ToolsTest : HostTest
     }
 
     [Fact]
+    public void InTheEditorTheRecordingCountsDownAndEveryplayClosesAgain()
+    {
+        // The recorder shows once the title has been seen.
+        StartGame(true);
+        HostOptions options = new HostOptions();
+        options.AutoStart = 1;
+        options.Editor = true;
+        StartGame(options);
+        // The first tap shows the tip, the second starts the countdown, the third stops it and offers Everyplay.
+        Run("wait 1", "click RecordButton", "wait 0.5", "click RecordButton", "wait 0.5", "click RecordButton", "wait 1");
+        Run("click EveryplayButton", "wait 1", "click EveryplayButton", "wait 1");
+        Assert.False(UIManager.Instance.m_blackoutOverlay.IsShown);
+        Assert.DoesNotContain("Error", Run("click RecordButton", "wait 0.5", "click RecordButton", "wait 2"));
+        Run("click MenuButton", "wait 2");
+        Assert.True(UIManager.Instance.m_pauseMenuOverlay.IsShown);
+    }
+
+    [Fact]
+    public void TappingTheSelectedActorLabelDeselects()
+    {
+        StartSandbox();
+        Run("look 0 1.5 0 80 0", "wait 1", "click Person", "wait 3", "click Person(Clone)", "wait 1");
+        BaseActor person = Object.FindObjectOfType<BaseActor>();
+        Assert.Same(person, Game.Instance.PlayerInputManager.SelectedActor);
+        Vector3 at = person.transform.position;
+        Run("click SelectedActorLabel", "wait 1");
+        Assert.Null(Game.Instance.PlayerInputManager.SelectedActor);
+        Assert.InRange(Vector3.Distance(at, person.transform.position), 0f, 0.05f);
+    }
+
+    [Fact]
     public void RotatingThePhoneSwapsTheUIAndTheHands()
     {
         StartSandbox();
         Run("rotate portrait", "wait 1");
         Assert.False(UIManager.Instance.m_isLandscapeMode);
         Assert.False(UIManager.Instance.m_cameraSpaceOrientationSwapper.m_magicHands[0].m_isLandscapeMode);
-        Assert.Contains("RightGrabButton \"Grab\" (640,1780)", Run("screen"));
+        string screen = Run("screen");
+        Assert.Contains("RightGrabButton \"Grab\" (640,1780)", screen);
+        Assert.DoesNotContain("CollectionEntry", screen);
         Run("rotate landscape", "wait 1");
         Assert.True(UIManager.Instance.m_isLandscapeMode);
     }
