@@ -2,7 +2,9 @@
 // translations come from one CSV file, Localization.csv beside the running program (AppContext.BaseDirectory), read at
 // first use. Header `Term,<Language>,...`; a language column may carry its code as `English [en]`, else the code is the
 // usual one for the name (English en, Spanish es, ...) or the name's first two letters. The first language is current
-// at start. GetTermTranslation gives the current language's text, null for a missing term (or an empty cell).
+// at start. GetTermTranslation gives the current language's text, null for a missing term (or an empty cell). A change of
+// CurrentLanguage raises OnLocalizeEvent (I2's localize event). EngineLoop.Reset (a fresh process) brings back the first
+// language and drops the event's handlers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +32,21 @@ namespace I2.Loc
         private static Dictionary<string, string[]> s_terms = new Dictionary<string, string[]>();
         private static int s_current;
 
+        public delegate void OnLocalizeCallback();
+
+        /// <summary>Raised when the current language changes, after it has changed.</summary>
+        public static event OnLocalizeCallback OnLocalizeEvent;
+
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void RegisterHooks()
+        {
+            EngineLoop.AddResetHook(delegate
+            {
+                s_current = 0;
+                OnLocalizeEvent = null;
+            });
+        }
+
         public static string CurrentLanguage
         {
             get
@@ -41,9 +58,13 @@ namespace I2.Loc
             {
                 Load();
                 int index = FindLanguage(value, true);
-                if (index >= 0)
+                if (index >= 0 && index != s_current)
                 {
                     s_current = index;
+                    if (OnLocalizeEvent != null)
+                    {
+                        OnLocalizeEvent();
+                    }
                 }
             }
         }
