@@ -355,10 +355,15 @@ public static class GameHost
         return p.x >= 0f && p.y >= 0f && p.x <= Screen.width && p.y <= Screen.height;
     }
 
+    /// <summary>The button's shown texts: its label, then any others (status, translation).</summary>
     static string LabelOf(Component c)
     {
-        Text text = c.GetComponentInChildren<Text>();
-        return text != null && text.text.Length > 0 ? " \"" + text.text + "\"" : "";
+        string label = "";
+        foreach (Text text in c.GetComponentsInChildren<Text>())
+        {
+            label += text.text.Length > 0 ? " \"" + text.text + "\"" : "";
+        }
+        return label;
     }
 
     /// <summary>What the player sees: overlays, HUD, buttons and texts on screen, the world, inventory and hands.</summary>

@@ -1,3 +1,4 @@
+using I2.Loc;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -92,7 +93,8 @@ public static class MainUIScene
         inventory.m_objectMenuEntryPrefab = Prefabs.s_inventoryEntry.gameObject;
         inventory.m_nonPulsingGroups = new ScrollTab[0];
         inventory.m_dragIndicator = Make.Group("DragIndicator", inventory.transform, 0f, 100f, 100f, 100f, false);
-        inventory.m_dragTranslationText = Make.Label("DragTranslation", inventory.m_dragIndicator.transform, 0f, 0f, "");
+        inventory.m_dragTranslationText = Make.Label("DragTranslation", inventory.m_dragIndicator.transform, 0f, 0f, "Ziehen");
+        OnLocalize(inventory, inventory.OnLocalizationChanged);
         s_ui.m_inventory = inventory;
 
         ObjectMenu sandbox = Menu<ObjectMenu>("SandboxObjectMenu", menus);
@@ -175,6 +177,7 @@ public static class MainUIScene
         menu.m_talkFrames = new Sprite[] { new Sprite(), new Sprite() };
         menu.m_textGroup = Make.Group("MenuTextGroup", menu.transform, 300f, 0f, 400f, 120f);
         menu.m_text = Make.Label("MenuText", menu.m_textGroup.transform, 0f, 0f, "");
+        OnLocalize(menu, menu.OnLocalizationChange);
         s_ui.m_menuButton = menu;
 
         GameplayRecorder recorder = Make.UI<GameplayRecorder>("GameplayRecorder", s_canvas, 860f, 440f, 200f, 120f);
@@ -232,6 +235,19 @@ public static class MainUIScene
         mesh.gameObject.AddComponent<Dropdown>().onValueChanged.AddListener(mesh.OnValueChanged);
         Make.UI<DebugTextDisplay>("DebugTextDisplay", d, 0f, 300f, 600f, 60f).m_text = Make.Label("DebugText", d, 0f, 300f, "");
         Make.UI<Text>("SelectedActorLabel", d, 0f, 400f, 400f, 90f).gameObject.AddComponent<SelectedActor>();
+    }
+
+    /// <summary>A handler on I2's localize callback, as a Localize component of the scene calls it: on a language change
+    /// while its object is active. The translation texts hold the other language's words (the stand-in localizes no text).</summary>
+    static void OnLocalize(MonoBehaviour target, LocalizationManager.OnLocalizeCallback handler)
+    {
+        LocalizationManager.OnLocalizeEvent += delegate
+        {
+            if (target.gameObject.activeInHierarchy)
+            {
+                handler();
+            }
+        };
     }
 
     static T Menu<T>(string name, Transform parent) where T : ObjectMenu
@@ -332,7 +348,8 @@ public static class MainUIScene
         };
         intro.m_scanMoreData = Direction(Vector3.zero, "Look around some more!", "Keep going!", false);
         intro.m_tapIndicator = Make.Button("IntroTapIndicator", intro.transform, 0f, -400f, "Tap to continue");
-        intro.m_tapTranslationText = Make.Label("IntroTapTranslation", intro.m_tapIndicator.transform, 0f, -60f, "");
+        intro.m_tapTranslationText = Make.Label("IntroTapTranslation", intro.m_tapIndicator.transform, 0f, -60f, "Tippen zum Fortfahren");
+        OnLocalize(intro, intro.OnLocalizationChanged);
         intro.m_skipButton = Make.Button("IntroSkipButton", intro.transform, 860f, 440f, "Skip", intro.SkipIntro).gameObject;
         return intro;
     }
@@ -417,7 +434,8 @@ public static class MainUIScene
             dialog.m_translationTexts[i] = Make.Label("DialogTranslation" + i, dialog.m_dialogImages[i].transform, 0f, -150f, "");
         }
         dialog.m_tapIndicator = Make.Button("DialogTapIndicator", dialog.transform, 0f, -300f, "Tap to continue", delegate { dialog.HideSelf(); });
-        dialog.m_tapTranslationText = Make.Label("DialogTapTranslation", dialog.m_tapIndicator.transform, 0f, -60f, "");
+        dialog.m_tapTranslationText = Make.Label("DialogTapTranslation", dialog.m_tapIndicator.transform, 0f, -60f, "Tippen zum Fortfahren");
+        OnLocalize(dialog, dialog.OnLocalizationChanged);
         s_ui.m_dialogOverlay = dialog;
 
         s_ui.m_shooterLoseOverlay = Make.Overlay<BaseUIOverlay>("ShooterLoseOverlay", s_canvas);
