@@ -434,7 +434,7 @@ public static class GameHost
         if (tango != null)
         {
             s.AppendLine("tango: " + (tango.TangoApplication.IsServiceConnected ? "connected" : "not connected") + ", depth " + tango.m_depthCameraRate
-                + ", chunks " + tango.TangoDynamicMesh.Meshes.Count);
+                + ", chunks " + tango.TangoDynamicMesh.Meshes.Count + ", mesh material " + tango.TangoDynamicMesh.GetComponent<MeshRenderer>().sharedMaterial.name);
         }
         Game game = Game.Instance;
         if (game != null)

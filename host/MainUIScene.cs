@@ -232,7 +232,12 @@ public static class MainUIScene
         language.m_dropdown.onValueChanged.AddListener(language.OnValueChange);
         DynamicMeshOptions mesh = Make.UI<DynamicMeshOptions>("MeshOptions", d, 300f, 300f, 240f, 90f);
         mesh.m_materials = new Material[] { new Material("RoomScanMesh"), new Material("GameplayMesh") };
-        mesh.gameObject.AddComponent<Dropdown>().onValueChanged.AddListener(mesh.OnValueChanged);
+        Dropdown meshDropdown = mesh.gameObject.AddComponent<Dropdown>();
+        foreach (Material material in mesh.m_materials)
+        {
+            meshDropdown.options.Add(new Dropdown.OptionData(material.name));
+        }
+        meshDropdown.onValueChanged.AddListener(mesh.OnValueChanged);
         Make.UI<DebugTextDisplay>("DebugTextDisplay", d, 0f, 300f, 600f, 60f).m_text = Make.Label("DebugText", d, 0f, 300f, "");
         Make.UI<Text>("SelectedActorLabel", d, 0f, 400f, 400f, 90f).gameObject.AddComponent<SelectedActor>();
     }
