@@ -135,5 +135,20 @@ public class ToolsTest : HostTest
         Assert.Empty(TangoAccessor.Instance.TangoDynamicMesh.Meshes);
         Run("type LanguageDropdown English");
         Assert.Equal("English", LocalizationManager.CurrentLanguage);
+        Run("type MeshOptions GameplayMesh");
+        Assert.Contains("mesh material GameplayMesh", Run("screen"));
+    }
+
+    [Fact]
+    public void PickingGermanTranslatesTheSaveCardsAndTheIntroFollowsTheLanguage()
+    {
+        StartSandbox();
+        Run("type LanguageDropdown German", "click MenuButton", "wait 2", "click PauseMenuQuitButton", "wait 1", "click PauseMenuQuitYesButton", "wait 4");
+        Assert.Contains("\"Sandkastenmodus - AUTOSPEICHERUNG\"", Run("click LoadGameButton", "wait 2", "screen"));
+        Run("back", "wait 2", "click NewGameButton", "wait 2", "type WorldNameField Home", "click StartButton", "wait 22");
+        Assert.Contains("IntroTapIndicator \"Tap to continue\" \"Tippen zum Fortfahren\" (", Run("screen"));
+        // While it is shown, the intro hears I2's localize event.
+        LocalizationManager.CurrentLanguage = "English";
+        Assert.Contains("IntroTapIndicator \"Tap to continue\" (", Run("screen"));
     }
 }
