@@ -239,7 +239,7 @@ public static class MainUIScene
         }
         meshDropdown.onValueChanged.AddListener(mesh.OnValueChanged);
         Make.UI<DebugTextDisplay>("DebugTextDisplay", d, 0f, 300f, 600f, 60f).m_text = Make.Label("DebugText", d, 0f, 300f, "");
-        Make.UI<Text>("SelectedActorLabel", d, 0f, 400f, 400f, 90f).gameObject.AddComponent<SelectedActor>();
+        Make.UI<Text>("SelectedActorLabel", d, 0f, 440f, 340f, 90f).gameObject.AddComponent<SelectedActor>();
     }
 
     /// <summary>A handler on I2's localize callback, as a Localize component of the scene calls it: on a language change
