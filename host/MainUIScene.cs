@@ -1,3 +1,4 @@
+using I2.Loc;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -92,13 +93,14 @@ public static class MainUIScene
         inventory.m_objectMenuEntryPrefab = Prefabs.s_inventoryEntry.gameObject;
         inventory.m_nonPulsingGroups = new ScrollTab[0];
         inventory.m_dragIndicator = Make.Group("DragIndicator", inventory.transform, 0f, 100f, 100f, 100f, false);
-        inventory.m_dragTranslationText = Make.Label("DragTranslation", inventory.m_dragIndicator.transform, 0f, 0f, "");
+        inventory.m_dragTranslationText = Make.Label("DragTranslation", inventory.m_dragIndicator.transform, 0f, 0f, "Ziehen");
+        OnLocalize(inventory, inventory.OnLocalizationChanged);
         s_ui.m_inventory = inventory;
 
         ObjectMenu sandbox = Menu<ObjectMenu>("SandboxObjectMenu", menus);
         sandbox.m_datas = new ObjectMenuData[] { Prefabs.s_allObjectsData };
         sandbox.m_objectMenuEntryPrefab = Prefabs.s_objectMenuEntry.gameObject;
-        Make.Button<RemoveAllObjectsButton>("RemoveAllObjectsButton", sandbox.transform, 820f, 0f, "Clear");
+        Make.Button<RemoveAllObjectsButton>("RemoveAllObjectsButton", sandbox.transform, 690f, 220f, "Clear");
         sandbox.gameObject.SetActive(false);
         s_ui.m_sandboxObjectMenu = sandbox;
         s_ui.m_explorationModeUIElements = new GameObject[] { inventory.gameObject };
@@ -158,7 +160,7 @@ public static class MainUIScene
         context.m_ringDisplay2 = Make.UI<Image>("Ring2", context.transform, 0f, 0f, 300f, 300f);
         context.m_ringDisplay.raycastTarget = context.m_ringDisplay2.raycastTarget = false;
         context.m_inventory = inventory;
-        context.m_defaultMenuEntries = new GameObject[] { Prefabs.s_deleteEntry.gameObject, Prefabs.s_spinEntry.gameObject };
+        context.m_defaultMenuEntries = new GameObject[] { Prefabs.s_spinEntry.gameObject, Prefabs.s_deleteEntry.gameObject };
         s_ui.m_contextMenu = context;
 
         s_ui.m_menuButtonGroup = Make.Overlay<BaseUIOverlay>("MenuButtonGroup", s_canvas);
@@ -175,6 +177,7 @@ public static class MainUIScene
         menu.m_talkFrames = new Sprite[] { new Sprite(), new Sprite() };
         menu.m_textGroup = Make.Group("MenuTextGroup", menu.transform, 300f, 0f, 400f, 120f);
         menu.m_text = Make.Label("MenuText", menu.m_textGroup.transform, 0f, 0f, "");
+        OnLocalize(menu, menu.OnLocalizationChange);
         s_ui.m_menuButton = menu;
 
         GameplayRecorder recorder = Make.UI<GameplayRecorder>("GameplayRecorder", s_canvas, 860f, 440f, 200f, 120f);
@@ -192,7 +195,8 @@ public static class MainUIScene
         }
         recorder.m_readyToRecordSprite = recorder.m_pausedSprite = new Sprite();
         recorder.m_countDownSprites = recorder.m_recordingSprites = recorder.m_appendingSprites = new Sprite[] { new Sprite() };
-        recorder.m_countDownAudioEvents = new AudioEventData[0];
+        recorder.m_countDownAudioEvents = new AudioEventData[] { Make.Sound("RecordCountDown") };
+        recorder.m_recordStartAudioEvent = Make.Sound("RecordStart");
         recorder.m_recordTip = Make.Group("RecordTip", r, 0f, -150f, 200f, 60f, false);
         recorder.m_everyplayTip = Make.Group("EveryplayTip", r, 0f, -150f, 200f, 60f, false);
         recorder.m_resumeTip = Make.Group("ResumeTip", r, 0f, -150f, 200f, 60f, false);
@@ -213,7 +217,7 @@ public static class MainUIScene
     {
         Transform d = Make.Group("DebugPanel", main, 0f, 0f, Screen.width, Screen.height).transform;
         Make.Button<OnTapGameplayEvent>("ScreenshotCameraButton", d, 560f, 400f, "Photo").m_eventId = GameplayEventId.TakeScreenshot;
-        ScreenshotButton shot = Make.Button<ScreenshotButton>("ScreenshotButton", s_canvas, 0f, 0f, "Another photo");
+        ScreenshotButton shot = Make.Button<ScreenshotButton>("ScreenshotButton", s_canvas, 200f, -200f, "Another photo");
         shot.m_previewImage = Make.UI<RawImage>("ScreenshotPreview", shot.transform, 0f, 150f, 320f, 180f);
         shot.m_debugText = Make.Label("ScreenshotPath", shot.transform, 0f, -60f, "");
         ToggleSandBoxModeButton mode = Make.Button<ToggleSandBoxModeButton>("SandboxModeButton", d, 560f, 300f, "Sandbox mode");
@@ -228,9 +232,27 @@ public static class MainUIScene
         language.m_dropdown.onValueChanged.AddListener(language.OnValueChange);
         DynamicMeshOptions mesh = Make.UI<DynamicMeshOptions>("MeshOptions", d, 300f, 300f, 240f, 90f);
         mesh.m_materials = new Material[] { new Material("RoomScanMesh"), new Material("GameplayMesh") };
-        mesh.gameObject.AddComponent<Dropdown>().onValueChanged.AddListener(mesh.OnValueChanged);
+        Dropdown meshDropdown = mesh.gameObject.AddComponent<Dropdown>();
+        foreach (Material material in mesh.m_materials)
+        {
+            meshDropdown.options.Add(new Dropdown.OptionData(material.name));
+        }
+        meshDropdown.onValueChanged.AddListener(mesh.OnValueChanged);
         Make.UI<DebugTextDisplay>("DebugTextDisplay", d, 0f, 300f, 600f, 60f).m_text = Make.Label("DebugText", d, 0f, 300f, "");
-        Make.UI<SelectedActor>("SelectedActorLabel", d, 0f, 400f, 400f, 90f).m_label = Make.Label("SelectedActorText", d, 0f, 400f, "");
+        Make.UI<Text>("SelectedActorLabel", d, 0f, 440f, 340f, 90f).gameObject.AddComponent<SelectedActor>();
+    }
+
+    /// <summary>A handler on I2's localize callback, as a Localize component of the scene calls it: on a language change
+    /// while its object is active. The translation texts hold the other language's words (the stand-in localizes no text).</summary>
+    static void OnLocalize(MonoBehaviour target, LocalizationManager.OnLocalizeCallback handler)
+    {
+        LocalizationManager.OnLocalizeEvent += delegate
+        {
+            if (target.gameObject.activeInHierarchy)
+            {
+                handler();
+            }
+        };
     }
 
     static T Menu<T>(string name, Transform parent) where T : ObjectMenu
@@ -331,7 +353,8 @@ public static class MainUIScene
         };
         intro.m_scanMoreData = Direction(Vector3.zero, "Look around some more!", "Keep going!", false);
         intro.m_tapIndicator = Make.Button("IntroTapIndicator", intro.transform, 0f, -400f, "Tap to continue");
-        intro.m_tapTranslationText = Make.Label("IntroTapTranslation", intro.m_tapIndicator.transform, 0f, -60f, "");
+        intro.m_tapTranslationText = Make.Label("IntroTapTranslation", intro.m_tapIndicator.transform, 0f, -60f, "Tippen zum Fortfahren");
+        OnLocalize(intro, intro.OnLocalizationChanged);
         intro.m_skipButton = Make.Button("IntroSkipButton", intro.transform, 860f, 440f, "Skip", intro.SkipIntro).gameObject;
         return intro;
     }
@@ -391,9 +414,9 @@ public static class MainUIScene
     static void BuildOtherOverlays()
     {
         // Awake (it gathers its groups) before it is first shown, as UIManager.UpdateAllObjectMenuEntries needs: in the
-        // scene it is active, parked above the screen.
+        // scene it is active, parked above the screen (in portrait too, where the screen is taller).
         CollectionOverlay collection = Make.Overlay<CollectionOverlay>("CollectionOverlay", s_canvas);
-        collection.transform.localPosition = new Vector3(0f, Screen.height, 0f);
+        collection.transform.localPosition = new Vector3(0f, Screen.height * 2f, 0f);
         collection.gameObject.SetActive(true);
         collection.m_usesBackground = true;
         collection.m_grid = Make.UI<GridLayoutGroup>("CollectionGrid", collection.transform, 0f, 0f, 1600f, 900f);
@@ -416,7 +439,8 @@ public static class MainUIScene
             dialog.m_translationTexts[i] = Make.Label("DialogTranslation" + i, dialog.m_dialogImages[i].transform, 0f, -150f, "");
         }
         dialog.m_tapIndicator = Make.Button("DialogTapIndicator", dialog.transform, 0f, -300f, "Tap to continue", delegate { dialog.HideSelf(); });
-        dialog.m_tapTranslationText = Make.Label("DialogTapTranslation", dialog.m_tapIndicator.transform, 0f, -60f, "");
+        dialog.m_tapTranslationText = Make.Label("DialogTapTranslation", dialog.m_tapIndicator.transform, 0f, -60f, "Tippen zum Fortfahren");
+        OnLocalize(dialog, dialog.OnLocalizationChanged);
         s_ui.m_dialogOverlay = dialog;
 
         s_ui.m_shooterLoseOverlay = Make.Overlay<BaseUIOverlay>("ShooterLoseOverlay", s_canvas);
