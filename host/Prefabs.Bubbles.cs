@@ -15,14 +15,10 @@ public static partial class Prefabs
         s_sunflowerSprout = DugObject("SunflowerSprout", 0.15f);
     }
 
-    /// <summary>A plain placeable world object: a box with a blank renderer, pinnable, collected with a sound.</summary>
+    /// <summary>A plain placeable world object: a box with a blank model, pinnable, collected with a sound.</summary>
     static BaseWorldObject DugObject(string name, float size)
     {
-        BaseWorldObject obj = World<BaseWorldObject>(name);
-        obj.transform.localScale = Vector3.one * size;
-        obj.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
-        obj.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(name);
-        obj.gameObject.AddComponent<Pinnable>();
+        BaseWorldObject obj = Body(World<BaseWorldObject>(name), Vector3.one * size);
         obj.m_contextMenuEntries = new ContextMenuEntryData[0];
         obj.m_objectMenuEntryData.m_collectionAudioEventData = Make.Sound("Collect" + name);
         return obj;

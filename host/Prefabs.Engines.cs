@@ -74,16 +74,15 @@ public static partial class Prefabs
     static DigPoint EngineCrater(string name, ObjectBubbleSpawnOrderData.Category category)
     {
         DigPoint crater = EngineUnlisted<DigPoint>(name);
-        crater.transform.localScale = Vector3.one * 0.25f;
-        crater.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 0.1f, 1f);
+        crater.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.25f, 0.025f, 0.25f);
         crater.m_category = category;
         crater.m_lifeTime = 0f;
-        crater.m_objectSpawnPos = Make.New<Transform>("ObjectSpawnPos", crater.transform, new Vector3(0f, 1f, 0f));
+        crater.m_objectSpawnPos = Make.New<Transform>("ObjectSpawnPos", crater.transform, new Vector3(0f, 0.25f, 0f));
         crater.m_digVFXPrefab = s_tapVFX;
         crater.m_digFrames = new GameObject[3];
         for (int i = 0; i < 3; i++)
         {
-            crater.m_digFrames[i] = Make.Renderer(name + "Frame" + i, crater.transform).gameObject;
+            crater.m_digFrames[i] = Model(name + "Frame" + i, crater.transform, Vector3.one * 0.25f, Vector3.zero).gameObject;
         }
         return crater;
     }
@@ -102,14 +101,9 @@ public static partial class Prefabs
     {
         BaseEngine engine = World<BaseEngine>(name);
         engine.m_objectMenuEntryData.m_objectBubbleVFX = ObjectBubble.ObjectBubbleVFX.Engine;
-        engine.transform.localScale = Vector3.one * 0.15f;
-        BoxCollider body = engine.gameObject.AddComponent<BoxCollider>();
-        body.size = new Vector3(0.6f, 1f, 0.6f);
-        body.center = new Vector3(0f, 0.5f, 0f);
-        engine.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(name);
+        Body(engine, new Vector3(0.09f, 0.15f, 0.09f));
         engine.gameObject.AddComponent<Animator>();
-        engine.gameObject.AddComponent<Pinnable>();
-        engine.m_pinnedObjectAttachPos = Make.New<Transform>("AttachPos", engine.transform, new Vector3(0f, 1f, 0f));
+        engine.m_pinnedObjectAttachPos = Make.New<Transform>("AttachPos", engine.transform, new Vector3(0f, 0.15f, 0f));
         ParticleSystem thruster = Make.New<ParticleSystem>("Thruster", engine.transform, new Vector3(0f, 0f, 0f));
         thruster.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
         ParticleSystem.EmissionModule emission = thruster.emission;
@@ -119,7 +113,7 @@ public static partial class Prefabs
         engine.m_unlockId = unlockId;
         engine.m_craterPrefab = crater;
         engine.m_explosionVFXPrefab = explosion;
-        engine.m_textBubble = Bubble(name + "TextBubble", engine.transform, new Vector3(0f, 1.6f, 0f), "...");
+        engine.m_textBubble = Bubble(name + "TextBubble", engine.transform, new Vector3(0f, 0.24f, 0f), "...", 0.15f);
         engine.m_helpTextBubbleTexture = Make.Texture("Help me!");
         engine.m_helpTranslationTerm = "";
         engine.m_firstMeetingTextBubbles = EngineLines("Hello! I'm the " + name + ".", "I can fly, you know.", "Take me along!");
@@ -130,7 +124,7 @@ public static partial class Prefabs
         engine.m_groupAfterCrashTranslationTerms = new string[] { "", "" };
         engine.m_personHintTexture = Make.Texture("I need a rider!");
         engine.m_personHintObjectMenuEntryData = s_person.m_objectMenuEntryData;
-        engine.m_hintOffset = new Vector3(0f, 0.3f, 0f);
+        engine.m_hintOffset = new Vector3(0f, 0.045f, 0f);
 
         ContextMenuEntryData launch = new ContextMenuEntryData();
         launch.m_label = "Launch";

@@ -34,7 +34,7 @@ public static partial class Prefabs
         {
             s_person.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         }
-        s_person.m_poopSpawnPos.localPosition = new Vector3(0f, 0.5f, -0.5f);
+        s_person.m_poopSpawnPos.localPosition = new Vector3(0f, 0.05f, -0.05f);
         s_person.m_poopPrefabs = new GameObject[7];
         for (int i = 0; i < 7; i++)
         {
@@ -42,13 +42,10 @@ public static partial class Prefabs
         }
     }
 
-    /// <summary>The world object's collider (a box standing on its pivot), renderer and placement.</summary>
+    /// <summary>The world object's collider (a box standing on its pivot), model and placement.</summary>
     static T Body<T>(T obj, Vector3 size) where T : BaseWorldObject
     {
-        BoxCollider box = obj.gameObject.AddComponent<BoxCollider>();
-        box.size = size;
-        box.center = new Vector3(0f, size.y * 0.5f, 0f);
-        obj.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(obj.name);
+        Model(obj.name + "Model", obj.transform, size, StandingBox(obj, size).center);
         obj.gameObject.AddComponent<Pinnable>();
         return obj;
     }
@@ -98,21 +95,20 @@ public static partial class Prefabs
     static void BuildHouse()
     {
         House house = World<House>("House");
-        house.transform.localScale = Vector3.one * 0.2f;
-        Body(house, Vector3.one);
+        Body(house, Vector3.one * 0.2f);
         house.gameObject.AddComponent<Animator>();
         house.m_category = ObjectBubbleSpawnOrderData.Category.House;
         house.m_path = new Transform[]
         {
-            Make.New<Transform>("HousePathDoor", house.transform, new Vector3(0f, 0f, 0.6f)),
+            Make.New<Transform>("HousePathDoor", house.transform, new Vector3(0f, 0f, 0.12f)),
             Make.New<Transform>("HousePathInside", house.transform, new Vector3(0f, 0f, 0f)),
         };
-        house.m_personJoint = Make.New<Transform>("HousePersonJoint", house.transform, new Vector3(0f, 0.2f, 0f));
-        house.m_objectSpawnPos = Make.New<Transform>("HouseObjectSpawnPos", house.transform, new Vector3(0f, 1.5f, 0f));
-        house.m_pinnedObjectAttachPos = Make.New<Transform>("HouseRoof", house.transform, new Vector3(0f, 1f, 0f));
-        house.m_dungeonStart = Make.New<Transform>("DungeonStart", house.transform, new Vector3(0f, 0f, 0.8f));
-        house.m_keyHoldPos = Make.New<Transform>("KeyHoldPos", house.transform, new Vector3(0f, 0.5f, 0.55f));
-        house.m_keyHoldPos.localScale = Vector3.one * 5f;
+        house.m_personJoint = Make.New<Transform>("HousePersonJoint", house.transform, new Vector3(0f, 0.04f, 0f));
+        house.m_personJoint.localScale = Vector3.one * 0.1f; // the house sizes its occupant 10 in here: he stays at size 1
+        house.m_objectSpawnPos = Make.New<Transform>("HouseObjectSpawnPos", house.transform, new Vector3(0f, 0.3f, 0f));
+        house.m_pinnedObjectAttachPos = Make.New<Transform>("HouseRoof", house.transform, new Vector3(0f, 0.2f, 0f));
+        house.m_dungeonStart = Make.New<Transform>("DungeonStart", house.transform, new Vector3(0f, 0f, 0.16f));
+        house.m_keyHoldPos = Make.New<Transform>("KeyHoldPos", house.transform, new Vector3(0f, 0.1f, 0.11f));
         house.m_keyHoleSparkles = Vfx("KeyHoleSparkles", 0f);
         house.m_keyHoleSparkles.transform.SetParent(house.m_keyHoldPos, false);
         house.m_keyHoleSparkles.SetActive(false);

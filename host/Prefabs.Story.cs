@@ -11,9 +11,10 @@ public static partial class Prefabs
     static partial void BuildStoryPrefabs()
     {
         s_pebble = World<BaseWorldObject>("Pebble");
-        s_pebble.transform.localScale = Vector3.one * 0.05f;
-        s_pebble.gameObject.AddComponent<SphereCollider>().center = new Vector3(0f, 0.5f, 0f);
-        s_pebble.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material("Pebble");
+        SphereCollider body = s_pebble.gameObject.AddComponent<SphereCollider>();
+        body.radius = 0.025f;
+        body.center = new Vector3(0f, 0.025f, 0f);
+        Model("PebbleModel", s_pebble.transform, Vector3.one * 0.05f, body.center);
         PersonInterestData interest = s_pebble.gameObject.AddComponent<PersonInterestData>();
         interest.m_canBePickedUp = true;
         interest.m_textBubbleTexture = Make.Texture("A pebble!");
@@ -42,7 +43,7 @@ public static partial class Prefabs
         WanderState wander = State<WanderState>("StoryWander", daylight.gameObject);
         TeleportPersonState home = State<TeleportPersonState>("StoryPersonHome", wander.gameObject);
         home.m_targetObjectData = s_firstHouse.m_objectMenuEntryData;
-        home.m_offset = new Vector3(0f, 0f, 2f);
+        home.m_offset = new Vector3(0f, 0f, 0.4f);
         home.m_teleportDelay = 3f;
         home.m_shouldTeleportThreshold = 0.3f;
         HideTextBubbleState hideDig = State<HideTextBubbleState>("StoryHideDigHere", home.gameObject);
@@ -53,12 +54,12 @@ public static partial class Prefabs
         circle.m_showInterest = false;
         ShowTextBubbleState digHere = State<ShowTextBubbleState>("StoryDigHere", circle.gameObject);
         digHere.m_targetObjectId = -1;
-        digHere.m_textBubbleOffset = new Vector3(0f, 1f, 0f);
+        digHere.m_textBubbleOffset = new Vector3(0f, 0.2f, 0f);
         digHere.m_textBubbleMaterial = new Material("Tap to dig!");
         SpawnObjectState spawnDig = State<SpawnObjectState>("StorySpawnDigPoint", digHere.gameObject);
         spawnDig.m_objectToSpawnPrefab = s_digPoint.gameObject;
         spawnDig.m_objectIdOverride = -1;
-        spawnDig.m_objectSpawnOffset = new Vector3(0f, 0f, 1f);
+        spawnDig.m_objectSpawnOffset = new Vector3(0f, 0f, 0.2f);
         SetHintState hint = State<SetHintState>("StoryHintDig", spawnDig.gameObject);
         hint.m_hintMaterial = new Material("Let's dig!");
         PersonScenarioTextBubbleState hello = State<PersonScenarioTextBubbleState>("StoryPersonHello", hint.gameObject);

@@ -152,30 +152,47 @@ public static partial class Prefabs
         return Say(text);
     }
 
-    /// <summary>A world-space text bubble; its default material is named after what its art shows.</summary>
-    static TextBubble Bubble(string name, Transform parent, Vector3 localPosition, string defaultText)
+    /// <summary>A world-space text bubble of that size; its default material is named after what its art shows.</summary>
+    static TextBubble Bubble(string name, Transform parent, Vector3 localPosition, string defaultText, float size = 1f)
     {
         TextBubble bubble = Make.New<TextBubble>(name, parent, localPosition);
+        bubble.transform.localScale = Vector3.one * size;
         bubble.m_renderer = Make.Renderer(defaultText, bubble.transform);
         bubble.gameObject.SetActive(false);
         return bubble;
     }
 
+    /// <summary>A box collider of that size standing on the pivot. A prefab's root keeps scale 1, the size that the game
+    /// takes for an object's own (the rays, bubbles and houses size it from there), so its size is in its parts.</summary>
+    static BoxCollider StandingBox(Component obj, Vector3 size)
+    {
+        BoxCollider box = obj.gameObject.AddComponent<BoxCollider>();
+        box.size = size;
+        box.center = new Vector3(0f, size.y * 0.5f, 0f);
+        return box;
+    }
+
+    /// <summary>A model of the object at its size: a child renderer (a blank material of its name) filling that box.</summary>
+    static MeshRenderer Model(string name, Transform parent, Vector3 size, Vector3 center)
+    {
+        MeshRenderer model = Make.Renderer(name, parent);
+        model.transform.localPosition = center;
+        model.transform.localScale = size;
+        return model;
+    }
+
     static BasePerson BuildPerson()
     {
         BasePerson person = World<BasePerson>("Person");
-        person.transform.localScale = Vector3.one * 0.1f;
-        person.m_moveSpeed = 1f;
+        person.m_moveSpeed = 0.1f;
         person.gameObject.AddComponent<Animator>();
-        BoxCollider body = person.gameObject.AddComponent<BoxCollider>();
-        body.size = new Vector3(0.5f, 1f, 0.5f);
-        body.center = new Vector3(0f, 0.5f, 0f);
+        StandingBox(person, new Vector3(0.05f, 0.1f, 0.05f));
         person.gameObject.AddComponent<Pinnable>();
-        person.m_textBubble = Bubble("PersonTextBubble", person.transform, new Vector3(0f, 2f, 0f), "...");
+        person.m_textBubble = Bubble("PersonTextBubble", person.transform, new Vector3(0f, 0.2f, 0f), "...", 0.1f);
         person.m_scanningGearAnimator = Make.New<Animator>("ScanningGear", person.transform);
         person.m_fishingRodAnimator = Make.New<Animator>("FishingRod", person.transform);
         person.m_poopSpawnPos = Make.New<Transform>("PoopSpawnPos", person.transform);
-        person.m_pinnedObjectAttachPos = Make.New<Transform>("Head", person.transform, new Vector3(0f, 1.2f, 0f));
+        person.m_pinnedObjectAttachPos = Make.New<Transform>("Head", person.transform, new Vector3(0f, 0.12f, 0f));
         person.m_movementVFX = new ParticleSystem[0];
         person.m_poopPrefabs = new GameObject[0];
         person.m_textBubbleHiTexture = Make.Texture("Hi!");
@@ -191,21 +208,18 @@ public static partial class Prefabs
     static FirstHouse BuildFirstHouse()
     {
         FirstHouse house = World<FirstHouse>("FirstHouse");
-        house.transform.localScale = Vector3.one * 0.2f;
         house.gameObject.AddComponent<Animator>();
-        BoxCollider body = house.gameObject.AddComponent<BoxCollider>();
-        body.center = new Vector3(0f, 0.5f, 0f);
-        house.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material("FirstHouse");
-        house.gameObject.AddComponent<Pinnable>();
+        Body(house, Vector3.one * 0.2f);
         house.m_path = new Transform[]
         {
-            Make.New<Transform>("PathDoor", house.transform, new Vector3(0f, 0f, 0.6f)),
+            Make.New<Transform>("PathDoor", house.transform, new Vector3(0f, 0f, 0.12f)),
             Make.New<Transform>("PathInside", house.transform, new Vector3(0f, 0f, 0f)),
         };
-        house.m_personJoint = Make.New<Transform>("PersonJoint", house.transform, new Vector3(0f, 0.2f, 0f));
-        house.m_leaveDest = Make.New<Transform>("LeaveDest", house.transform, new Vector3(0f, 0f, 2f));
-        house.m_objectSpawnPos = Make.New<Transform>("ObjectSpawnPos", house.transform, new Vector3(0f, 1.5f, 0f));
-        house.m_textBubble = Bubble("HouseTextBubble", house.transform, new Vector3(0f, 1.5f, 0f), "Come closer!");
+        house.m_personJoint = Make.New<Transform>("PersonJoint", house.transform, new Vector3(0f, 0.04f, 0f));
+        house.m_personJoint.localScale = Vector3.one * 0.1f; // the house sizes its occupant 10 in here: he stays at size 1
+        house.m_leaveDest = Make.New<Transform>("LeaveDest", house.transform, new Vector3(0f, 0f, 0.4f));
+        house.m_objectSpawnPos = Make.New<Transform>("ObjectSpawnPos", house.transform, new Vector3(0f, 0.3f, 0f));
+        house.m_textBubble = Bubble("HouseTextBubble", house.transform, new Vector3(0f, 0.3f, 0f), "Come closer!", 0.2f);
         house.m_initialOccupyingObjectPrefab = s_person.gameObject;
         return house;
     }
@@ -214,10 +228,10 @@ public static partial class Prefabs
     {
         ObjectBubble bubble = World<ObjectBubble>("ObjectBubble", false);
         bubble.m_canBeManipulated = false;
-        bubble.transform.localScale = Vector3.one * 0.15f;
-        bubble.gameObject.AddComponent<SphereCollider>();
+        bubble.gameObject.AddComponent<SphereCollider>().radius = 0.075f;
         bubble.m_spin = bubble.gameObject.AddComponent<Spin>();
         bubble.m_textMesh = Make.New<Text>("ObjectBubbleText", bubble.transform);
+        bubble.m_textMesh.transform.localScale = Vector3.one * 0.15f;
         return bubble;
     }
 
@@ -226,16 +240,14 @@ public static partial class Prefabs
         DigPoint digPoint = World<DigPoint>("DigPoint");
         s_worldEntries.Remove(digPoint.m_objectMenuEntryData);
         digPoint.m_canBeManipulated = false;
-        digPoint.transform.localScale = Vector3.one * 0.2f;
-        BoxCollider body = digPoint.gameObject.AddComponent<BoxCollider>();
-        body.size = new Vector3(1f, 0.1f, 1f);
+        digPoint.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.02f, 0.2f);
         digPoint.m_category = ObjectBubbleSpawnOrderData.Category.DigPoint;
-        digPoint.m_objectSpawnPos = Make.New<Transform>("ObjectSpawnPos", digPoint.transform, new Vector3(0f, 1f, 0f));
+        digPoint.m_objectSpawnPos = Make.New<Transform>("ObjectSpawnPos", digPoint.transform, new Vector3(0f, 0.2f, 0f));
         digPoint.m_digVFXPrefab = Vfx("DigVFX");
         digPoint.m_digFrames = new GameObject[3];
         for (int i = 0; i < 3; i++)
         {
-            digPoint.m_digFrames[i] = Make.Renderer("DigFrame" + i, digPoint.transform).gameObject;
+            digPoint.m_digFrames[i] = Model("DigFrame" + i, digPoint.transform, Vector3.one * 0.2f, Vector3.zero).gameObject;
         }
         return digPoint;
     }

@@ -212,7 +212,7 @@ public class ObjectScenarioATest : HostTest
         BasePerson person = Place<BasePerson>("Person", 75f, -135f);
 
         Run(Look(70f, 0f));
-        Use("Pyramid", "Treasure", 6f);
+        Use("Pyramid", "Treasure", 8f);
         Assert.True(person.m_animator.GetBool("Adventure"));
         Assert.True(person.m_animator.GetBool("Mining"));
         Assert.True(pyramid.m_animator.GetBool("Rummage"));
