@@ -34,12 +34,11 @@ public static partial class Prefabs
         s_categorySpawnOrders.Add(SpawnOrder(ObjectBubbleSpawnOrderData.Category.UFO, s_saucer.m_objectMenuEntryData));
     }
 
-    /// <summary>A root with a box collider (centre raised by half its height) that the player can place.</summary>
-    static T Placeable<T>(string name, float scale, bool physics = false) where T : Component
+    /// <summary>A root with a box collider of that size (centre raised by half its height) that the player can place.</summary>
+    static T Placeable<T>(string name, float size, bool physics = false) where T : Component
     {
         T c = World<T>(name);
-        c.transform.localScale = Vector3.one * scale;
-        c.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+        StandingBox(c, Vector3.one * size);
         c.gameObject.AddComponent<Pinnable>().m_isPurePhysicsObject = physics;
         if (physics)
         {
@@ -88,7 +87,7 @@ public static partial class Prefabs
         Refrigerator fridge = Placeable<Refrigerator>("Refrigerator", 0.2f);
         fridge.gameObject.AddComponent<Animator>();
         // the cold blows out of the door (the pivot's up is the fridge's forward)
-        fridge.m_resourceProducer = Producer("Cold", fridge.transform, new Vector3(0f, 0.5f, 0.6f), GameplayResourceType.Cold);
+        fridge.m_resourceProducer = Producer("Cold", fridge.transform, new Vector3(0f, 0.1f, 0.12f), GameplayResourceType.Cold);
         fridge.m_resourceProducer.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
         fridge.m_resourceProducer.m_autoAimDown = false;
         fridge.m_contextMenuEntries = new ContextMenuEntryData[] { Entry("Cold", fridge.ToggleOnOff) };
@@ -110,15 +109,16 @@ public static partial class Prefabs
     {
         // The cloud hangs off the surface it is put on; its pivot (on that surface) is inside its body.
         Cloud cloud = World<Cloud>("Cloud");
-        cloud.transform.localScale = Vector3.one * 0.2f;
-        cloud.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.45f, 0f);
+        BoxCollider body = cloud.gameObject.AddComponent<BoxCollider>();
+        body.size = Vector3.one * 0.2f;
+        body.center = new Vector3(0f, 0.09f, 0f);
         cloud.gameObject.AddComponent<Pinnable>();
-        cloud.m_cloudRenderer = Make.Renderer("CloudModel", cloud.transform);
+        cloud.m_cloudRenderer = Model("CloudModel", cloud.transform, Vector3.one * 0.2f, Vector3.zero);
         cloud.m_springBase = Make.New<Transform>("CloudSpringBase", cloud.transform);
         cloud.m_parentEntryData = cloud.m_objectMenuEntryData;
         cloud.m_snowManPrefab = snowMan.gameObject;
-        ParticleResourceProducer rain = Producer("Rain", cloud.transform, new Vector3(0f, 0.45f, 0f), GameplayResourceType.Water);
-        ParticleResourceProducer snow = Producer("Snow", cloud.transform, new Vector3(0f, 0.45f, 0f), GameplayResourceType.Snow);
+        ParticleResourceProducer rain = Producer("Rain", cloud.transform, body.center, GameplayResourceType.Water);
+        ParticleResourceProducer snow = Producer("Snow", cloud.transform, body.center, GameplayResourceType.Snow);
         rain.m_autoInit = snow.m_autoInit = false;
         cloud.m_contextMenuEntries = new ContextMenuEntryData[] { Entry("Rain", rain.ToggleOnOff, false), Entry("Snow", snow.ToggleOnOff, false) };
         cloud.m_cloudTypeDatas = new Cloud.CloudTypeData[]
@@ -146,7 +146,7 @@ public static partial class Prefabs
         Mushroom mushroom = Placeable<Mushroom>("Mushroom", 0.15f);
         mushroom.gameObject.AddComponent<Animator>().HostAddTransition("Open", "Mushroom_Open");
         mushroom.m_category = ObjectBubbleSpawnOrderData.Category.Mushroom;
-        mushroom.m_objectSpawnPos = Make.New<Transform>("MushroomBubblePos", mushroom.transform, new Vector3(0f, 2f, 0f));
+        mushroom.m_objectSpawnPos = Make.New<Transform>("MushroomBubblePos", mushroom.transform, new Vector3(0f, 0.3f, 0f));
         mushroom.m_growthData = Need(GameplayResourceType.Water, 10, s_cloud.m_objectMenuEntryData);
         mushroom.m_growthData.m_hintTexture = Make.Texture("Needs rain!");
         mushroom.m_contextMenuEntries = new ContextMenuEntryData[] { Entry("Water", mushroom.ToggleAttractResource) };
@@ -156,21 +156,20 @@ public static partial class Prefabs
     static UFO BuildUFO()
     {
         UFO ufo = World<UFO>("UFO");
-        ufo.transform.localScale = Vector3.one * 0.1f;
-        ufo.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 0.3f, 1f);
+        ufo.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.03f, 0.1f);
         ufo.gameObject.AddComponent<Pinnable>();
         // what is put on a UFO sits on its dome, apart from the top (which stays when it leaves)
-        ufo.m_pinnedObjectAttachPos = Make.New<Transform>("UFOAttachPos", ufo.transform, new Vector3(0f, 0.55f, 0f));
-        ufo.m_textBubble = Bubble("UFOTextBubble", ufo.transform, new Vector3(0f, 2.5f, 0f), "...");
+        ufo.m_pinnedObjectAttachPos = Make.New<Transform>("UFOAttachPos", ufo.transform, new Vector3(0f, 0.055f, 0f));
+        ufo.m_textBubble = Bubble("UFOTextBubble", ufo.transform, new Vector3(0f, 0.25f, 0f), "...", 0.1f);
         ufo.m_textBubble.m_subtitle = Make.New<Text>("UFOSubtitle", ufo.m_textBubble.transform);
         ufo.m_byeTextBubbleTexture = Make.Texture("Bye!");
-        UFOTop top = Part<UFOTop>("UFOTop", ufo.transform, new Vector3(0f, 0.35f, 0f));
-        top.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.4f, 0.6f);
+        UFOTop top = Part<UFOTop>("UFOTop", ufo.transform, new Vector3(0f, 0.035f, 0f));
+        top.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.06f, 0.04f, 0.06f);
         top.gameObject.AddComponent<Animator>().HostAddTransition("Open", "UFO Opened State");
         top.m_nudgeable = top.gameObject.AddComponent<Nudgeable>();
         top.m_ufo = ufo;
         top.m_category = ObjectBubbleSpawnOrderData.Category.UFO;
-        top.m_objectSpawnPos = Make.New<Transform>("UFOBubblePos", top.transform, new Vector3(0f, 1.5f, 0f));
+        top.m_objectSpawnPos = Make.New<Transform>("UFOBubblePos", top.transform, new Vector3(0f, 0.15f, 0f));
         ufo.m_ufoTop = top;
         return ufo;
     }
@@ -178,12 +177,11 @@ public static partial class Prefabs
     static Saucer BuildSaucer(UFO ufo)
     {
         Saucer saucer = World<Saucer>("Saucer");
-        saucer.transform.localScale = Vector3.one * 0.2f;
-        saucer.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 0.3f, 1f);
+        saucer.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.06f, 0.2f);
         saucer.gameObject.AddComponent<Pinnable>();
-        saucer.m_model = Make.Renderer("SaucerModel", saucer.transform).transform;
-        saucer.m_textBubble = Bubble("SaucerTextBubble", saucer.transform, new Vector3(0f, 1.5f, 0f), "...");
-        saucer.m_objectBubbleSpawnPos = Make.New<Transform>("SaucerBubblePos", saucer.transform, new Vector3(0f, 1.5f, 0f));
+        saucer.m_model = Model("SaucerModel", saucer.transform, Vector3.one * 0.2f, Vector3.zero).transform;
+        saucer.m_textBubble = Bubble("SaucerTextBubble", saucer.transform, new Vector3(0f, 0.3f, 0f), "...", 0.2f);
+        saucer.m_objectBubbleSpawnPos = Make.New<Transform>("SaucerBubblePos", saucer.transform, new Vector3(0f, 0.3f, 0f));
         saucer.m_ufoPrefabs = new GameObject[] { ufo.gameObject, ufo.gameObject, ufo.gameObject };
         saucer.m_ufoSpawnOffset = new Vector2(1.5f, 0.5f);
         saucer.m_ufoTextCycleTime = 2f;
@@ -207,7 +205,7 @@ public static partial class Prefabs
         BaseWorldObject flower = Placeable<BaseWorldObject>("Flower", 0.1f);
         flower.gameObject.AddComponent<Animator>();
         flower.gameObject.AddComponent<BoundsPositionUpdater>();
-        flower.gameObject.AddComponent<FlowerLookAtPlayer>().m_head = Make.New<Transform>("FlowerHead", flower.transform, new Vector3(0f, 1f, 0f));
+        flower.gameObject.AddComponent<FlowerLookAtPlayer>().m_head = Make.New<Transform>("FlowerHead", flower.transform, new Vector3(0f, 0.1f, 0f));
         return flower;
     }
 
@@ -215,13 +213,10 @@ public static partial class Prefabs
     {
         // A narrow base with its top up on the spring: the top throws the flowers around the base.
         ObjectSpawningSpringBase spring = World<ObjectSpawningSpringBase>("FlowerSpring");
-        spring.transform.localScale = Vector3.one * 0.2f;
-        BoxCollider foot = spring.gameObject.AddComponent<BoxCollider>();
-        foot.size = new Vector3(0.3f, 0.5f, 0.3f);
-        foot.center = new Vector3(0f, 0.25f, 0f);
+        StandingBox(spring, new Vector3(0.06f, 0.1f, 0.06f));
         spring.gameObject.AddComponent<Pinnable>();
-        spring.m_attachedWorldObj = Part<BaseWorldObject>("FlowerSpringTop", spring.transform, new Vector3(0f, 1.5f, 0f));
-        spring.m_attachedWorldObj.gameObject.AddComponent<BoxCollider>();
+        spring.m_attachedWorldObj = Part<BaseWorldObject>("FlowerSpringTop", spring.transform, new Vector3(0f, 0.3f, 0f));
+        spring.m_attachedWorldObj.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
         spring.m_objectPrefab = flower.gameObject;
     }
 
@@ -237,8 +232,7 @@ public static partial class Prefabs
     static BridgeEnd BridgeEnd(string name, Transform bridge, float x)
     {
         BridgeEnd end = Part<BridgeEnd>(name, bridge, new Vector3(x, 0f, 0f));
-        end.transform.localScale = Vector3.one * 0.08f;
-        end.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+        StandingBox(end, Vector3.one * 0.08f);
         end.gameObject.AddComponent<Pinnable>();
         return end;
     }
@@ -247,9 +241,9 @@ public static partial class Prefabs
     {
         // The plank turns about the fulcrum on top of the base; a tap on it gives it a push.
         BaseWorldObject seesaw = Placeable<BaseWorldObject>("Seesaw", 0.2f);
-        Transform fulcrum = Make.New<Transform>("SeesawFulcrum", seesaw.transform, new Vector3(0f, 1f, 0f));
+        Transform fulcrum = Make.New<Transform>("SeesawFulcrum", seesaw.transform, new Vector3(0f, 0.2f, 0f));
         SeesawPivot plank = Part<SeesawPivot>("SeesawPlank", fulcrum, Vector3.zero);
-        plank.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 0.2f, 1f);
+        plank.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.04f, 0.2f);
         plank.gameObject.AddComponent<Rigidbody>().useGravity = false;
         plank.gameObject.AddComponent<Nudgeable>().m_unparentOnNudge = false;
     }
@@ -261,8 +255,7 @@ public static partial class Prefabs
         faucet.m_onDestroyGameplayEventId = GameplayEventId.WaterOff;
 
         WaterSphere drop = World<WaterSphere>("WaterDrop");
-        drop.transform.localScale = Vector3.one * 0.05f;
-        drop.gameObject.AddComponent<SphereCollider>();
+        drop.gameObject.AddComponent<SphereCollider>().radius = 0.025f;
         drop.gameObject.AddComponent<Pinnable>().m_isPurePhysicsObject = true;
         drop.gameObject.AddComponent<Rigidbody>();
         drop.m_bounceAudioEvent = Make.Sound("Plop");
@@ -288,8 +281,8 @@ public static partial class Prefabs
     {
         // Two cans on a string: the second comes along on the first; deleting either deletes both.
         BaseWorldObject can = Placeable<BaseWorldObject>("TinCanPhone", 0.08f);
-        BaseWorldObject other = Part<BaseWorldObject>("TinCanPartner", can.transform, new Vector3(2f, 0f, 0f));
-        other.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+        BaseWorldObject other = Part<BaseWorldObject>("TinCanPartner", can.transform, new Vector3(0.16f, 0f, 0f));
+        StandingBox(other, Vector3.one * 0.08f);
         other.gameObject.AddComponent<Pinnable>();
         can.gameObject.AddComponent<LinkedObject>().m_partner = other.gameObject;
         other.gameObject.AddComponent<LinkedObject>().m_partner = can.gameObject;

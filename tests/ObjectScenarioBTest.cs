@@ -355,7 +355,7 @@ public class ObjectScenarioBTest : HostTest
         StartSandbox();
         Place("Seesaw", "0 1.5 -1 60 0");
         SeesawPivot plank = BaseWorldObject.FindWorldObjectsOfType<SeesawPivot>()[0];
-        Tap(Camera.main.WorldToScreenPoint(plank.transform.TransformPoint(new Vector3(1.5f, 0f, 0f))));
+        Tap(Camera.main.WorldToScreenPoint(plank.transform.TransformPoint(new Vector3(0.3f, 0f, 0f))));
         Play("wait 0.5");
         Vector3 angles = plank.transform.localEulerAngles;
         Assert.NotEqual(0f, angles.z, 1);
@@ -398,7 +398,7 @@ public class ObjectScenarioBTest : HostTest
         Place("WaterDrop", "0 1.5 -1 60 0");
         WaterSphere drop = Placed<WaterSphere>();
         Play("wait 2");
-        Assert.InRange(drop.transform.localScale.x, 0.01f, 0.035f);
+        Assert.InRange(drop.transform.localScale.x, 0.2f, 0.7f);
         Play("wait 3");
         Assert.Null(Placed<WaterSphere>());
     }
