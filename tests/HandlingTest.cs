@@ -411,6 +411,16 @@ public class HandlingTest : HostTest
     }
 
     [Fact]
+    public void TheRaysGrowAnObjectBuiltSmallFromItsOwnSizeOne()
+    {
+        StartSandbox();
+        Run("tap " + Entry("FirstHouse"), "wait 1");
+        Assert.Equal(1f, Obj("FirstHouse").transform.localScale.x);
+        Run("press " + Spot("GrowButton"), "wait 1", "release", "wait 1");
+        Assert.InRange(Obj("FirstHouse").transform.localScale.x, 1.2f, 1.6f);
+    }
+
+    [Fact]
     public void SizesStayWithinTheLimits()
     {
         StartSandbox();
