@@ -161,7 +161,11 @@ public class AreaDescriptionLoadingOverlay : SequenceOverlay, ISaveManagerUI
         }
         else
         {
-            card.Save.DeleteAreaDescription();
+            // the area description goes with the last save of its room
+            if (!m_saveCards.Exists(other => other.Save.m_areaDescriptionUUID == card.Save.m_areaDescriptionUUID))
+            {
+                card.Save.DeleteAreaDescription();
+            }
             SaveLoadUtility.DeleteSave(card.Save.m_worldName, string.Empty);
         }
         Object.Destroy(card.gameObject);

@@ -42,14 +42,14 @@ public class SaveLoadTest : HostTest
         }
     }
 
-    /// <summary>Taps the named button of the (auto-save or named) save card in the load list.</summary>
-    void TapCardButton(bool autoSave, string button)
+    /// <summary>Taps the named button of the (auto-save or named) save card in the load list, of that world if named.</summary>
+    void TapCardButton(bool autoSave, string button, string worldName = null)
     {
         foreach (GameSaveCard card in Object.FindObjectsOfType<GameSaveCard>())
         {
             foreach (BaseButton b in card.GetComponentsInChildren<BaseButton>())
             {
-                if (card.Save.m_isAutoSave == autoSave && b.name == button)
+                if (card.Save.m_isAutoSave == autoSave && b.name == button && (worldName == null || card.Save.m_worldName == worldName))
                 {
                     Tap(b.transform);
                 }
@@ -215,6 +215,26 @@ public class SaveLoadTest : HostTest
         Assert.Contains("No saved woorlds", Run("click DeleteAllSavesButton", "wait 0.5", "screen"));
         Assert.Null(SaveLoadUtility.GetAllKeys());
         Assert.Empty(Tango.AreaDescription.GetList());
+    }
+
+    [Fact]
+    public void DeletingOneSaveOfARoomLeavesTheOthersLoadable()
+    {
+        StartGame();
+        TangoWoorldSaveData garden = Save("Garden", "Garden", false);
+        TangoWoorldSaveData yard = new TangoWoorldSaveData();
+        yard.m_worldName = "Yard";
+        yard.m_areaDescriptionUUID = garden.m_areaDescriptionUUID;
+        SaveLoadUtility.SaveData("Yard", yard);
+        Run("click LoadGameButton", "wait 2");
+        TapCardButton(false, "DeleteSaveButton", "Garden");
+        TapCardButton(false, "DeleteSaveYesButton", "Garden");
+        Assert.False(SaveLoadUtility.KeyExists("Garden"));
+        Assert.NotNull(Tango.AreaDescription.ForUUID(yard.m_areaDescriptionUUID));
+
+        TapCardButton(false, "LoadSaveButton", "Yard");
+        Assert.DoesNotContain("Error", Run("wait 3"));
+        Assert.True(Game.Instance.GameStarted);
     }
 
     [Fact]
