@@ -366,6 +366,12 @@ public class MagicHand : MonoBehaviour
     /// <param name="delay">Seconds to wait before moving</param>
     public void MoveObjectToHoldingPosition(System.Action onComplete = null, bool instant = false, float delay = 0)
     {
+        // A running placement or reach for the target ends on its own (put down, or brought to the hold pose): not cut short
+        if (m_isAnimating && m_target != null && (m_hasPlacementRay || !m_targetIsHeld))
+        {
+            return;
+        }
+
         m_isStowed = false;
         if (m_target != null && !m_targetIsHeld)
         {

@@ -490,4 +490,30 @@ public class HandlingTest : HostTest
         Assert.Equal(2, held.Id);
         Assert.Equal(UIManager.Instance.m_inventory.m_magicHand.m_targetParentPos, held.transform.parent);
     }
+
+    [Fact]
+    public void ARecallWhileTheCentreHandHoldsAnObjectPutsThatObjectDown()
+    {
+        StartSandbox();
+        Run("tap " + Entry("Rock"), "wait 1");
+        Vector3 spot = Obj("Rock").transform.position;
+        MagicHand hand = UIManager.Instance.m_inventory.m_magicHand;
+        for (int i = 0; i < 2; i++)
+        {
+            Run("click MenuButton", "wait 1", "click CollectionButton", "wait 2");
+            foreach (CollectionEntry entry in Object.FindObjectsOfType<CollectionEntry>())
+            {
+                if (entry.m_label.text == "Rock")
+                {
+                    Run("tap " + At(entry.transform.position), "wait 2");
+                }
+            }
+        }
+
+        BaseWorldObject rock = Obj("Rock");
+        Assert.Null(hand.Target);
+        Assert.Null(rock.transform.parent);
+        Assert.True(rock.HasBeenPlaced);
+        Assert.InRange(Vector3.Distance(rock.transform.position, spot), 0f, 0.05f);
+    }
 }
