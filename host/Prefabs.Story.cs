@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Issue 14, the person and the story: a pebble, a small object the person takes an interest in and picks up onto his
-/// head, and the story chain of scenario states, the plainest that passes through every state class.
+/// head, the rock he puts it down on, and the story chain of scenario states, the plainest that passes through every state class.
 /// </summary>
 public static partial class Prefabs
 {
@@ -21,6 +21,10 @@ public static partial class Prefabs
         interest.m_alwaysUseTextBubbleTexture = true;
         interest.m_doFlip = false;
         s_digPoint.m_canBeManipulated = false; // dug by taps, not handled (a tap would open its context menu)
+
+        // The rock is what the person puts a carried thing down on, on its top.
+        s_rock.gameObject.AddComponent<PersonInterestData>().m_canHaveObjectsPutOn = true;
+        s_rock.m_pinnedObjectAttachPos = Make.New<Transform>("RockTop", s_rock.transform, new Vector3(0f, 0.1f, 0f));
     }
 
     static T State<T>(string name, GameObject next) where T : BaseScenarioState
@@ -30,10 +34,11 @@ public static partial class Prefabs
         return state;
     }
 
-    /// <summary>The story, last state first: the first house is pulsed in the inventory and placed; once the camera comes
-    /// near, the person walks out (picking the house up again goes back to waiting for it), greets, digs up the first dig
-    /// point with the player, runs home, wanders; then the intro is complete and dig points come. Checkpoints: the start
-    /// and the intro's end.</summary>
+    /// <summary>The story, last state first: a start (a second for the inventory, reset after the story and built again when the HUD first shows) pulses the
+    /// first house in the inventory, which is then placed; once the camera comes near, the person walks out (picking the
+    /// house up again goes back to waiting for it), greets, digs up the first dig point with the player, runs home, wanders;
+    /// then the intro is complete and dig points come. Checkpoints: the start, the greeting (the person is out of the house
+    /// for good) and the intro's end.</summary>
     static GameObject BuildStoryStates()
     {
         IntroCompleteState done = State<IntroCompleteState>("StoryIntroComplete", null);
@@ -63,6 +68,7 @@ public static partial class Prefabs
         SetHintState hint = State<SetHintState>("StoryHintDig", spawnDig.gameObject);
         hint.m_hintMaterial = new Material("Let's dig!");
         PersonScenarioTextBubbleState hello = State<PersonScenarioTextBubbleState>("StoryPersonHello", hint.gameObject);
+        hello.m_isSaveCheckPoint = true;
         hello.m_data = Line("Thanks for my house!");
         hello.m_data.m_lookAtPlayer = true;
         hello.m_completionDelay = 3f;
@@ -79,7 +85,9 @@ public static partial class Prefabs
         waitLeft.m_altOnCompleteStatePrefab = waitPlaced.gameObject;
         PulseObjectMenuEntryState pulse = State<PulseObjectMenuEntryState>("StoryPulseFirstHouse", waitPlaced.gameObject);
         pulse.m_objectMenuEntryDatas = new ObjectMenuEntryData[] { s_firstHouse.m_objectMenuEntryData };
-        pulse.m_isSaveCheckPoint = true;
-        return pulse.gameObject;
+        HideTextBubbleState start = State<HideTextBubbleState>("StoryStart", pulse.gameObject);
+        start.m_isSaveCheckPoint = true;
+        start.m_completionDelay = 1f;
+        return start.gameObject;
     }
 }

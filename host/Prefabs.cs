@@ -74,7 +74,13 @@ public static partial class Prefabs
 
             s_storyInventoryData = MenuData("StoryInventory", s_firstHouse.m_objectMenuEntryData);
             s_allObjectsData = MenuData("AllObjects", s_worldEntries.ToArray());
-            s_randomSpawnOrderData = SpawnOrder(ObjectBubbleSpawnOrderData.Category.Unassigned, s_firstHouse.m_objectMenuEntryData);
+            // The random fallback holds what starts the scenarios; the scenarios' own bubbles hold what no other category gives.
+            s_randomSpawnOrderData = SpawnOrder(ObjectBubbleSpawnOrderData.Category.Unassigned, Entries("FirstHouse", "Person", "House", "Key",
+                "Pyramid", "WateringCan", "Sun", "Moon", "Cup", "Toilet", "Donut", "Cloud"));
+            s_categorySpawnOrders.Add(SpawnOrder(ObjectBubbleSpawnOrderData.Category.House, Entries("Rock", "Pebble", "Bridge", "Seesaw", "TinCanPhone")));
+            s_categorySpawnOrders.Add(SpawnOrder(ObjectBubbleSpawnOrderData.Category.Pyramid, Entries("Flower", "FlowerSpring", "NightLamp", "Balloon")));
+            s_categorySpawnOrders.Add(SpawnOrder(ObjectBubbleSpawnOrderData.Category.Cup, Entries("RubberDuck", "Faucet", "WaterDrop")));
+            s_categorySpawnOrders.Add(SpawnOrder(ObjectBubbleSpawnOrderData.Category.Toilet, Entries("Poop", "UFO", "SnowMan")));
             s_categorySpawnOrders.Insert(0, SpawnOrder(ObjectBubbleSpawnOrderData.Category.DigPoint, s_sprout.m_objectMenuEntryData, s_sunflowerSprout.m_objectMenuEntryData, s_engines[0].m_objectMenuEntryData));
             s_spawnOrderDatas = s_categorySpawnOrders.ToArray();
 
@@ -257,6 +263,12 @@ public static partial class Prefabs
         ObjectMenuData data = Make.Data<ObjectMenuData>(name);
         data.m_entries = entries;
         return data;
+    }
+
+    /// <summary>The registered world objects' menu entries of those names.</summary>
+    static ObjectMenuEntryData[] Entries(params string[] names)
+    {
+        return System.Array.ConvertAll(names, name => s_worldEntries.Find(entry => entry.m_displayName == name));
     }
 
     static ObjectBubbleSpawnOrderData SpawnOrder(ObjectBubbleSpawnOrderData.Category category, params ObjectMenuEntryData[] order)

@@ -128,14 +128,14 @@ public class BubbleTest : HostTest
         Assert.Equal(Prefabs.s_sprout.m_objectMenuEntryData, first.m_entryData);
         Assert.Equal(Prefabs.s_sunflowerSprout.m_objectMenuEntryData, second.m_entryData);
         Assert.Equal(Prefabs.s_engines[0].m_objectMenuEntryData, engine.m_entryData);
-        Assert.Equal(Prefabs.s_firstHouse.m_objectMenuEntryData, third.m_entryData);
+        Assert.Contains(third.m_entryData, Prefabs.s_randomSpawnOrderData.m_spawnOrder);
         Assert.True(Game.Instance.ObjectBubbleCategoryFullySpawned(ObjectBubbleSpawnOrderData.Category.DigPoint));
         // Collected as a tap on each does (several bubbles stand in view; the first test taps through the screen).
         first.OnTap(first.transform.position);
         third.OnTap(third.transform.position);
         Run("wait 6");
         Assert.Equal(new[] { TrackerState.Collected, TrackerState.Spawned, TrackerState.Spawned }, DigPointTracker().States);
-        Assert.Contains("FirstHouse x1", Run("screen"));
+        Assert.Contains(third.m_entryData.m_displayName + " x1", Run("screen"));
     }
 
     /// <summary>No more than m_maxDigPoints at once; a second game in the same run digs again and its inventory starts

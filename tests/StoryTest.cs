@@ -54,7 +54,7 @@ public class StoryTest : HostTest
         PlaceFirstHouse();
         Assert.Equal("StoryWaitPersonLeft", State());
         Assert.Contains("MenuButton \"Go near the house!\"", Run("wait 2", "screen"));
-        Assert.Equal("StoryPulseFirstHouse", CheckPoint());
+        Assert.Equal("StoryStart", CheckPoint());
 
         // The door opens as the camera comes near; he walks out along the path and thanks the player.
         Run("look 0 0.1 0.75 20 0");
@@ -82,6 +82,25 @@ public class StoryTest : HostTest
         Assert.Equal("StoryIntroComplete", CheckPoint());
         Assert.True(Person.m_canBeSelected && Person.m_shouldAutoWander);
         Assert.Equal("FirstHouse(Clone)", Person.InterestTarget.name);
+    }
+
+    [Fact]
+    public void ASaveMadeAfterThePersonLeftReloadsIntoAnIntroThatEnds()
+    {
+        StartStory();
+        // The first house pulses in the new game's inventory.
+        Assert.True(LeanTween.isTweening(UIManager.Instance.m_inventory.InventoryEntries[Prefabs.s_firstHouse.m_objectMenuEntryData.m_prefabId].gameObject));
+        Run("click FirstHouse", "wait 2", "look 0 0.1 0.75 20 0");
+        WaitFor(() => State() == "StoryPersonHello", 15);
+        Assert.Equal("StoryPersonHello", CheckPoint());
+
+        // The app goes to the background (an auto-save) and comes back (the save is loaded): the intro goes on to its end.
+        Run("wait 4", "pause", "resume", "wait 3", "look 0 1.2 -0.3 50 0");
+        Assert.True(Game.Instance.GameStarted);
+        WaitFor(() => State() == "StoryWaitFirstBubble", 20);
+        Run(LookAt(UnityEngine.Object.FindObjectOfType<DigPoint>().transform.position), "click DigPoint", "wait 1", "click DigPoint", "wait 6");
+        Assert.Equal("none", State());
+        Assert.Equal("StoryIntroComplete", CheckPoint());
     }
 
     BaseWorldObject Pebble { get { return BaseWorldObject.FindWorldObjectsOfType<BaseWorldObject>().Find(o => o.name == "Pebble(Clone)"); } }
