@@ -86,7 +86,7 @@ public static partial class Prefabs
             Spawn(snowman, ShooterPreBossState.EnemySpawnDescription.PlacementMethod.RandomCameraRayGround),
             Spawn(ufo, ShooterPreBossState.EnemySpawnDescription.PlacementMethod.RandomCameraRayFloating),
         };
-        wave.m_numEnemiesToDefeat = 6; // the cloud splits in two
+        wave.m_numEnemiesToDefeat = 7; // the five, and the two mini clouds the cloud splits into
         s_shooterWaveState = wave.gameObject;
 
         ShooterWaitForPlayerToEnterTitanState titan = World<ShooterWaitForPlayerToEnterTitanState>("ShooterEnterTitan", false);

@@ -142,10 +142,16 @@ public class DamageTinter : MonoBehaviour
     }
 
     /// <summary>
-    /// Gives back the healed amount (an int payload), up to full health.
+    /// Gives back the healed amount (an int payload), up to full health. A dead player stays dead while the lose overlay
+    /// is up: only its Retry (which closes it) heals him.
     /// </summary>
     protected void OnPlayerHealed(object data)
     {
+        if (m_health <= 0 && UIManager.Instance != null && UIManager.Instance.CurrentOverlay == UIManager.Instance.m_shooterLoseOverlay)
+        {
+            return;
+        }
+
         int amount = data is int ? (int)data : m_maxHealth;
         m_health = Mathf.Min(m_maxHealth, m_health + amount);
         ShowHealth();

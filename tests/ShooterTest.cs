@@ -167,6 +167,14 @@ public class ShooterTest : HostTest
         Assert.Equal(0, Health);
         Assert.Equal(1, deaths);
         Assert.True(UIManager.Instance.m_shooterLoseOverlay.IsShown);
+        // Dead, he stays dead (a boss's heal, a hit) until Retry heals him.
+        Dispatch(GameplayEventId.PlayerHealed, 10);
+        Dispatch(GameplayEventId.PlayerDamaged, 1);
+        Assert.Equal(0, Health);
+        Assert.Equal(1, deaths);
+        Run("click ShooterRetryButton", "wait 1");
+        Assert.Equal(10, Health);
+        Dispatch(GameplayEventId.PlayerDamaged, 1);
         Dispatch(GameplayEventId.PlayerMechStarted, null);
         Assert.Equal(10, Health);
     }
