@@ -180,15 +180,19 @@ public static class MainUIScene
         OnLocalize(menu, menu.OnLocalizationChange);
         s_ui.m_menuButton = menu;
 
-        GameplayRecorder recorder = Make.UI<GameplayRecorder>("GameplayRecorder", s_canvas, 860f, 440f, 200f, 120f);
+        // The recorder's button in the top right corner; its other controls and preview in the top row's free places. It
+        // turns with the HUD.
+        Transform recorderGroup = Make.Group("GameplayRecorderGroup", s_canvas, 0f, 0f, Screen.width, Screen.height).transform;
+        recorderGroup.gameObject.AddComponent<UIOrientationSwapper>();
+        GameplayRecorder recorder = Make.UI<GameplayRecorder>("GameplayRecorder", recorderGroup, 860f, 440f, 200f, 120f);
         Transform r = recorder.transform;
         recorder.m_recordButton = Make.UI<Image>("RecordButton", r, 0f, 0f, 100f, 100f);
         recorder.m_recordTimeLabel = Make.Label("RecordTime", r, 0f, -70f, "");
-        recorder.m_previewMask = Make.Group("PreviewMask", r, -300f, -300f, 400f, 300f, false);
+        recorder.m_previewMask = Make.Group("PreviewMask", r, -1100f, -210f, 400f, 300f, false);
         recorder.m_previewImage = Make.UI<RawImage>("PreviewImage", recorder.m_previewMask.transform, 0f, 0f, 400f, 300f);
-        recorder.m_stopButton = Make.Button("RecordStopButton", r, -120f, 0f, "Stop", recorder.ToggleRecording).gameObject;
-        recorder.m_closeButton = Make.Button("RecordCloseButton", r, -120f, -120f, "Close", recorder.ClosePreview).gameObject;
-        recorder.m_showEveryplayButton = Make.Button("EveryplayButton", r, -240f, 0f, "Everyplay", recorder.ShowEveryplay).gameObject;
+        recorder.m_stopButton = Make.Button("RecordStopButton", r, -550f, 0f, "Stop", recorder.ToggleRecording).gameObject;
+        recorder.m_closeButton = Make.Button("RecordCloseButton", r, -1450f, 0f, "Close", recorder.ClosePreview).gameObject;
+        recorder.m_showEveryplayButton = Make.Button("EveryplayButton", r, -1180f, 0f, "Everyplay", recorder.ShowEveryplay).gameObject;
         foreach (GameObject button in new GameObject[] { recorder.m_stopButton, recorder.m_closeButton, recorder.m_showEveryplayButton })
         {
             button.SetActive(false);

@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine.UI.GraphicRaycaster (Unity engine, not available here): finds the UI graphics under a screen
 // point. Every graphic of the scene counts (not only this canvas's) if its object is active in the hierarchy, it is
-// enabled and a raycast target, and its screen rect holds the point: centre = RectTransform.position (screen pixels),
-// size = sizeDelta x lossyScale. Topmost first = last in draw order (depth-first order of the scene: a later sibling or a
-// deeper child is on top; scene roots in the order they were made).
+// enabled and a raycast target, and its screen rect holds the point: the rect of size sizeDelta about the RectTransform's
+// position (screen pixels), turned and scaled with it (a turned UI in portrait takes taps in its turned shape).
+// Topmost first = last in draw order (depth-first order of the scene: a later sibling or a deeper child is on top; scene
+// roots in the order they were made).
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -69,12 +70,15 @@ namespace UnityEngine.UI
             {
                 return false;
             }
-            Vector3 centre = rectTransform.position;
             Vector3 scale = rectTransform.lossyScale;
+            if (scale.x == 0f || scale.y == 0f)
+            {
+                // collapsed (scaled in from 0): it holds its centre only
+                return position.x == rectTransform.position.x && position.y == rectTransform.position.y;
+            }
+            Vector3 local = rectTransform.InverseTransformPoint(new Vector3(position.x, position.y, rectTransform.position.z));
             Vector2 size = rectTransform.sizeDelta;
-            float halfWidth = Mathf.Abs(size.x * scale.x) * 0.5f;
-            float halfHeight = Mathf.Abs(size.y * scale.y) * 0.5f;
-            return Mathf.Abs(position.x - centre.x) <= halfWidth && Mathf.Abs(position.y - centre.y) <= halfHeight;
+            return Mathf.Abs(local.x) <= Mathf.Abs(size.x) * 0.5f && Mathf.Abs(local.y) <= Mathf.Abs(size.y) * 0.5f;
         }
 
         // Sibling indices from the root down; first the root's place among the roots (its instance id: creation order).
