@@ -34,11 +34,11 @@ public static partial class Prefabs
         return state;
     }
 
-    /// <summary>The story, last state first: a start (a second for the inventory, reset after the story and built again when the HUD first shows) pulses the
-    /// first house in the inventory, which is then placed; once the camera comes near, the person walks out (picking the
-    /// house up again goes back to waiting for it), greets, digs up the first dig point with the player, runs home, wanders;
-    /// then the intro is complete and dig points come. Checkpoints: the start, the greeting (the person is out of the house
-    /// for good) and the intro's end.</summary>
+    /// <summary>The story, last state first: a start (a second for the inventory, reset after the story and built again
+    /// when the HUD first shows) pulses the first house in the inventory, which is then placed; once the camera comes near,
+    /// the person walks out (picking the house up again goes back to waiting for it), greets, digs up the first dig point
+    /// with the player, runs home, wanders; then the intro is complete and dig points come. Checkpoints: the start, the
+    /// greeting (the person is out of the house for good) and the intro's end.</summary>
     static GameObject BuildStoryStates()
     {
         IntroCompleteState done = State<IntroCompleteState>("StoryIntroComplete", null);

@@ -289,18 +289,22 @@ namespace UnityEngine
                 w *= System.Math.Max(0f, 1f - kGroundAngularDamping * dt);
             }
 
-            // Non-kinematic bodies below this one move by their own physics, not with it: they keep their world pose.
-            List<Rigidbody> inner = new List<Rigidbody>(body.GetComponentsInChildren<Rigidbody>());
-            inner.RemoveAll(b => b == body || b.isKinematic);
-            Vector3[] innerPositions = inner.ConvertAll(b => b.transform.position).ToArray();
-            Quaternion[] innerRotations = inner.ConvertAll(b => b.transform.rotation).ToArray();
-            if (total.x != 0f || total.y != 0f || total.z != 0f) bodyTransform.position = bodyTransform.position + total;
+            bool moves = total.x != 0f || total.y != 0f || total.z != 0f;
             float angle = w.magnitude * dt;
-            if (angle > 0f) bodyTransform.rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, w / w.magnitude) * bodyTransform.rotation;
-            for (int i = 0; i < inner.Count; i++)
+            if (moves || angle > 0f)
             {
-                inner[i].transform.position = innerPositions[i];
-                inner[i].transform.rotation = innerRotations[i];
+                // Non-kinematic bodies below this one move by their own physics, not with it: they keep their world pose.
+                List<Rigidbody> inner = new List<Rigidbody>(body.GetComponentsInChildren<Rigidbody>());
+                inner.RemoveAll(b => b == body || b.isKinematic);
+                Vector3[] innerPositions = inner.ConvertAll(b => b.transform.position).ToArray();
+                Quaternion[] innerRotations = inner.ConvertAll(b => b.transform.rotation).ToArray();
+                if (moves) bodyTransform.position = bodyTransform.position + total;
+                if (angle > 0f) bodyTransform.rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, w / w.magnitude) * bodyTransform.rotation;
+                for (int i = 0; i < inner.Count; i++)
+                {
+                    inner[i].transform.position = innerPositions[i];
+                    inner[i].transform.rotation = innerRotations[i];
+                }
             }
             body.velocity = v;
             body.angularVelocity = w;
