@@ -246,6 +246,7 @@ public static partial class Prefabs
         DigPoint digPoint = World<DigPoint>("DigPoint");
         s_worldEntries.Remove(digPoint.m_objectMenuEntryData);
         digPoint.m_canBeManipulated = false;
+        digPoint.m_shouldBeSaved = false; // its lifetime and dig stage are not saved, nor is it in the game's dig point list
         digPoint.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.02f, 0.2f);
         digPoint.m_category = ObjectBubbleSpawnOrderData.Category.DigPoint;
         digPoint.m_objectSpawnPos = Make.New<Transform>("ObjectSpawnPos", digPoint.transform, new Vector3(0f, 0.2f, 0f));

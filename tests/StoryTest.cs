@@ -85,20 +85,25 @@ public class StoryTest : HostTest
     }
 
     [Fact]
-    public void ASaveMadeAfterThePersonLeftReloadsIntoAnIntroThatEnds()
+    public void ASaveMadeAtTapToDigReloadsIntoOneDigPointAndAnIntroThatEnds()
     {
         StartStory();
         // The first house pulses in the new game's inventory.
         Assert.True(LeanTween.isTweening(UIManager.Instance.m_inventory.InventoryEntries[Prefabs.s_firstHouse.m_objectMenuEntryData.m_prefabId].gameObject));
         Run("click FirstHouse", "wait 2", "look 0 0.1 0.75 20 0");
         WaitFor(() => State() == "StoryPersonHello", 15);
+        Run("look 0 1.2 -0.3 50 0");
+        WaitFor(() => State() == "StoryWaitFirstBubble", 15);
         Assert.Equal("StoryPersonHello", CheckPoint());
 
-        // The app goes to the background (an auto-save) and comes back (the save is loaded): the intro goes on to its end.
-        Run("wait 4", "pause", "resume", "wait 3", "look 0 1.2 -0.3 50 0");
+        // The app goes to the background (an auto-save) and comes back (the save is loaded): the intro goes on to its end,
+        // through one dig point, the one with the id -1.
+        Run("pause", "resume", "wait 3");
         Assert.True(Game.Instance.GameStarted);
         WaitFor(() => State() == "StoryWaitFirstBubble", 20);
-        Run(LookAt(UnityEngine.Object.FindObjectOfType<DigPoint>().transform.position), "click DigPoint", "wait 1", "click DigPoint", "wait 6");
+        DigPoint digPoint = Assert.Single(UnityEngine.Object.FindObjectsOfType<DigPoint>());
+        Assert.Same(digPoint, BaseWorldObject.AllWorldObjects[-1]);
+        Run(LookAt(digPoint.transform.position), "click DigPoint", "wait 1", "click DigPoint", "wait 6");
         Assert.Equal("none", State());
         Assert.Equal("StoryIntroComplete", CheckPoint());
     }
