@@ -118,6 +118,7 @@ public class EngineTest : HostTest
         {
             inventory.AddInventoryEntry(Prefabs.s_person.m_objectMenuEntryData);
         }
+        Run("look 0 1.5 0 40 45");
         Place(Prefabs.s_engines[0]);
         BaseEngine engine = Clone<BaseEngine>(Prefabs.s_engines[0]);
 
@@ -130,7 +131,7 @@ public class EngineTest : HostTest
         Run("wait 2");
         Assert.InRange(engine.transform.position.y, -0.05f, 0.05f);
 
-        Run("look 0 1.5 -0.8 40 40");
+        Run("look 0 1.5 0 40 65");
         Place(Prefabs.s_person);
         BasePerson person = Clone<BasePerson>(Prefabs.s_person);
         Launch(engine);
@@ -149,6 +150,19 @@ public class EngineTest : HostTest
         Assert.Null(person.transform.parent);
         Assert.False(person.IsBeingExternallyControlled);
         Assert.Equal("Ouch!", Shown(person.m_textBubble));
+
+        // Both lie on the room's floor, the person tilted by the explosion (the room's mesh is hit and left only through
+        // its surface: he is not set into it from behind, nor pushed out of its far side).
+        Run("wait 4");
+        Assert.True(Vector3.Angle(Vector3.up, person.transform.up) > 30f);
+        Bounds room = TangoDynamicMesh.s_hostRoom;
+        foreach (BaseWorldObject obj in new BaseWorldObject[] { engine, person })
+        {
+            Bounds bounds = obj.GetBounds();
+            Assert.InRange(bounds.min.y, -0.05f, 0.02f);
+            Assert.InRange(bounds.center.x, room.min.x, room.max.x);
+            Assert.InRange(bounds.center.z, room.min.z, room.max.z);
+        }
     }
 
     [Fact]

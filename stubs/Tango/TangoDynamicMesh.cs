@@ -3,9 +3,10 @@
 // centred at (0, 1.5, 0), floor at y = 0) cut into 1 m tiles of floor and walls (no ceiling). While 3D reconstruction is on
 // in a connected TangoApplication, each frame (EngineLoop update hook, see TangoHooks) the kChunksPerFrame tiles nearest the
 // camera that are not built yet become chunks: a child GameObject on layer "Terrain" with a 0.1 m thick BoxCollider whose
-// inner face lies on the room's surface and a MeshRenderer (material copied from this object's MeshRenderer, else from an
-// existing chunk). Then OnTango3DReconstructionGridIndicesDirty is called with the new chunks' indices (empty here; a subclass
-// may override it to tell others that Meshes.Count changed). Clear() destroys every chunk; scanning then starts again.
+// inner face lies on the room's surface (the only face that rays hit and that bodies are pushed out through, as Unity's mesh
+// has no back or side faces: Collider.m_hostSurfaceNormal) and a MeshRenderer (material copied from this object's
+// MeshRenderer, else from an existing chunk). Then OnTango3DReconstructionGridIndicesDirty is called with the new chunks'
+// indices (empty here; a subclass may override it to tell others that Meshes.Count changed). Clear() destroys every chunk; scanning then starts again.
 // Global namespace, as src/DynamicMeshChunkCount.cs names it without `using Tango;`. m_batchedMeshes, MeshBatcher and Meshes
 // are public: src/TangoDynamicMeshWrapper.cs reads them (the stock SDK keeps them private).
 using System.Collections.Generic;
@@ -33,6 +34,8 @@ public class TangoDynamicMesh : MonoBehaviour
     public const int kChunksPerFrame = 2;
     public const float kTileSize = 1f;
     public const float kThickness = 0.1f;
+    // The inner face of each surface's tiles, by the surface's number (GridIndex.z): floor, walls at min.x, max.x, min.z, max.z.
+    private static readonly Vector3[] kSurfaceNormals = { Vector3.up, Vector3.right, Vector3.left, Vector3.forward, Vector3.back };
     public static readonly Bounds kDefaultHostRoom = new Bounds(new Vector3(0f, 1.5f, 0f), new Vector3(6f, 3f, 6f));
 
     public static Bounds s_hostRoom = kDefaultHostRoom;
@@ -129,6 +132,7 @@ public class TangoDynamicMesh : MonoBehaviour
         batcher.m_gameObject = chunk;
         batcher.m_collider = chunk.AddComponent<BoxCollider>();
         batcher.m_collider.size = tile.size;
+        batcher.m_collider.m_hostSurfaceNormal = kSurfaceNormals[tile.index.z];
         batcher.m_renderer = chunk.AddComponent<MeshRenderer>();
         if (material != null)
         {

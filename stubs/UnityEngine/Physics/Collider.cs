@@ -12,6 +12,11 @@ namespace UnityEngine
         private bool m_enabled = true;
         private bool m_isTrigger;
 
+        // Host: the outward normal of the one face of a room mesh chunk (TangoDynamicMesh) that lies on the room's surface;
+        // zero for a solid collider. As Unity's mesh has no back or side faces, rays hit such a chunk only through that face,
+        // and a body that overlaps it leaves it only through that face (PhysicsWorld).
+        internal Vector3 m_hostSurfaceNormal;
+
         public Collider()
         {
             s_all.Add(this);

@@ -198,6 +198,7 @@ namespace UnityEngine
             if (tEnter < 0f || axis < 0) return false; // starts inside: not hit, as Unity
             if (tEnter > maxDistance) return false;
             Vector3 normal = AxisNormal(axis, dir[axis]);
+            if (c.m_hostSurfaceNormal != Vector3.zero && normal != c.m_hostSurfaceNormal) return false; // a room surface from behind
             Vector3 center = origin + dir * tEnter;
             Vector3 point = radius > 0f ? Vector3.Min(Vector3.Max(center, min), max) : center;
             if (radius <= 0f) point[axis] = normal[axis] > 0f ? max[axis] : min[axis];

@@ -2,7 +2,8 @@
 // every active non-kinematic Rigidbody and sends OnCollisionEnter. Plain box physics:
 // - velocity += gravity (if useGravity) + queued forces, times drag; frozen position axes keep their velocity at 0;
 // - the body's box (the union of its own non-trigger colliders) first leaves any static collider it overlaps (shortest way,
-//   but never through a face it rested on at the start of the step: a body on the floor is pushed along it or up),
+//   but never through a face it rested on at the start of the step: a body on the floor is pushed along it or up;
+//   a room mesh chunk only through its surface),
 //   then moves axis by axis (y, x, z), each move cut at the first static collider face on its way: the body stays on
 //   that face and the velocity component into it becomes 0 (with a plain ground friction on floors);
 //   static = no Rigidbody or a kinematic one; colliders of the body's own hierarchy (own and children) and ignored pairs
@@ -201,12 +202,14 @@ namespace UnityEngine
                     if (!o.isStatic || !Overlaps(bmin, bmax, o.min, o.max, -kEpsilon)) continue;
                     int bestAxis = 0;
                     float bestPush = float.PositiveInfinity;
+                    Vector3 surface = o.collider.m_hostSurfaceNormal; // a room surface: out through its face only
                     for (int a = 0; a < 3; a++)
                     {
                         float up = o.max[a] - bmin[a];
                         float down = -(bmax[a] - o.min[a]);
-                        if (!rests[a * 2 + 1] && up < System.Math.Abs(bestPush)) { bestPush = up; bestAxis = a; }
-                        if (!rests[a * 2] && -down < System.Math.Abs(bestPush)) { bestPush = down; bestAxis = a; }
+                        bool any = surface == Vector3.zero;
+                        if (!rests[a * 2 + 1] && (any || surface[a] > 0f) && up < System.Math.Abs(bestPush)) { bestPush = up; bestAxis = a; }
+                        if (!rests[a * 2] && (any || surface[a] < 0f) && -down < System.Math.Abs(bestPush)) { bestPush = down; bestAxis = a; }
                     }
                     if (float.IsInfinity(bestPush)) continue;
                     Vector3 push = new Vector3(0f, 0f, 0f);
