@@ -6,7 +6,8 @@
 // inner face lies on the room's surface (the only face that rays hit and that bodies are pushed out through, as Unity's mesh
 // has no back or side faces: Collider.m_hostSurfaceNormal) and a MeshRenderer (material copied from this object's
 // MeshRenderer, else from an existing chunk). Then OnTango3DReconstructionGridIndicesDirty is called with the new chunks'
-// indices (empty here; a subclass may override it to tell others that Meshes.Count changed). Clear() destroys every chunk; scanning then starts again.
+// indices (empty here; a subclass may override it to tell others that Meshes.Count changed). Clear() destroys every chunk;
+// scanning then starts again.
 // Global namespace, as src/DynamicMeshChunkCount.cs names it without `using Tango;`. m_batchedMeshes, MeshBatcher and Meshes
 // are public: src/TangoDynamicMeshWrapper.cs reads them (the stock SDK keeps them private).
 using System.Collections.Generic;

@@ -203,11 +203,11 @@ namespace UnityEngine
                     int bestAxis = 0;
                     float bestPush = float.PositiveInfinity;
                     Vector3 surface = o.collider.m_hostSurfaceNormal; // a room surface: out through its face only
+                    bool any = surface == Vector3.zero;
                     for (int a = 0; a < 3; a++)
                     {
                         float up = o.max[a] - bmin[a];
                         float down = -(bmax[a] - o.min[a]);
-                        bool any = surface == Vector3.zero;
                         if (!rests[a * 2 + 1] && (any || surface[a] > 0f) && up < System.Math.Abs(bestPush)) { bestPush = up; bestAxis = a; }
                         if (!rests[a * 2] && (any || surface[a] < 0f) && -down < System.Math.Abs(bestPush)) { bestPush = down; bestAxis = a; }
                     }
