@@ -78,7 +78,7 @@ public class AudioManager : MonoBehaviour
         {
             for (int i = 0, iMax = audioEventData.m_linkedAudioEvents.Length; i < iMax; ++i)
             {
-                Play(audioEventData.m_linkedAudioEvents[i], emittingObject, optParentToEmittingObject, audioEventId);
+                Play(audioEventData.m_linkedAudioEvents[i], emittingObject, optParentToEmittingObject, newAudioSourceId);
             }
         }
 
@@ -87,8 +87,14 @@ public class AudioManager : MonoBehaviour
             if ((audioEventData.m_linkedAudioEvents == null) || (audioEventData.m_linkedAudioEvents.Length <= 0))
             {
                 Debug.LogErrorFormat("audioEventData has no clips: {0}", audioEventData.name);
+                return -1;
             }
-            return -1;
+            // only linked events, played under this event's id
+            if (audioEventId == -1)
+            {
+                m_audioIdTracker++;
+            }
+            return newAudioSourceId;
         }
 
         switch (audioEventData.m_playbackStyle)

@@ -75,9 +75,10 @@ public class AudioSourceTracker : MonoBehaviour
     {
         m_fadeOutTime = (fadeoutTime < 0f) ? m_fadeOutTime : fadeoutTime;
 
-        if (m_fadeOutTime > 0f)
+        if (m_fadeOutTime > 0f && !m_isPaused)
         {
             m_stopOnFadeOut = true;
+            m_pauseOnFadeOut = false;
             StartFadeOutTimer();
         }
         else
@@ -120,6 +121,12 @@ public class AudioSourceTracker : MonoBehaviour
         if (m_audioEventData.m_fadeInTime > 0f)
         {
             m_fadeSpeed = (1f / m_audioEventData.m_fadeInTime);
+        }
+        else
+        {
+            // no fade in: back to full volume at once
+            m_fadeSpeed = 0f;
+            m_fadeMult = 1f;
         }
     }
 

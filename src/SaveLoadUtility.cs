@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 
@@ -89,14 +90,15 @@ public class SaveLoadUtility {
 	public static void SaveData<T>(string key, T data, string saveGroupId = "") where T : class {
 		BinaryFormatter binFormatter = new BinaryFormatter();
 		string savePath = GetSavePath (key);
-		using (FileStream stream = new FileStream (savePath, FileMode.Create)) {
-			//File was deleted mid load, or something else happened?
+		using (MemoryStream stream = new MemoryStream ()) {
+			//File was deleted mid load, or something else happened? (the previous save is only replaced once the data is written)
 			try {
 				binFormatter.Serialize (stream, data);
 			} catch ( Exception e ) {
 				Debug.LogWarning (e);
 				return;
 			}
+			File.WriteAllBytes (savePath, stream.ToArray ());
 		}
 		StoreKey (key, saveGroupId);
 	}
@@ -109,11 +111,12 @@ public class SaveLoadUtility {
 			return false;
 		}
 		BinaryFormatter binFormatter = new BinaryFormatter();
+		binFormatter.Binder = new SaveDataBinder ();
 		using ( FileStream stream = new FileStream( savePath, FileMode.Open ) ) {
 			//File was deleted mid load, or something else happened?
 			try {
 				data = binFormatter.Deserialize (stream) as T;
-				return true;
+				return data != null;
 			} catch ( Exception e ) {
 				Debug.LogWarning (e);
 			}
@@ -166,6 +169,30 @@ public class SaveLoadUtility {
 
 		//Finally, remove the PlayerPref key storage as well
 		PlayerPrefs.DeleteKey (string.Format ("{0}{1}", kKeyStorageKey, saveGroupId));
+	}
+
+	/** Lets a save file name only the game's own data types and the plain values, arrays and lists that hold them */
+	private class SaveDataBinder : SerializationBinder {
+		public override Type BindToType(string assemblyName, string typeName) {
+			Type type = Type.GetType (string.Format ("{0}, {1}", typeName, assemblyName));
+			if (!IsSaveDataType (type)) {
+				throw new SerializationException (string.Format ("Not save data: {0}", typeName));
+			}
+			return type;
+		}
+
+		private static bool IsSaveDataType(Type type) {
+			if (type == null) {
+				return false;
+			}
+			if (type.IsArray) {
+				return IsSaveDataType (type.GetElementType ());
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition () == typeof(List<>)) {
+				return IsSaveDataType (type.GetGenericArguments () [0]);
+			}
+			return type.IsPrimitive || type == typeof(string) || type.Assembly == typeof(SaveLoadUtility).Assembly;
+		}
 	}
 
 }

@@ -122,6 +122,12 @@ public class TangoWoorldSaveManager : MonoBehaviour
 
     public void DoAutoSave(Action optOnComplete = null)
     {
+        if (IsSavingAreaDescription)
+        {
+            // the AreaDescription saving thread overrides some of our data: let it finish first
+            m_areaDescriptionSaveThread.Join();
+        }
+
         m_lastAutoSaveData = new TangoWoorldSaveData();
         PopulateSaveData(m_lastAutoSaveData);
         m_lastAutoSaveData.m_isAutoSave = true;
@@ -212,6 +218,7 @@ public class TangoWoorldSaveManager : MonoBehaviour
         //prepare thumbail image
         bool showWorldBounds = Game.Instance.m_worldBoundsGroup.activeSelf;
         Game.Instance.m_worldBoundsGroup.SetActive(false);
+        bool showTargetingIndicator = Game.Instance.PlayerInputManager.m_targetingIndicator.gameObject.activeSelf;
         Game.Instance.PlayerInputManager.m_targetingIndicator.gameObject.SetActive(false);
         int cullingMask = Camera.main.cullingMask;
 
@@ -226,7 +233,7 @@ public class TangoWoorldSaveManager : MonoBehaviour
         //restore culling mask
         Camera.main.cullingMask = cullingMask;
         Game.Instance.m_worldBoundsGroup.SetActive(showWorldBounds);
-        Game.Instance.PlayerInputManager.m_targetingIndicator.gameObject.SetActive(true);
+        Game.Instance.PlayerInputManager.m_targetingIndicator.gameObject.SetActive(showTargetingIndicator);
     }
 
     private List<TangoWoorldSaveData.WorldObjectSaveData> GenerateWorldObjectSaveData()
