@@ -196,7 +196,7 @@ public class BaseEnemy : MonoBehaviour
 
         if (!string.IsNullOrEmpty(m_attackAnimationTrigger))
         {
-            m_actor.TriggerAnimation("Shoot");
+            m_actor.TriggerAnimation(m_attackAnimationTrigger);
             LeanTween.delayedCall(0.25f, onAttackStarted);
         }
         else

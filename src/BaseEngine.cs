@@ -392,7 +392,7 @@ public class BaseEngine : BaseWorldObject {
         }
 
         BasePerson person = BasePerson.GetAvailablePerson();
-        if (person == null) {
+        if (person == null && !(m_rootWorldObject is BasePerson) && m_rootWorldObject.GetComponentsInChildren<BaseEngine>().Length >= 4) {
             // tell player they need to get a person
             UIManager.Instance.ShowHintBubble(m_personHintTexture, transform, m_hintOffset, 0, 3);
             GameplayEventManager.Dispatch(GameplayEventId.WorldObjectNeeded, m_personHintObjectMenuEntryData);

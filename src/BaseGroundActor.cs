@@ -267,6 +267,7 @@ public class BaseGroundActor : BaseActor
             // never got onto the path
             m_currentPathable = null;
             m_isApproachingPath = false;
+            SetMovementMode(MovementMode.None);
             return;
         }
 

@@ -40,6 +40,10 @@ public class BasePerson : BaseGroundActor
         public int m_interestObjectId;
         [Tooltip("World object id of the object on person's head")]
         public int m_objectOnHeadId;
+        [Tooltip("Position the object on person's head was picked up from")]
+        public Vector3 m_objectOnHeadPickupPosition;
+        [Tooltip("Rotation the object on person's head was picked up with")]
+        public Quaternion m_objectOnHeadPickupRotation;
         [Tooltip("Index of the poop that should be spawned next")]
         public int m_poopIndex;
         [Tooltip("Whether or not person should be pooping")]
@@ -810,6 +814,8 @@ public class BasePerson : BaseGroundActor
 
         m_originalPickupPosition = target.transform.position;
         m_originalPickupRotation = target.transform.rotation;
+        m_metaData.m_objectOnHeadPickupPosition = m_originalPickupPosition;
+        m_metaData.m_objectOnHeadPickupRotation = m_originalPickupRotation;
 
         Vector3 middlePos = Vector3.Lerp(m_originalPickupPosition, m_pinnedObjectAttachPos.position, 0.5f) + (transform.up * GetBounds().extents.magnitude);
 
@@ -1129,6 +1135,8 @@ public class BasePerson : BaseGroundActor
             if (BaseWorldObject.AllWorldObjects.TryGetValue(m_metaData.m_objectOnHeadId, out worldObj))
             {
                 m_objectOnHead = worldObj;
+                m_originalPickupPosition = m_metaData.m_objectOnHeadPickupPosition;
+                m_originalPickupRotation = m_metaData.m_objectOnHeadPickupRotation;
             }
         }
     }

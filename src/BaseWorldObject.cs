@@ -144,7 +144,7 @@ public class BaseWorldObject : MonoBehaviour, ITappable
 	protected bool m_hasBeenPlaced;
 	
 	[HideInInspector]
-	public float m_placementTimeStamp = -1.0f;
+	public double m_placementTimeStamp = -1.0;
 	[HideInInspector]
 	public Matrix4x4 m_deviceTMarker;
 	
@@ -273,7 +273,7 @@ public class BaseWorldObject : MonoBehaviour, ITappable
 	public virtual void UpdateLoopClosureData()
 	{
 		TangoARPoseController tangoARPoseController = TangoAccessor.Instance.TangoARPoseController;
-		m_placementTimeStamp = (float)tangoARPoseController.m_poseTimestamp;
+		m_placementTimeStamp = tangoARPoseController.m_poseTimestamp;
 		
 		Matrix4x4 deviceTStart = Matrix4x4.TRS(tangoARPoseController.m_tangoPosition, tangoARPoseController.m_tangoRotation, Vector3.one);
 		Matrix4x4 marker = Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one);

@@ -165,6 +165,10 @@ public class BossFridge : BaseBoss
     {
         switch (m_nextPhase)
         {
+            case BossPhase.Opening:
+                m_activityTimer = m_maxTimeBetweenSpawns;   // the next attack comes once the snowmen are gone, or after this time
+                break;
+
             case BossPhase.Attack:
                 SetOpenState(true);
                 m_activityTimer = 2f;
@@ -188,7 +192,7 @@ public class BossFridge : BaseBoss
     {
         m_numSnowmanToSpawn = numSnowmanToSpawn;
         m_snowmanSpawnDirections.Clear();
-        m_spawnedSnowmen.Clear();
+        m_spawnedSnowmen.RemoveAll(snowman => snowman == null);
 
         // Spread spawn directions over a 60 degree arc
         float dstFov = 60f * Mathf.Deg2Rad;

@@ -176,7 +176,7 @@ public class BossToilet : BaseBoss
 	{
 		m_numUFOsTOSpawn = numSnowmanToSpawn;
 		m_snowmanSpawnDirections.Clear();
-		m_spawnedUFOs.Clear();
+		m_spawnedUFOs.RemoveAll(ufo => ufo == null);
 
 		float angleStep = (Mathf.PI * 2.0f) / (float)numSnowmanToSpawn;
 		float desireDist = 3.0f;

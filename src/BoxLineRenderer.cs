@@ -90,7 +90,7 @@ public class BoxLineRenderer : MonoBehaviour
         // If the projected vector is parallel to the up
         // direction, rotate the orientation by 90 degrees 
         // about the local right vector (z-axis)
-        if (projVec3 == transform.up)
+        if (projVec3 == transform.up || projVec3 == -transform.up)
             upVec3 = transform.right;
 
         // Find the right vector (x-axis) by first calculating the vector

@@ -33,7 +33,8 @@ public class CircleObjectState : BaseScenarioState
 
       if (objects.Count > 0)
       {
-        targetObjTransform = objects[0].transform;
+        targetObj = objects[0];
+        targetObjTransform = targetObj.transform;
       }
     }
 

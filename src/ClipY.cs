@@ -20,7 +20,7 @@ public class ClipY : MonoBehaviour
     [Tooltip("Renderer containing the ToonLitYClip material")]
     public Renderer m_renderer;
 
-    protected Vector3 m_lastPos;
+    protected Vector3 m_lastPos = Vector3.one * Mathf.Infinity;
     
     private void Awake()
     {

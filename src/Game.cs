@@ -682,7 +682,7 @@ public class Game : MonoBehaviour
         m_zNegativeWorldBounds.position = Vector3.Lerp(m_zNegativeWorldBounds.position, Vector3.forward * (min.z - m_worldBoundsBuffer), Time.deltaTime * m_worldBoundsTransitionSpeed);
 
         m_xPositiveWorldBounds.position = Vector3.Lerp(m_xPositiveWorldBounds.position, Vector3.right * (max.x + m_worldBoundsBuffer), Time.deltaTime * m_worldBoundsTransitionSpeed);
-        m_yPositiveWorldBounds.position = Vector3.up * (max.y + m_worldBoundsBuffer);
+        m_yPositiveWorldBounds.position = Vector3.Lerp(m_yPositiveWorldBounds.position, Vector3.up * (max.y + m_worldBoundsBuffer), Time.deltaTime * m_worldBoundsTransitionSpeed);
         m_zPositiveWorldBounds.position = Vector3.Lerp(m_zPositiveWorldBounds.position, Vector3.forward * (max.z + m_worldBoundsBuffer), Time.deltaTime * m_worldBoundsTransitionSpeed);
     }
 

@@ -30,6 +30,7 @@ public class NoisyPlane : MonoBehaviour {
 		if (!Application.isPlaying || m_meshFilter == null) {
 			return;
 		}
+		Destroy (m_meshFilter.sharedMesh);
 		GenerateNoisyPlane ();
 	}
 

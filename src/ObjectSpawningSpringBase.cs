@@ -22,7 +22,7 @@ public class ObjectSpawningSpringBase : SpringBase
 		{
 			Transform spring = this.transform.root;
 			m_numSuccessfulSpawns = SpawnObjects(spring.position, m_attachedWorldObj.transform.position, spring.right, spring.forward,
-			                                     m_numObjectsToSpawn, m_minSpawnRange, m_maxSpawnRange, m_timeBetweenSpawns, m_numSuccessfulSpawns);
+			                                     m_numObjectsToSpawn - m_numSuccessfulSpawns, m_minSpawnRange, m_maxSpawnRange, m_timeBetweenSpawns, m_numSuccessfulSpawns);
 		}
 
 		base.OnPlaced();

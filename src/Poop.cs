@@ -31,6 +31,7 @@ public class Poop : BaseFloatingActor
     public void DeactivateMovement()
     {
         m_movementEnabled = false;
+        m_movementEnabledQueued = false;
         m_rigidbody.useGravity = true;
     }
 

@@ -394,7 +394,7 @@ public class Pyramid : ObjectBubbleSpawner, IGameplayResourceReceiver, IPathable
 		// check so that we don't just try to force enable if the tribe is floating already
 		if(m_metaData.m_adventureState != PyramidAdventureState.TreasureHunt)
 		{
-			m_canBeDeleted = m_isFloating;
+			m_canBeDeleted = !m_isFloating;
 		}
 	}
 

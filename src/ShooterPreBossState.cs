@@ -75,7 +75,7 @@ public class ShooterPreBossState : BaseShooterState
 				RaycastHit hit;
 				if (Physics.SphereCast(ray, 0.05f, out hit, float.PositiveInfinity, Utils.kTerrainAndWorldBoundsLayerMask))
 				{
-					return SpawnEnemy(description.m_prefab, description.m_spawnTransitionTime, ray.GetPoint(Random.Range(0.5f, hit.distance - 0.2f)), Vector3.up);
+					return SpawnEnemy(description.m_prefab, description.m_spawnTransitionTime, ray.GetPoint(Random.Range(Mathf.Min(0.5f, hit.distance - 0.2f), hit.distance - 0.2f)), Vector3.up);
 				}
 				else
 				{

@@ -365,7 +365,7 @@ public class Toilet : ObjectBubbleSpawner
                     AddPoop(bwo as Poop);
                 }
             }
-            HandlePoopCollection();
+            StartCoroutine(DoPoopCollection());
         }
     }
 }

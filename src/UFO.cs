@@ -144,6 +144,8 @@ public class UFO : BaseFloatingActor
 		if (!Game.Instance.ObjectBubbleCategoryFullyCollected(m_ufoTop.m_category))
 			return;
 		
+		GameplayEventManager.Unregister(GameplayEventId.WorldObjectCollected, OnPyramidScenarioComplete);
+		
 		if (m_metaData.m_scenarioId == 0 && m_circlingTarget != null && m_circlingTarget != Camera.main.transform)
 		{
 			Pyramid pyramid = m_circlingTarget.GetComponent<Pyramid>();

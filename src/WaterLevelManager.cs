@@ -86,12 +86,21 @@ public class WaterLevelManager : MonoBehaviour
 		GameplayEventManager.Register(GameplayEventId.SinkOff, OnSinkOff);
 	}
 
+	void OnDestroy()
+	{
+		GameplayEventManager.Unregister(GameplayEventId.WaterOn, OnWaterOn);
+		GameplayEventManager.Unregister(GameplayEventId.WaterOff, OnWaterOff);
+		GameplayEventManager.Unregister(GameplayEventId.SinkOn, OnSinkOn);
+		GameplayEventManager.Unregister(GameplayEventId.SinkOff, OnSinkOff);
+	}
+
 	public void Reset()
 	{
 		m_waterBottom = 0f;
 		m_currentWaterLevel = 0f;
 		m_numWatersOn = 0;
 		m_numDrainsOn = 0;
+		m_isInWater = false;
 		m_water.SetActive(false);
 		RenderSettings.fogEndDistance = 100f;
 		GameplayEventManager.Dispatch(GameplayEventId.ExitedWater, null);

@@ -201,11 +201,13 @@ public class ObjectScenarioATest : HostTest
         UFO[] ufos = Object.FindObjectsOfType<UFO>();
         Assert.Equal(3, ufos.Length);
         Assert.True(pyramid.m_animator.GetBool("Float"));
+        Assert.False(pyramid.m_canBeDeleted);
         ufos[0].m_ufoTop.OnTap(Vector3.zero);
         Run("wait 3");
         Object.FindObjectOfType<ObjectBubble>().OnTap(Vector3.zero);
         Run("wait 12");
         Assert.False(pyramid.m_animator.GetBool("Float"));
+        Assert.True(pyramid.m_canBeDeleted);
         Assert.True(pyramid.m_contextMenuEntries[3].m_enabled);
         Assert.True(pyramid.m_objectMenuEntryData.m_useRefundData);
         pyramid.ModifySize(1f);
@@ -344,6 +346,27 @@ public class ObjectScenarioATest : HostTest
         Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<Poop>());
         Assert.False(toilet.m_metaData.m_isDoingScenario);
         Assert.True(toilet.m_contextMenuEntries[0].m_enabled);
+    }
+
+    [Fact]
+    public void AFlushRunningAtASaveGoesOnAfterTheLoad()
+    {
+        StartStory();
+        Place<Toilet>("Toilet", 75f, 90f);
+        for (int i = 0; i < 7; i++)
+        {
+            Place<Poop>("Poop", 80f, -150f + 30f * i);
+        }
+
+        // The app goes to the background (an auto-save) and comes back (the save is loaded).
+        Run("pause", "resume", "wait 3");
+        Toilet toilet = Object.FindObjectOfType<Toilet>();
+        Assert.True(toilet.m_metaData.m_isDoingScenario);
+        Run("wait 26");
+        Assert.NotNull(toilet.m_objectSpawnPos.GetComponentInChildren<ObjectBubble>());
+        Run("click ObjectBubble", "wait 4");
+        Assert.Empty(BaseWorldObject.FindWorldObjectsOfType<Poop>());
+        Assert.False(toilet.m_metaData.m_isDoingScenario);
     }
 
     [Fact]

@@ -117,6 +117,25 @@ public class ShooterTest : HostTest
     }
 
     [Fact]
+    public void TheFridgeSummonsNoMoreSnowmenOnceItsCapIsReached()
+    {
+        SkipTo(() => Prefabs.s_fridgeBossState);
+        for (int i = 0; i < 10 && Live<BossFridge>() == null; i++)
+        {
+            Run("wait 1");
+        }
+        // A cap of four: the second wave of three goes over it, and no third comes (the player is kept alive, the snowmen
+        // are left alone).
+        Live<BossFridge>().m_maxSnowmen = 4;
+        for (int i = 0; i < 90; i++)
+        {
+            Run("wait 1");
+            Dispatch(GameplayEventId.PlayerHealed, 10);
+        }
+        Assert.Equal(6, System.Array.FindAll(Object.FindObjectsOfType<EnemySnowman>(), e => !e.m_actor.m_isMarkedForDeletion).Length);
+    }
+
+    [Fact]
     public void ThePlayerLosesAndRestartsAtTheCheckpoint()
     {
         // The toilet floods the room; the player lies on the floor, under the water, and drowns.

@@ -140,6 +140,28 @@ public class StoryTest : HostTest
     }
 
     [Fact]
+    public void AThingCarriedThroughASaveAndLoadIsPutBackWhereItWasTaken()
+    {
+        // The intro played to its end: he wanders by himself; a pebble is placed beside him.
+        PlaceFirstHouse();
+        Run("look 0 0.1 0.75 20 0");
+        WaitFor(() => State() == "StoryPersonHello", 15);
+        Run("look 0 1.2 -0.3 50 0");
+        WaitFor(() => State() == "StoryWaitFirstBubble", 15);
+        Run("click DigPoint", "wait 1", "click DigPoint", "wait 6");
+        Run(LookAt(Person.transform.position + Vector3.right * 0.2f), "click Pebble", "wait 1");
+        Vector3 position = Pebble.transform.position;
+        WaitFor(() => Person.ObjectOnHead == Pebble, 60);
+
+        // The app goes to the background (an auto-save) and comes back (the save is loaded): he still carries it,
+        // and puts it down where he took it, not at the world's origin.
+        Run("pause", "resume", "wait 3");
+        Assert.Same(Pebble, Person.ObjectOnHead);
+        WaitFor(() => Person.ObjectOnHead == null, 60);
+        Assert.True(Vector3.Distance(position, Pebble.transform.position) < 0.01f);
+    }
+
+    [Fact]
     public void InterestEndsAfterItsTime()
     {
         PlacePersonAndPebble();
