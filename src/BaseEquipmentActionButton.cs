@@ -60,6 +60,11 @@ public class BaseEquipmentActionButton : BaseButton, IDraggable
     public override void OnHold(Vector3 inputPos)
     {
         base.OnHold(inputPos);
+        if (m_magicHand == null)
+        {
+            return;
+        }
+
         if (!m_initialGrabCompleted)
         {
             if (!m_magicHand.IsAnimating)

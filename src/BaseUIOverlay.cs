@@ -87,7 +87,7 @@ public class BaseUIOverlay : MonoBehaviour
 
         if (optInstant)
         {
-            transform.localPosition = new Vector3(transform.localPosition.x, 0.0f, transform.localPosition.z);
+            transform.localPosition = new Vector3(0.0f, 0.0f, transform.localPosition.z);
             transform.localScale = Vector3.one;
             OnShown();
         }
@@ -99,18 +99,18 @@ public class BaseUIOverlay : MonoBehaviour
             {
                 case TransitionDirection.Top:
                     transform.localScale = Vector3.one;
-                    transform.localPosition = new Vector3(transform.localPosition.x, UIManager.Instance.RectTransform.rect.height, transform.localPosition.z);
+                    transform.localPosition = new Vector3(0.0f, UIManager.Instance.RectTransform.rect.height, transform.localPosition.z);
                     LeanTween.moveLocalY(gameObject, 0.0f, m_transitionTime).setDelay(0.01f + optDelay).setEase(m_showEaseType).setOnStart(OnShowTransitionStart).setOnComplete(OnShown);
                     break;
 
                 case TransitionDirection.Bottom:
                     transform.localScale = Vector3.one;
-                    transform.localPosition = new Vector3(transform.localPosition.x, -UIManager.Instance.RectTransform.rect.height, transform.localPosition.z);
+                    transform.localPosition = new Vector3(0.0f, -UIManager.Instance.RectTransform.rect.height, transform.localPosition.z);
                     LeanTween.moveLocalY(gameObject, 0.0f, m_transitionTime).setDelay(0.01f + optDelay).setEase(m_showEaseType).setOnStart(OnShowTransitionStart).setOnComplete(OnShown);
                     break;
 
                 case TransitionDirection.Center:
-                    transform.localPosition = new Vector3(transform.localPosition.x, 0.0f, transform.localPosition.z);
+                    transform.localPosition = new Vector3(0.0f, 0.0f, transform.localPosition.z);
                     transform.localScale = Vector3.one * 2.0f;
                     LeanTween.scale(gameObject, Vector3.one, m_transitionTime).setDelay(0.01f + optDelay).setEase(m_showEaseType).setOnStart(OnShowTransitionStart).setOnComplete(OnShown);
                     break;
@@ -118,14 +118,14 @@ public class BaseUIOverlay : MonoBehaviour
                 case TransitionDirection.Left:
                     transform.localScale = Vector3.one;
                     transform.localPosition = new Vector3(-UIManager.Instance.RectTransform.rect.width,
-                        transform.localPosition.y, transform.localPosition.z);
+                        0.0f, transform.localPosition.z);
                     LeanTween.moveLocalX(gameObject, 0.0f, m_transitionTime).setDelay(0.01f + optDelay).setEase(m_showEaseType).setOnStart(OnShowTransitionStart).setOnComplete(OnShown);
                     break;
 
                 case TransitionDirection.Right:
                     transform.localScale = Vector3.one;
                     transform.localPosition = new Vector3(UIManager.Instance.RectTransform.rect.width,
-                        transform.localPosition.y, transform.localPosition.z);
+                        0.0f, transform.localPosition.z);
                     LeanTween.moveLocalX(gameObject, 0.0f, m_transitionTime).setDelay(0.01f + optDelay).setEase(m_showEaseType).setOnStart(OnShowTransitionStart).setOnComplete(OnShown);
                     break;
             }

@@ -87,6 +87,15 @@ public class GameSaveCard : MonoBehaviour
         HideComfirmationPrompt();
     }
 
+    private void OnDestroy()
+    {
+        if (m_save != null)
+        {
+            // the thumbnail texture that Init made
+            Destroy(m_thumbnail.texture);
+        }
+    }
+
     public void UpdateBG(bool isOdd)
     {
         if (isOdd)

@@ -111,9 +111,10 @@ public class InEditorCameraPoseController : MonoBehaviour
         m_lastMousePos = Input.mousePosition;
 
         // Apply combined input as updates to transform of the object
+        Quaternion lastRotation = gameObject.transform.rotation;
         gameObject.transform.position = TangoAccessor.Instance.TangoARPoseController.m_tangoPosition;
         gameObject.transform.rotation = TangoAccessor.Instance.TangoARPoseController.m_tangoRotation;
 
-        UIManager.Instance.m_cameraSpaceOrientationSwapper.LerpToPose(gameObject.transform, Quaternion.Angle(gameObject.transform.rotation, TangoAccessor.Instance.TangoARPoseController.m_tangoRotation));
+        UIManager.Instance.m_cameraSpaceOrientationSwapper.LerpToPose(gameObject.transform, Quaternion.Angle(lastRotation, gameObject.transform.rotation));
     }
 }

@@ -234,6 +234,7 @@ public class MenuButton : UnityEventButton
     public void HideText()
     {
         m_currentTermKey = string.Empty;
+        m_isLoadingInText = false;
         if (m_textBubbleHideAudioEventData != null)
         {
             AudioManager.Instance.Play(m_textBubbleHideAudioEventData);

@@ -20,8 +20,8 @@ public class MeshNormalDebugVisualizer : MonoBehaviour
 		{
 			Gizmos.color = m_vertNormalLineColor;		
 			
-			Vector3[] vertices = meshFilter.mesh.vertices;
-			Vector3[] normals = meshFilter.mesh.normals;
+			Vector3[] vertices = meshFilter.sharedMesh.vertices;
+			Vector3[] normals = meshFilter.sharedMesh.normals;
 			
 			for ( int i = 0, n = vertices.Length; i < n; ++i )
 			{
@@ -29,7 +29,7 @@ public class MeshNormalDebugVisualizer : MonoBehaviour
 			}
 			
 			Gizmos.color = m_triNormalLineColor;
-			int[] tris = meshFilter.mesh.triangles;
+			int[] tris = meshFilter.sharedMesh.triangles;
 			
 			for ( int i = 0, n = tris.Length; i < n; i += 3 )
 			{

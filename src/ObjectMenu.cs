@@ -240,8 +240,11 @@ public class ObjectMenu : MonoBehaviour
             var rectTrans = m_scrollRect.content.transform as RectTransform;
             var anchorPos = rectTrans.anchoredPosition;
             var sibIndex = (float)entry.transform.GetSiblingIndex();
-            var childCount = (float)rectTrans.childCount - 1;
-            sibIndex = (childCount / 2f) - sibIndex;
+            if (m_isCentered)
+            {
+                var childCount = (float)rectTrans.childCount - 1;
+                sibIndex = (childCount / 2f) - sibIndex;
+            }
             sibIndex *= m_grid.cellSize.x + m_grid.spacing.x;
             anchorPos.x = sibIndex;
             rectTrans.anchoredPosition = anchorPos;
@@ -284,6 +287,11 @@ public class ObjectMenu : MonoBehaviour
     #region Spawning
     public void PlaySpawnAudio(ObjectMenuEntryData entryData)
     {
+        if (entryData == null)
+        {
+            return;
+        }
+
         if (entryData.m_spawnAudioEventData != null)
         {
             AudioManager.Instance.Play(entryData.m_spawnAudioEventData);

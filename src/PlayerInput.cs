@@ -241,6 +241,7 @@ public class PlayerInput
         m_objectUnderInput = null;
         m_worldObjectUnderInput = null;
         m_currentDraggable = null;
+        m_currentHoldable = null;
         m_inputHoldTimer = 0f;
         m_updatedThisFrame = false;
 

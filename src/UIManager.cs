@@ -858,7 +858,7 @@ public class UIManager : MonoBehaviour, ITangoLifecycle
 	/// </summary>
 	public void HidePauseMenu(bool optInstant = false)
 	{
-		m_pauseMenuOverlay.HideSelf(false);
+		m_pauseMenuOverlay.HideSelf(optInstant);
 	}
 
 	/// <summary>

@@ -31,6 +31,7 @@ public class UIOrientationSwapper : MonoBehaviour, IDeviceOrientationHandler
 
 	private RectTransform m_rectTrans;
 	private Vector2 m_portraitSizeDelta = Vector2.zero;
+	private int m_transitionTweenId = -1;
 
 	/// <summary>
 	/// Swaps the rect and scale to portrait function
@@ -44,6 +45,7 @@ public class UIOrientationSwapper : MonoBehaviour, IDeviceOrientationHandler
 		}
 
 		m_isLandscapeMode = false;
+		LeanTween.cancel( gameObject, m_transitionTweenId );
 
 		if ( m_rectTrans == null )
 		{
@@ -66,10 +68,10 @@ public class UIOrientationSwapper : MonoBehaviour, IDeviceOrientationHandler
 		}
 		else
 		{
-			LeanTween.value( gameObject, 0.0f, 1.0f, 0.5f )
+			m_transitionTweenId = LeanTween.value( gameObject, 0.0f, 1.0f, 0.5f )
 					.setOnUpdate( Transition )
 					.setEase( LeanTweenType.easeInOutSine )
-					.setOnComplete( OnPortaitComplete );
+					.setOnComplete( OnPortaitComplete ).uniqueId;
 		}
 	}
 	
@@ -97,6 +99,7 @@ public class UIOrientationSwapper : MonoBehaviour, IDeviceOrientationHandler
 		}
 
 		m_isLandscapeMode = true;
+		LeanTween.cancel( gameObject, m_transitionTweenId );
 
 		if ( m_rectTrans == null )
 		{
@@ -117,10 +120,10 @@ public class UIOrientationSwapper : MonoBehaviour, IDeviceOrientationHandler
 		}
 		else
 		{			
-			LeanTween.value( gameObject, 1.0f, 0.0f, 0.5f )
+			m_transitionTweenId = LeanTween.value( gameObject, 1.0f, 0.0f, 0.5f )
 					.setOnUpdate( Transition )
 					.setEase( LeanTweenType.easeInOutSine )
-					.setOnComplete( OnLandscapeComplete );
+					.setOnComplete( OnLandscapeComplete ).uniqueId;
 		}
 	}
 	

@@ -102,6 +102,18 @@ public class LeanTween : MonoBehaviour
         }
     }
 
+    /// <summary>Stops the object's tween with that id (one that is over already is left alone).</summary>
+    public static void cancel(GameObject gameObject, int uniqueId)
+    {
+        for (int i = 0; i < s_tweens.Count; i++)
+        {
+            if (s_tweens[i].active && s_tweens[i].id == uniqueId && ReferenceEquals(s_tweens[i].gameObject, gameObject))
+            {
+                s_tweens[i].active = false;
+            }
+        }
+    }
+
     public static bool isTweening(GameObject gameObject)
     {
         if (ReferenceEquals(gameObject, null))
