@@ -240,7 +240,7 @@ public static class GameHost
         Transform found = null;
         foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
         {
-            if ((go.name == name || go.name == name + "(Clone)") && (go.transform is RectTransform || ScreenPoint(go.transform) != null))
+            if ((go.name == name || go.name == name + "(Clone)") && (go.transform is RectTransform ? OnScreen(go.transform.position) : ScreenPoint(go.transform) != null))
             {
                 found = go.transform;
                 if (go.transform is RectTransform)
@@ -253,7 +253,7 @@ public static class GameHost
         {
             foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
             {
-                if (text.text == name && text.transform.parent is RectTransform)
+                if (text.text == name && text.transform.parent is RectTransform && OnScreen(text.transform.parent.position))
                 {
                     found = text.transform.parent;
                 }

@@ -36,7 +36,7 @@ public static class Make
         }
         rt.localPosition = new Vector3(x, y, 0f);
         rt.sizeDelta = new Vector2(w, h);
-        return go.AddComponent<T>();
+        return rt as T ?? go.AddComponent<T>();
     }
 
     /// <summary>A text that shows but does not catch taps.</summary>
