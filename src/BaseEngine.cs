@@ -391,15 +391,15 @@ public class BaseEngine : BaseWorldObject {
             return false;
         }
 
+        BaseEngine[] engines = m_rootWorldObject.GetComponentsInChildren<BaseEngine>();
         BasePerson person = BasePerson.GetAvailablePerson();
-        if (person == null && !(m_rootWorldObject is BasePerson) && m_rootWorldObject.GetComponentsInChildren<BaseEngine>().Length >= 4) {
+        if (person == null && !(m_rootWorldObject is BasePerson) && engines.Length >= 4) {
             // tell player they need to get a person
             UIManager.Instance.ShowHintBubble(m_personHintTexture, transform, m_hintOffset, 0, 3);
             GameplayEventManager.Dispatch(GameplayEventId.WorldObjectNeeded, m_personHintObjectMenuEntryData);
             return false;
         }
 
-        BaseEngine[] engines = m_rootWorldObject.GetComponentsInChildren<BaseEngine>();
         return engines.Length >= 4;
     }
 
