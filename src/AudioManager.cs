@@ -155,7 +155,7 @@ public class AudioManager : MonoBehaviour
 
     private int GetSequenceIndex(AudioEventData audioEventData)
     {
-        int index = 0;
+        int index;
 
         int nameHash = Animator.StringToHash(audioEventData.name);
         m_sequenceIndexMapping.TryGetValue(nameHash, out index);
