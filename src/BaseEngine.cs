@@ -775,7 +775,7 @@ public class BaseEngine : BaseWorldObject {
 
 
         if (m_explosionVFXPrefab != null) {
-            GameObject explosionVfx = (GameObject)Instantiate(m_explosionVFXPrefab,
+            GameObject explosionVfx = Instantiate(m_explosionVFXPrefab,
                                                               center,
                                                               Quaternion.identity);
             if (m_explosionAudioEventData != null) {
