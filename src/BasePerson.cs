@@ -253,7 +253,7 @@ public class BasePerson : BaseGroundActor
         m_metaData.m_shouldPoop = true;
         m_poopTimer = 0f;
         m_animator.SetBool("Fat", true);
-        m_animator.SetFloat("Fatness", (float)(m_poopPrefabs.Length - m_metaData.m_poopIndex));
+        m_animator.SetFloat("Fatness", m_poopPrefabs.Length - m_metaData.m_poopIndex);
     }
 
     protected void HandlePooping()
