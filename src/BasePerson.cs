@@ -467,8 +467,7 @@ public class BasePerson : BaseGroundActor
         GameObject worldObjPrefab;
         if (PrefabManager.Instance.TryGetPrefab(gameplayPrefabId, out worldObjPrefab))
         {
-            PersonInterestData interestData = worldObjPrefab.GetComponent<PersonInterestData>();
-            return interestData;
+            return worldObjPrefab.GetComponent<PersonInterestData>();
         }
         return null;
     }
