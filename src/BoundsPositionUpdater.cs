@@ -4,7 +4,7 @@ public class BoundsPositionUpdater : MonoBehaviour
 {
 	protected void Update ()
 	{
-		RaycastHit hitInfo = new RaycastHit();
+		RaycastHit hitInfo;
 
 		bool hitGround = Physics.Raycast(
 											transform.position,						//Where the ray starts.
