@@ -40,7 +40,7 @@ public class CollectionEntry : BaseButton
         if (UpdateCollectionState())
         {
             // Put the object into the player's hand
-            bool wasGrabbed = false;
+            bool wasGrabbed;
             if ( !Game.Instance.IsSandboxMode && m_data.m_storyModeRecallData != null)
             {
                 wasGrabbed = UIManager.Instance.GrabObject(m_data.m_storyModeRecallData.m_prefabId);
