@@ -59,7 +59,7 @@ public class CollectionGroup : MonoBehaviour
         for (int i = 0; i < entryCount; i++)
         {
             // instantiate the ui entry
-            GameObject entryObj = Instantiate<GameObject>(m_entryPrefab, m_content.position, m_content.rotation ) as GameObject;
+            GameObject entryObj = Instantiate<GameObject>(m_entryPrefab, m_content.position, m_content.rotation );
 
             // set clone's parent to be the collection content for proper positioning
             entryObj.transform.SetParent(m_content);

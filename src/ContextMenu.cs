@@ -157,7 +157,7 @@ public class ContextMenu : MonoBehaviour
     /// <param name="prefab"></param>
     private void AddMenuEntry(GameObject prefab)
     {
-        GameObject newEntry = Instantiate<GameObject>(prefab, transform.position, transform.rotation) as GameObject;
+        GameObject newEntry = Instantiate<GameObject>(prefab, transform.position, transform.rotation);
         newEntry.transform.SetParent(m_entryContainer, false);
 
         ContextMenuEntry contextMenuEntry = newEntry.GetComponent<ContextMenuEntry>();

@@ -19,7 +19,7 @@ public class DeleteButton : BaseButton
             BaseWorldObject worldObject = raycastHit.collider.GetComponentInParent<BaseWorldObject>();
             if (worldObject != null && worldObject.m_canBeManipulated && worldObject.m_canBeDeleted)
             {
-                GameObject particleParent = (GameObject)Instantiate(m_deleteVFXPrefab, worldObject.transform.position, Quaternion.identity);
+                GameObject particleParent = Instantiate(m_deleteVFXPrefab, worldObject.transform.position, Quaternion.identity);
                 particleParent.transform.localScale = worldObject.transform.lossyScale;
 
                 Utils.DeleteWorldObject(worldObject, true);

@@ -104,7 +104,7 @@ public class FirstTimeIntroOverlay : SequenceOverlay
         TangoAccessor.Instance.TangoDynamicMesh.Clear();
 
         // instantiate person
-        GameObject personObj = (GameObject)Instantiate(m_personData.GetPrefab(), m_magicHand.m_targetParentPos.position, Quaternion.LookRotation(-m_magicHand.m_targetParentPos.forward, m_magicHand.m_targetParentPos.up));
+        GameObject personObj = Instantiate(m_personData.GetPrefab(), m_magicHand.m_targetParentPos.position, Quaternion.LookRotation(-m_magicHand.m_targetParentPos.forward, m_magicHand.m_targetParentPos.up));
 
         Pinnable pinnable = personObj.GetComponent<Pinnable>();
         if (pinnable != null)
