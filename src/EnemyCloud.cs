@@ -17,12 +17,12 @@ public class EnemyCloud : BaseEnemy
     {
         if (m_miniEnemyPrefab != null)
         {
-            float angleStep = (Mathf.PI * 2.0f);
-            float angleRange = -angleStep / (float)m_numMiniEnemiesToSpawn;
+            float angleRange = (Mathf.PI * 2.0f);
+            float angleStep = -angleRange / (float)m_numMiniEnemiesToSpawn;
             float angleOffset = UnityEngine.Random.value * Mathf.PI * 2.0f;
             for (int i = 0; i < m_numMiniEnemiesToSpawn; ++i)
             {
-                float angle = angleOffset + angleRange * i;
+                float angle = angleOffset + angleStep * i;
                 Vector3 spawnOffset = transform.TransformDirection(Mathf.Sin(angle), Mathf.Cos(angle), 0.0f);
                 spawnOffset.Normalize();
 
