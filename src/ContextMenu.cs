@@ -216,12 +216,12 @@ public class ContextMenu : MonoBehaviour
     {
         int entryCount = m_entries.Count;
         Vector3 offset = Vector3.up * m_radius;
-        float radius = 0;
-        float singleRadius = 360.0f / entryCount;
+        float angle = 0;
+        float angleStep = 360.0f / entryCount;
 
         for( int i = 0; i < entryCount; i++ )
         {
-            Vector3 newOffset = Quaternion.Euler(0, 0, radius) * offset;
+            Vector3 newOffset = Quaternion.Euler(0, 0, angle) * offset;
             m_entries[i].transform.localPosition = newOffset;
 
             if (!m_entries[i].m_data.m_shouldPulse)
@@ -230,7 +230,7 @@ public class ContextMenu : MonoBehaviour
                 LeanTween.scale(m_entries[i].gameObject, Vector3.one, m_animateInTime).setDelay(i * m_entryApparanceDelay).setEase(m_animationInTweenType);
             }
 
-            radius += singleRadius;
+            angle += angleStep;
         }
     }
 }
