@@ -26,7 +26,7 @@ public class BossToilet : BaseBoss
 	
 	protected int m_numUFOsTOSpawn = 0;
 	
-	protected List<Vector3> m_snowmanSpawnDirections = new List<Vector3>();
+	protected List<Vector3> m_ufoSpawnDirections = new List<Vector3>();
 	protected List<BaseEnemy> m_spawnedUFOs = new List<BaseEnemy>();
 	protected Vector3 m_ufoSpawnPos;
 	
@@ -172,13 +172,13 @@ public class BossToilet : BaseBoss
 		m_currentPhase = m_nextPhase;
 	}
 	
-	protected void SetupUFOSpawnSet(int numSnowmanToSpawn)
+	protected void SetupUFOSpawnSet(int numUFOsToSpawn)
 	{
-		m_numUFOsTOSpawn = numSnowmanToSpawn;
-		m_snowmanSpawnDirections.Clear();
+		m_numUFOsTOSpawn = numUFOsToSpawn;
+		m_ufoSpawnDirections.Clear();
 		m_spawnedUFOs.RemoveAll(ufo => ufo == null);
 
-		float angleStep = (Mathf.PI * 2.0f) / (float)numSnowmanToSpawn;
+		float angleStep = (Mathf.PI * 2.0f) / (float)numUFOsToSpawn;
 		float desireDist = 3.0f;
 
 		for (int i = 0; i < m_numUFOsTOSpawn; ++i)
@@ -186,7 +186,7 @@ public class BossToilet : BaseBoss
 			float angle = angleStep * i;
 			Vector3 localDir = transform.TransformDirection(Mathf.Sin(angle) * desireDist, 1.0f, Mathf.Cos(angle) * desireDist);
 			localDir.Normalize();
-			m_snowmanSpawnDirections.Add(localDir);
+			m_ufoSpawnDirections.Add(localDir);
 		}
 
 		SelectUFOSpawnTarget();
@@ -195,7 +195,7 @@ public class BossToilet : BaseBoss
 	protected void SelectUFOSpawnTarget()
 	{
 		RaycastHit hit;
-		Ray ray = new Ray(m_spawnStart.position, m_snowmanSpawnDirections[m_snowmanSpawnDirections.Count - m_numUFOsTOSpawn]);
+		Ray ray = new Ray(m_spawnStart.position, m_ufoSpawnDirections[m_ufoSpawnDirections.Count - m_numUFOsTOSpawn]);
 		if(Physics.Raycast(ray, out hit, m_ufoSpawnDist, Utils.kTerrainAndWorldBoundsLayerMask))
 		{
 			m_ufoSpawnPos = ray.GetPoint(hit.distance - 0.2f);
