@@ -353,9 +353,9 @@ public class BaseWorldObject : MonoBehaviour, ITappable
 	public virtual bool CanModifySize(float deltaScale)
 	{
 		if (deltaScale > 0.0f)
-			return transform.lossyScale.x + deltaScale < 10.0f;
+			return transform.lossyScale.x + deltaScale < Utils.kMaxSize;
 		else
-			return transform.lossyScale.x + deltaScale > 0.5f;
+			return transform.lossyScale.x + deltaScale > Utils.kMinSize;
 	}
 	
 	public virtual void ModifySize(float deltaScale)
