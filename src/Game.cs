@@ -817,7 +817,7 @@ public class Game : MonoBehaviour
 
     public ObjectBubble SpawnObjectBubble(ObjectBubbleSpawnOrderData.Category category, Vector3 pos, Quaternion rotation, Transform optParent = null, Action<ObjectBubble> optOnCollect = null, Action<ObjectBubble> optOnCollectAnimationComplete = null)
     {
-        GameObject objBubbleGO = (GameObject)Instantiate(m_objectBubblePrefab, pos, rotation);
+        GameObject objBubbleGO = Instantiate(m_objectBubblePrefab, pos, rotation);
         ObjectBubble objBubble = objBubbleGO.GetComponent<ObjectBubble>();
         ObjectMenuEntryData entryData = GetObjectBubbleObjectMenuEntryData(category);
         objBubble.Init(entryData);

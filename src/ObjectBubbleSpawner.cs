@@ -39,7 +39,7 @@ public class ObjectBubbleSpawner : BaseWorldObject
 			// create some sparkles on the body if they don't exist yet
 			if(m_sparkles == null)
 			{
-				GameObject obj = GameObject.Instantiate(Game.Instance.m_defaultSparklesPrefab, m_pinnedObjectAttachPos.position, m_pinnedObjectAttachPos.rotation) as GameObject;
+				GameObject obj = GameObject.Instantiate(Game.Instance.m_defaultSparklesPrefab, m_pinnedObjectAttachPos.position, m_pinnedObjectAttachPos.rotation);
 				obj.transform.SetParent(m_pinnedObjectAttachPos);
 				m_sparkles = obj;
 			}
