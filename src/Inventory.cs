@@ -255,8 +255,7 @@ public class Inventory : ObjectMenu
     // ObjectMenu
     public override ObjectMenuEntry AddEntry(ObjectMenuEntryData data)
     {
-        ObjectMenuEntry entry = AddInventoryEntry(data);
-        return entry;
+        return AddInventoryEntry(data);
     }
 
 
