@@ -261,7 +261,7 @@ public class Inventory : ObjectMenu
 
     public InventoryEntry AddInventoryEntry(ObjectMenuEntryData data, int amount = 1, float delay = 0f, bool optAutoScroll = true)
     {
-        InventoryEntry entry = null;
+        InventoryEntry entry;
         if (m_inventoryEntries.TryGetValue(data.m_prefabId, out entry) && entry != null)
         {
             entry.m_amount += amount;
