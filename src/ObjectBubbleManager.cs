@@ -96,7 +96,7 @@ public class ObjectBubbleManager : MonoBehaviour
 		Transform camTrans = Camera.main.transform;
 
 		// transition
-		float timer = 0f;
+		float timer;
 
 		// special case for engines - turn them into pidgie!
 		if (m_activeObjectBubble.m_entryData.m_objectBubbleVFX == ObjectBubble.ObjectBubbleVFX.Engine)
