@@ -204,7 +204,7 @@ public class Pinnable : MonoBehaviour, IDraggable, IHoldable
 		bool hitGround = false;
 		RaycastHit hit;
 
-		if (Physics.Raycast(ray, out hit, float.MaxValue, m_ignoreWater ? (int)Utils.kAllButWaterLayerMask : (int)Utils.kDefaultLayerMask))
+		if (Physics.Raycast(ray, out hit, float.MaxValue, m_ignoreWater ? Utils.kAllButWaterLayerMask : Utils.kDefaultLayerMask))
 		{
 			if (!objectUnderInput || Vector3.Distance(camTransform.position, hit.point) < Vector3.Distance(camTransform.position, targetPos))
 			{
@@ -290,7 +290,7 @@ public class Pinnable : MonoBehaviour, IDraggable, IHoldable
 
 			Ray sampleRay = new Ray(mainCameraTransform.position, sampleWorldPoint);
 			RaycastHit hit;
-			if (Physics.Raycast(sampleRay, out hit, float.PositiveInfinity, m_ignoreWater ? (int)Utils.kAllButWaterLayerMask : (int)Utils.kDefaultLayerMask))
+			if (Physics.Raycast(sampleRay, out hit, float.PositiveInfinity, m_ignoreWater ? Utils.kAllButWaterLayerMask : Utils.kDefaultLayerMask))
 			{
 				// Ignore this sample if it hit the terrain too far from the target point (probably hit a crease or edge)
 				if (Vector3.Distance(hit.point, hitPoint) <= distanceThreshold)
@@ -303,8 +303,8 @@ public class Pinnable : MonoBehaviour, IDraggable, IHoldable
 			}
 		} // end for
 
-		hitNormal /= (float)numHits;
-		averagedHitPoint /= (float)numHits;
+		hitNormal /= numHits;
+		averagedHitPoint /= numHits;
 
 		// Lock the depth (z-axis) to what the original hit point's depth was
 		averagedHitPoint = transform.InverseTransformPoint(averagedHitPoint);
