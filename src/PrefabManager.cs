@@ -71,7 +71,7 @@ public class PrefabManager : MonoBehaviour {
 			return null;
 		}
 
-		GameObject instance = GameObject.Instantiate (prefab, position, rotation) as GameObject;
+		GameObject instance = GameObject.Instantiate (prefab, position, rotation);
 		ObjectMenuEntryData prefabData = instance.GetComponent<ObjectMenuEntryData> ();
 		if (prefabData != null && prefabData.m_spawnVFXPrefab != null) {
 			GameObject.Instantiate (prefabData.m_spawnVFXPrefab, instance.transform.position, instance.transform.rotation);

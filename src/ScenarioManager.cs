@@ -98,7 +98,7 @@ public class ScenarioManager : MonoBehaviour
 
     if (prefab != null)
     {
-      GameObject go = Instantiate(prefab, transform.position, transform.rotation) as GameObject;
+      GameObject go = Instantiate(prefab, transform.position, transform.rotation);
       go.transform.SetParent(transform);
 
       spawnedState = go.GetComponent<BaseScenarioState>();

@@ -21,11 +21,11 @@ public class ShooterWaitForPlayerToEnterTitanState : BaseScenarioState
 		Ray ray = new Ray(Game.Instance.m_worldBounds.center, Vector3.down);
 		if (Physics.Raycast(ray, out hit, float.PositiveInfinity, Utils.kTerrainAndWorldBoundsLayerMask))
 		{
-			GameObject newHatch = Object.Instantiate(m_hatchPrefab, hit.point, Utils.GetOrientTowardCameraRotation(Vector3.up)) as GameObject;
+			GameObject newHatch = Object.Instantiate(m_hatchPrefab, hit.point, Utils.GetOrientTowardCameraRotation(Vector3.up));
 			m_hatch = newHatch.GetComponent<Hatch>();
 
 			// instantiate mech and make it a child of the hatch
-			GameObject newMech = Object.Instantiate(m_mechPrefab, m_hatch.m_hatchLift.position, m_hatch.m_hatchLift.rotation) as GameObject;
+			GameObject newMech = Object.Instantiate(m_mechPrefab, m_hatch.m_hatchLift.position, m_hatch.m_hatchLift.rotation);
 			m_mech = newMech.GetComponent<Mech>();
 
 			// set parent of the new mech so it moves with the hatch
