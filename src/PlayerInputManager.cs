@@ -99,7 +99,7 @@ public class PlayerInputManager : MonoBehaviour
   PlayerInput GetTouchInput(UnityEngine.Touch touch)
   {
     // Find input using touch index.
-    PlayerInput input = null;
+    PlayerInput input;
 
     if (!m_touchInputs.TryGetValue(touch.fingerId, out input) || input == null)
     {

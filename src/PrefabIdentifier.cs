@@ -9,7 +9,7 @@ public class PrefabIdentifier : MonoBehaviour {
 	public int m_prefabId = 0;
 
 	public GameObject GetPrefab() {
-		GameObject prefabToReturn = null;
+		GameObject prefabToReturn;
 		if (!PrefabManager.Instance.TryGetPrefab (m_prefabId, out prefabToReturn)) {
 			Debug.LogErrorFormat ("Prefab not registered or prefabId not set - {0}", m_prefabId);
 		}

@@ -50,7 +50,7 @@ public class PrefabManager : MonoBehaviour {
 	/// Loads a prefab from the library by its id and spawns it in the game world
 	/// </summary>
 	public GameObject SpawnPrefab(int prefabId, Vector3 position, Quaternion rotation) {
-		GameObject prefab = null;
+		GameObject prefab;
 		if (m_prefabLibrary.TryGetValue (prefabId, out prefab) && prefab != null) {
 			return SpawnPrefab (prefab, position, rotation, true);
 		}	

@@ -46,7 +46,7 @@ public class ShooterKidnapSegmentState : BaseScenarioState
     Ray ray = new Ray(Camera.main.transform.position, forward);
 
     RaycastHit hit;
-    GameObject portalObj = null;
+    GameObject portalObj;
     if (Physics.SphereCast(ray, 0.05f, out hit, float.PositiveInfinity, Utils.kTerrainAndWorldBoundsLayerMask))
     {
       // Spawn portal on wall, facing up pointing towards camera forward direction
