@@ -72,13 +72,13 @@ public class PlayerInput
         if (!m_holdCompleted && m_objectUnderInput != null && m_currentDraggable == null && m_currentHoldable == null)
         {
             // Check if this object has an IHoldable component that bypasses the tap timer and can thus be processed as a hold action (which will always ignore the dragging threshold)
-            IHoldable tappableHandler = m_objectUnderInput.GetComponentInParent<IHoldable>();
-            if (tappableHandler != null && m_inputTotalDelta.magnitude < m_inputManager.m_dragDistanceThreshold)
+            IHoldable holdableHandler = m_objectUnderInput.GetComponentInParent<IHoldable>();
+            if (holdableHandler != null && m_inputTotalDelta.magnitude < m_inputManager.m_dragDistanceThreshold)
             {
                 // Immediately begin the hold action and veto any drags
-                if (tappableHandler.ShouldBypassTapTimer() || m_inputHoldTimer > m_inputManager.m_tapThresholdTime)
+                if (holdableHandler.ShouldBypassTapTimer() || m_inputHoldTimer > m_inputManager.m_tapThresholdTime)
                 {
-                    m_currentHoldable = tappableHandler;
+                    m_currentHoldable = holdableHandler;
                     if (m_currentHoldable != null)
                     {
                         if (!(m_currentHoldable is ContextMenuEntry))
