@@ -12,7 +12,7 @@ public class SpinContextMenuEntry : ContextMenuEntry, IDraggable
 
     [Tooltip("Time in seconds it takes for the context menu's rotation ring to disappear after the player lets go of this entry")]
     public float m_rotationReleaseAutoHideTime = 2f;
-    protected float m_rotationReleaseAudioHideTimer;
+    protected float m_rotationReleaseAutoHideTimer;
 
     protected Quaternion m_startRotation;
     protected bool m_manualRotationStarted;
@@ -35,8 +35,8 @@ public class SpinContextMenuEntry : ContextMenuEntry, IDraggable
         // auto hide the ring if it has not been rotated for a certain amount of time
         if (m_manualRotationStarted == true && m_isBeingHeld == false)
         {
-            m_rotationReleaseAudioHideTimer += Time.deltaTime;
-            if (m_rotationReleaseAudioHideTimer >= m_rotationReleaseAutoHideTime)
+            m_rotationReleaseAutoHideTimer += Time.deltaTime;
+            if (m_rotationReleaseAutoHideTimer >= m_rotationReleaseAutoHideTime)
             {
                 m_parent.CloseMenu();
             }
@@ -76,7 +76,7 @@ public class SpinContextMenuEntry : ContextMenuEntry, IDraggable
     override public void OnHoldStart(Vector3 inputPos)
     {
         m_isBeingHeld = true;
-        m_rotationReleaseAudioHideTimer = 0f;
+        m_rotationReleaseAutoHideTimer = 0f;
         base.OnHoldStart(inputPos);
 
         if (m_parent.Target == null)
