@@ -574,16 +574,16 @@ public class TangoWoorldSaveManager : MonoBehaviour
         }
     }
 
-    private void InitializeUnlocks(List<GameplayEventId> m_unlockIds)
+    private void InitializeUnlocks(List<GameplayEventId> unlockIds)
     {
         Game.Instance.m_unlockIds.Clear();
 
-        for (int i = 0, imax = m_unlockIds.Count; i < imax; ++i)
+        for (int i = 0, imax = unlockIds.Count; i < imax; ++i)
         {
-            GameplayEventManager.Dispatch(m_unlockIds[i]);
-            if (!Game.Instance.m_unlockIds.Contains(m_unlockIds[i]))
+            GameplayEventManager.Dispatch(unlockIds[i]);
+            if (!Game.Instance.m_unlockIds.Contains(unlockIds[i]))
             {
-                Game.Instance.m_unlockIds.Add(m_unlockIds[i]);
+                Game.Instance.m_unlockIds.Add(unlockIds[i]);
             }
         }
     }
