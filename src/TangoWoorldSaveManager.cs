@@ -470,8 +470,8 @@ public class TangoWoorldSaveManager : MonoBehaviour
         // Reparent the objects now that all objects are loaded into the scene
         foreach (KeyValuePair<int, int> idToParent in idToParentId)
         {
-            BaseWorldObject child = null;
-            BaseWorldObject parent = null;
+            BaseWorldObject child;
+            BaseWorldObject parent;
 
             if (BaseWorldObject.AllWorldObjects.TryGetValue(idToParent.Key, out child) &&
                 BaseWorldObject.AllWorldObjects.TryGetValue(idToParent.Value, out parent))
