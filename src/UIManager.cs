@@ -304,8 +304,8 @@ public class UIManager : MonoBehaviour, ITangoLifecycle
 	{
 		get
 		{
-			return new Vector3((float) Screen.width * 0.5f,
-			                  (float) Screen.height * 0.5f);
+			return new Vector3(Screen.width * 0.5f,
+			                  Screen.height * 0.5f);
 		}
 	}
 
