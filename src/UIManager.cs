@@ -379,7 +379,7 @@ public class UIManager : MonoBehaviour, ITangoLifecycle
 		}
 
 		// Start game immediately if testing.
-		bool autoStart = false;
+		bool autoStart;
 		AndroidJavaObject activity = AndroidHelper.GetUnityActivity();
 		AndroidJavaObject intent = activity.Call<AndroidJavaObject>("getIntent");
 		int startExtra = intent.Call<int>("getIntExtra", "autoStart", 0);
