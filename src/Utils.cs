@@ -513,10 +513,10 @@ public static class Utils
 	{
 		Vector3[] pts = new Vector3[((points.Length - 1) * segmentResolution) + 1];
 		float segmentInc = 0.5f / segmentResolution;
-		Vector3 lastPrev = Vector3.zero;
-		Vector3 prev = Vector3.zero;
-		Vector3 next = Vector3.zero;
-		Vector3 nextNext = Vector3.zero;
+		Vector3 lastPrev;
+		Vector3 prev;
+		Vector3 next;
+		Vector3 nextNext;
 
 		int count = 0;
 		// Start at the 1st spline index, end at the 2nd to the last one
@@ -604,7 +604,7 @@ public static class Utils
 	/// <returns>Random world position in the bounds, specified by minDistance from Player</returns>
 	public static Vector3 GetRandomPositionInWorldBounds(float minDistFromPlayer = 0.5f)
     {
-		Vector3 pos = Vector3.zero;
+		Vector3 pos;
 		Bounds worldBounds = Game.Instance.m_worldBounds;
 		int j = 0;
 		do
