@@ -626,8 +626,7 @@ public static class Utils
 		pos.z += Random.Range(-worldBounds.extents.z, worldBounds.extents.z);
 		pos.y += worldBounds.size.y;
 
-		Ray ray = new Ray(pos, Vector3.down);
-		return ray;
+		return new Ray(pos, Vector3.down);
 	}
 	
 	public static Ray GetRandomRayFromCamera(float minXRatio = 0.25f, float maxXRatio = 0.75f, float minYRatio = 0.25f, float maxYRatio = 0.75f)
