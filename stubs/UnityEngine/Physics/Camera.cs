@@ -138,7 +138,7 @@ namespace UnityEngine
             return ScreenPointToRay(new Vector3(position.x * Screen.width, position.y * Screen.height, 0f));
         }
 
-#pragma warning disable CA2255 // a module initializer registers the engine-loop hooks (coordination rule)
+#pragma warning disable CA2255 // a module initializer registers the engine-loop hooks
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register()
 #pragma warning restore CA2255

@@ -224,7 +224,7 @@ namespace UnityEngine
             public Vector3 max;
         }
 
-#pragma warning disable CA2255 // a module initializer registers the engine-loop hooks (coordination rule)
+#pragma warning disable CA2255 // a module initializer registers the engine-loop hooks
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register()
 #pragma warning restore CA2255

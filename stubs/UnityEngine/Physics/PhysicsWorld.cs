@@ -47,7 +47,7 @@ namespace UnityEngine
         // Colliders each body touched at the end of its last step (contacts that are already started).
         private static readonly Dictionary<Rigidbody, List<Collider>> s_contacts = new Dictionary<Rigidbody, List<Collider>>();
 
-#pragma warning disable CA2255 // a module initializer registers the engine-loop hooks (coordination rule)
+#pragma warning disable CA2255 // a module initializer registers the engine-loop hooks
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register()
 #pragma warning restore CA2255
