@@ -16,8 +16,8 @@ namespace UnityEngine
         {
             width = Math.Max(1, width);
             height = Math.Max(1, height);
-            MemoryStream raw = new MemoryStream();
-            using (ZLibStream z = new ZLibStream(raw, CompressionLevel.Fastest, true))
+            MemoryStream compressed = new MemoryStream();
+            using (ZLibStream z = new ZLibStream(compressed, CompressionLevel.Fastest, true))
             {
                 byte[] row = new byte[1 + width * 4];
                 for (int y = 0; y < height; y++)
@@ -41,7 +41,7 @@ namespace UnityEngine
             header[8] = 8;  // bit depth
             header[9] = 6;  // colour type RGBA
             WriteChunk(png, "IHDR", header);
-            WriteChunk(png, "IDAT", raw.ToArray());
+            WriteChunk(png, "IDAT", compressed.ToArray());
             WriteChunk(png, "IEND", new byte[0]);
             return png.ToArray();
         }
