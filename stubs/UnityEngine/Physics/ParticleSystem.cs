@@ -45,7 +45,7 @@ namespace UnityEngine
         private float m_rateOverTime = 10f;
         // collision
         private bool m_collisionEnabled = true;
-        private int m_collidesWith = ~0;
+        private int m_collidesWith = Physics.AllLayers;
         // state
         private bool m_started;
         private bool m_isPlaying;
