@@ -17,7 +17,6 @@ internal static class TangoHooks
 
     internal static void Step(float deltaTime)
     {
-        float dt = Time.deltaTime;
         PoseProvider.HostRecordPose(Time.time, TangoApplication.s_hostPosition, TangoApplication.s_hostRotation);
 
         bool reconstructing = false;
@@ -30,7 +29,7 @@ internal static class TangoHooks
             }
             try
             {
-                applications[i].HostUpdate(dt);
+                applications[i].HostUpdate(deltaTime);
             }
             catch (System.Exception e)
             {
