@@ -15,7 +15,7 @@ public class LeanTween : MonoBehaviour
     [System.Runtime.CompilerServices.ModuleInitializer]
     internal static void RegisterHooks()
     {
-        EngineLoop.AddUpdateHook(delegate(float deltaTime) { update(Time.deltaTime); });
+        EngineLoop.AddUpdateHook(delegate(float deltaTime) { update(deltaTime); });
         EngineLoop.AddResetHook(reset);
     }
 
