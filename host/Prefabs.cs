@@ -67,8 +67,8 @@ public static partial class Prefabs
             BuildHandlingPrefabs();
             BuildSaveLoadPrefabs();
             BuildStoryPrefabs();
-            BuildObjectPrefabsA();
-            BuildObjectPrefabsB();
+            BuildPersonScenarioPrefabs();
+            BuildToyPrefabs();
             BuildEnginePrefabs();
             BuildShooterPrefabs();
 
@@ -90,13 +90,14 @@ public static partial class Prefabs
     }
 
     // Each in its own file (Prefabs.<Topic>.cs): dig points and bubbles, objects to handle, save and load, the story,
-    // the world objects and their scenarios (two sets), the rocket engines, shooter mode.
+    // the world objects of the person's scenarios, the toys (world objects whose scenarios run without him), the rocket
+    // engines, shooter mode.
     static partial void BuildBubblePrefabs();
     static partial void BuildHandlingPrefabs();
     static partial void BuildSaveLoadPrefabs();
     static partial void BuildStoryPrefabs();
-    static partial void BuildObjectPrefabsA();
-    static partial void BuildObjectPrefabsB();
+    static partial void BuildPersonScenarioPrefabs();
+    static partial void BuildToyPrefabs();
     static partial void BuildEnginePrefabs();
     static partial void BuildShooterPrefabs();
 

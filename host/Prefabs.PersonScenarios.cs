@@ -2,18 +2,18 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// The world objects with scenarios of their own, first set (issue 15 A): House and Key (dungeon adventure), Pyramid
-/// (grows on water, sunlight and moonlight; treasure hunt), Cup (fills with water; fishing), Toilet and Poop (flush),
+/// The world objects with scenarios of their own that the person takes part in: House and Key (dungeon adventure),
+/// Pyramid (grows on water, sunlight and moonlight; treasure hunt), Cup (fills with water; fishing), Toilet and Poop (flush),
 /// Donut (a person eats it, grows fat, poops), and the Sun, Moon and WateringCan whose particles carry those resources.
-/// Context-menu entries call their handlers as the inspector's persistent calls did (gaps.md D2). The Pyramid's UFO
-/// prefabs are the other set's: its m_ufoPrefabs stays empty, so full growth completes without UFOs.
+/// Context-menu entries call their handlers as the inspector's persistent calls did. The Pyramid's UFO prefabs are the
+/// toys': its m_ufoPrefabs is left empty here, and the UFO's builder fills it.
 /// </summary>
 public static partial class Prefabs
 {
     /// <summary>The pyramid template, whose m_ufoPrefabs the UFO's builder may fill.</summary>
     public static Pyramid s_pyramid;
 
-    static partial void BuildObjectPrefabsA()
+    static partial void BuildPersonScenarioPrefabs()
     {
         ObjectMenuEntryData water = Producer("WateringCan", GameplayResourceType.Water);
         ObjectMenuEntryData sunlight = Producer("Sun", GameplayResourceType.Sunlight);

@@ -3,9 +3,10 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
-/// World objects with scenarios of their own (part B): rain/snow cloud and snowman, refrigerator, mushroom, saucer and
-/// UFOs, flower spring, bridge, seesaw, faucet, water drop, rubber duck, balloon, night lamp, tin-can phone. Context-menu
-/// entries call what the prefab's inspector wired; animators get the states their code waits for.
+/// The toys, world objects with scenarios of their own that run without the person: rain/snow cloud and snowman,
+/// refrigerator, mushroom, saucer and UFOs, flower spring, bridge, seesaw, faucet, water drop, rubber duck, balloon, night
+/// lamp, tin-can phone. Context-menu entries call what the prefab's inspector wired; animators get the states their code
+/// waits for.
 /// </summary>
 public static partial class Prefabs
 {
@@ -14,7 +15,7 @@ public static partial class Prefabs
     public static Mushroom s_mushroom;
     public static Saucer s_saucer;
 
-    static partial void BuildObjectPrefabsB()
+    static partial void BuildToyPrefabs()
     {
         Refrigerator fridge = BuildRefrigerator();
         s_cloud = BuildCloud(BuildSnowMan());
