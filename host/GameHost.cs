@@ -21,7 +21,7 @@ public class HostOptions
 
 /// <summary>
 /// Plays the Unity player's part: loads the game's scenes, runs the frame loop at 30 frames a second of game time and
-/// turns the player's commands (design.md) into pointer, key, pose and orientation changes.
+/// turns the player's commands into pointer, key, pose and orientation changes.
 /// </summary>
 public static class GameHost
 {
@@ -139,7 +139,7 @@ public static class GameHost
     }
 
     /// <summary>Off the editor nothing moves the camera-space rig (hands, bubbles line) after the camera: the device's
-    /// frame does it, as InEditorCameraPoseController does in the editor (gaps.md D3).</summary>
+    /// frame does it, as InEditorCameraPoseController does in the editor.</summary>
     static void FollowCamera(float deltaTime)
     {
         UIManager ui = UIManager.Instance;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Issue 12, placing and handling objects: a plain object to handle (a rock: pinnable, nudgeable, a body, sizes within
+/// Placing and handling objects: a plain object to handle (a rock: pinnable, nudgeable, a body, sizes within
 /// the world objects' limits, one context entry of its own), the grow and shrink rays' hit effects and sounds, and the
 /// scene parts MainUIScene asks for: the rays' HUD buttons with their lasers, the object menus' section tabs.
 /// </summary>

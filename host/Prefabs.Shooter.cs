@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Shooter mode (issue 17): the projectiles, the enemies and bosses (each an enemy script beside its actor, with a health
+/// Shooter mode: the projectiles, the enemies and bosses (each an enemy script beside its actor, with a health
 /// bar, a muzzle and blank art), the portal, the hatch with its mech, the kidnapper, and the scenario chain: kidnap intro,
 /// enter the Titan, one wave of every enemy, the three bosses, the win. Waves and bosses are checkpoints.
 /// </summary>

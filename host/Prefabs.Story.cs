@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Issue 14, the person and the story: a pebble, a small object the person takes an interest in and picks up onto his
+/// The person and the story: a pebble, a small object the person takes an interest in and picks up onto his
 /// head, the rock he puts it down on, and the story chain of scenario states, the plainest that passes through every state class.
 /// </summary>
 public static partial class Prefabs
