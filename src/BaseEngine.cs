@@ -776,8 +776,8 @@ public class BaseEngine : BaseWorldObject {
 
         if (m_explosionVFXPrefab != null) {
             GameObject explosionVfx = Instantiate(m_explosionVFXPrefab,
-                                                              center,
-                                                              Quaternion.identity);
+                                                  center,
+                                                  Quaternion.identity);
             if (m_explosionAudioEventData != null) {
                 AudioManager.Instance.Play(m_explosionAudioEventData, explosionVfx, false);
             }

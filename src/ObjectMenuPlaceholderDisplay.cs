@@ -81,7 +81,7 @@ public class ObjectMenuPlaceholderDisplay : MonoBehaviour
         var offset = 0f;
         if (!m_forceZeroOffset)
         {
-            offset = (numEntries * 0.5f);
+            offset = numEntries * 0.5f;
             if (numEntries == 0)
             {
                 offset = 0.5f;
