@@ -5,8 +5,8 @@ using UnityEngine.Events;
 /// The world objects with scenarios of their own that the person takes part in: House and Key (dungeon adventure),
 /// Pyramid (grows on water, sunlight and moonlight; treasure hunt), Cup (fills with water; fishing), Toilet and Poop (flush),
 /// Donut (a person eats it, grows fat, poops), and the Sun, Moon and WateringCan whose particles carry those resources.
-/// Context-menu entries call their handlers as the inspector's persistent calls did. The Pyramid's UFO prefabs are the
-/// toys': its m_ufoPrefabs is left empty here, and the UFO's builder fills it.
+/// Context-menu entries call their handlers as the inspector's persistent calls did. The Pyramid's UFO prefabs are built
+/// in Prefabs.ObjectScenarios.cs: its m_ufoPrefabs is left empty here, and the UFO's builder fills it.
 /// </summary>
 public static partial class Prefabs
 {

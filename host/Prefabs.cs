@@ -65,10 +65,9 @@ public static partial class Prefabs
 
             BuildBubblePrefabs();
             BuildHandlingPrefabs();
-            BuildSaveLoadPrefabs();
             BuildStoryPrefabs();
             BuildPersonScenarioPrefabs();
-            BuildToyPrefabs();
+            BuildObjectScenarioPrefabs();
             BuildEnginePrefabs();
             BuildShooterPrefabs();
 
@@ -89,15 +88,13 @@ public static partial class Prefabs
         });
     }
 
-    // Each in its own file (Prefabs.<Topic>.cs): dig points and bubbles, objects to handle, save and load, the story,
-    // the world objects of the person's scenarios, the toys (world objects whose scenarios run without him), the rocket
-    // engines, shooter mode.
+    // Each in its own file (Prefabs.<Topic>.cs): dig points and bubbles, objects to handle, the story, the world objects
+    // of the person's scenarios, the other world objects with scenarios of their own, the rocket engines, shooter mode.
     static partial void BuildBubblePrefabs();
     static partial void BuildHandlingPrefabs();
-    static partial void BuildSaveLoadPrefabs();
     static partial void BuildStoryPrefabs();
     static partial void BuildPersonScenarioPrefabs();
-    static partial void BuildToyPrefabs();
+    static partial void BuildObjectScenarioPrefabs();
     static partial void BuildEnginePrefabs();
     static partial void BuildShooterPrefabs();
 

@@ -3,10 +3,9 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
-/// The toys, world objects with scenarios of their own that run without the person: rain/snow cloud and snowman,
-/// refrigerator, mushroom, saucer and UFOs, flower spring, bridge, seesaw, faucet, water drop, rubber duck, balloon, night
-/// lamp, tin-can phone. Context-menu entries call what the prefab's inspector wired; animators get the states their code
-/// waits for.
+/// The world objects with scenarios of their own that run without the person: rain/snow cloud and snowman, refrigerator,
+/// mushroom, saucer and UFOs, flower spring, bridge, seesaw, faucet, water drop, rubber duck, balloon, night lamp, tin-can
+/// phone. Context-menu entries call what the prefab's inspector wired; animators get the states their code waits for.
 /// </summary>
 public static partial class Prefabs
 {
@@ -15,7 +14,7 @@ public static partial class Prefabs
     public static Mushroom s_mushroom;
     public static Saucer s_saucer;
 
-    static partial void BuildToyPrefabs()
+    static partial void BuildObjectScenarioPrefabs()
     {
         Refrigerator fridge = BuildRefrigerator();
         s_cloud = BuildCloud(BuildSnowMan());
