@@ -1,5 +1,5 @@
-// Part of the Unity stand-in (no Unity counterpart): writes PNG bytes (8-bit RGBA) for CaptureScreenshot and any
-// EncodeToPNG, using zlib from System.IO.Compression and a CRC-32.
+// Part of the Unity stand-in (no Unity counterpart): writes PNG bytes (8-bit RGBA) for CaptureScreenshot,
+// using zlib from System.IO.Compression and a CRC-32.
 using System;
 using System.IO;
 using System.IO.Compression;
