@@ -16,7 +16,7 @@ public class WindManager : MonoBehaviour
 	[Tooltip("The frequency of the sin component of the modulation calculation")]
 	public float m_sinModulationFactor = 0.25f;
 	[Tooltip("Offset start position of the sin component")]
-    public float m_sinModulationOffset = 1.5707963705062866f;
+    public float m_sinModulationOffset = Mathf.PI * 0.5f;
 	[Tooltip("The amplitude of the sin component of the modulation calculation")]
 	public float m_sinModulationScale = 2f;
 
